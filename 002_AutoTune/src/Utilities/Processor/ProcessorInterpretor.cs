@@ -1,0 +1,164 @@
+using System;
+using System.Management;
+
+namespace AutoTune.Utilities.Processor
+{
+    internal enum ProcessorVendors
+    {
+        Intel,
+        AMD
+    }
+
+    internal static class ProcessorInterpretor
+    {
+        public static void GetManuature(out ProcessorVendors pProcessorVendor, out uint pProcessorSignature)
+        {
+            int corecount = 0;
+            int threadCount = 0;
+
+            GetManuature(out pProcessorVendor, out pProcessorSignature, out corecount, out threadCount);
+        }
+
+        /// <summary>
+        /// Get cpu's vendor.
+        /// </summary>
+        /// <param name="pProcessorVendor">Processor's vendor result.</param>
+        /// <param name="pProcessorSignature">Processor's signature result.</param>
+        /// <param name="pNumberOfCores">Processor's number of cores result.</param>
+        /// <param name="pNumberOfLogicalProcessors">Processor's number of logical processors result.</param>
+        public static void GetManuature(out ProcessorVendors pProcessorVendor, out uint pProcessorSignature, out int pNumberOfCores, out int pNumberOfLogicalProcessors)
+        {
+            pProcessorVendor = ProcessorVendors.Intel;
+            pProcessorSignature = 0;
+
+            pNumberOfCores = 0;
+            pNumberOfLogicalProcessors = 0;
+
+            try
+            {
+                //
+                // Retrieve the processor's id
+                //
+                ManagementClass managementClass = null;
+
+                managementClass = new ManagementClass("Win32_Processor");
+                
+                ManagementObjectCollection managementObjectCol = null;
+                
+                managementObjectCol = managementClass.GetInstances();
+                
+                string processorId = string.Empty;
+                string processuerSignature = string.Empty;
+                string strVendor = string.Empty;
+                string strNumberOfCores = string.Empty;
+                string strNumberOfLogicalProcessors = string.Empty;
+
+                int numberOfCores = 0;
+
+                foreach (ManagementObject managementObj in managementObjectCol)
+                {
+                    processorId = managementObj.Properties["ProcessorId"].Value.ToString();
+
+                    // Get processor information.
+                    strVendor = managementObj.Properties["Manufacturer"].Value.ToString();
+                    strNumberOfCores = managementObj.Properties["NumberOfCores"].Value.ToString();
+                    strNumberOfLogicalProcessors = managementObj.Properties["NumberOfLogicalProcessors"].Value.ToString();
+                    break;
+                }
+
+                string processorId_ = string.Empty;
+
+                processorId_ = "0x" + processorId.Substring(8, 8);
+
+                pProcessorSignature = Convert.ToUInt32(processorId_, 16);
+
+                if (0 == string.Compare("GenuineIntel", strVendor))
+                {
+                    pProcessorVendor = ProcessorVendors.Intel;
+                }
+                else
+                {
+                    pProcessorVendor = ProcessorVendors.AMD;
+                }
+
+                if(Int32.TryParse(strNumberOfCores, out numberOfCores))
+                {
+                    pNumberOfCores = numberOfCores;
+                }
+
+                if(Int32.TryParse(strNumberOfLogicalProcessors, out numberOfCores))
+                {
+                    pNumberOfLogicalProcessors = numberOfCores;
+                }
+
+            }
+            catch
+            {
+
+                pProcessorVendor = ProcessorVendors.Intel;
+                pProcessorSignature = 0;
+
+                pNumberOfCores = 0;
+                pNumberOfLogicalProcessors = 0;
+            }
+        }
+
+        public static void GetProcessorManufacturerByPreparation(out ProcessorVendors pProcessorVendor, out uint pProcessorSignature)
+        {
+            string tempString = string.Empty;
+            uint processorSignature = 0u;
+            pProcessorVendor = ProcessorVendors.Intel;
+
+            try
+            {
+                Norrano.Diagnostics.HardwareAid hardwareAid = new Norrano.Diagnostics.HardwareAid();
+                hardwareAid.Read(out tempString, out processorSignature);
+                if (string.IsNullOrEmpty(tempString) || string.IsNullOrWhiteSpace(tempString) || 0u == processorSignature)
+                {
+                    GetManuature(out pProcessorVendor, out processorSignature);
+                    pProcessorSignature = processorSignature;
+
+                    hardwareAid.WriteProcessor(pProcessorVendor.ToString(), processorSignature);
+                }
+                else
+                {
+
+                    if (0 == string.Compare(tempString, "intel", true))
+                    {
+                        pProcessorVendor = ProcessorVendors.Intel;
+                    }
+                    else
+                    {
+                        pProcessorVendor = ProcessorVendors.AMD;
+                    }
+
+                    pProcessorSignature = processorSignature;
+                }
+            }
+            catch
+            {
+                pProcessorVendor = ProcessorVendors.Intel;
+                pProcessorSignature = 0u;
+            }
+        }
+
+        public static void GetCoreThreadCount(out int pCoreCount, out int pThreadCount)
+        { 
+            pCoreCount = 0;
+            pThreadCount = 0;
+
+            ProcessorVendors vendor = ProcessorVendors.Intel;
+            uint signature = 0u;
+
+            try
+            {
+                GetManuature(out vendor, out signature, out pCoreCount, out pThreadCount);
+            }
+            catch
+            {
+                pCoreCount = 0;
+                pThreadCount = 0;
+            }
+        }
+    }
+}

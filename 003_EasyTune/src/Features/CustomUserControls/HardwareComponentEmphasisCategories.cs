@@ -1,0 +1,7 @@
+namespace EasyTune.Features.CustomUserControls
+{
+    public enum HardwareComponentEmphasisCategories
+    {
+        Clock, Voltage, Temperature, FanSpeed
+    }
+}

@@ -1,0 +1,8 @@
+namespace EasyTune.Features.CustomUserControls
+{
+    //! Navigation type
+    public enum HardwareMonitorNavigationButtonTypes
+    {
+        Previous, Next
+    }
+}

@@ -1,0 +1,6 @@
+namespace EasyTune
+{
+    class RegDisplaySettingsChanged
+    {
+    }
+}

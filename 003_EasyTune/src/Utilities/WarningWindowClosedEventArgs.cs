@@ -1,0 +1,5 @@
+namespace EasyTune.Utilities
+{
+    // Delegates
+    internal delegate void WarningWindowClosedEventHandler(object sender, WarningWindowClosedEventArgs e);
+}

@@ -1,0 +1,8 @@
+namespace Norrano.EnvironemntControl.Processor
+{
+    enum ProcessorVender
+    {
+        Intel = 0,
+        AMD = 1
+    }
+}

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace SmiInfo
+{
+    public partial class App : Application
+    {
+    }
+}
