@@ -467,6 +467,19 @@ namespace Norrano.EnvironemntControl.HwMonitor
         }
 
         /// <summary>
+        /// This method would detect CPU's power for AMD processors; AmdCPU reads no energy
+        /// counters, so the collection is left empty.
+        /// </summary>
+        /// <param name="pHwMonitoredDatas"></param>
+        protected void RetrieveCurrentEnergy4Amd(ref HardwareMonitoredDataCollection pHwMonitoredDatas)
+        {
+            if (null != pHwMonitoredDatas)
+            {
+                pHwMonitoredDatas.Clear();
+            }
+        }
+
+        /// <summary>
         /// Analysis Power Energy Status (Intel)
         /// </summary>
         /// <param name="type"></param>

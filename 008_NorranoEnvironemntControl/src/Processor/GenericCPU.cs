@@ -247,7 +247,7 @@ namespace Norrano.EnvironemntControl.Processor
 
             if (this.Name.Length > 0)
             {
-                this.Vendor = (this.Name.IndexOf("Intel") >= 0) ? ProcessorVender.Intel : ProcessorVender.Amd;
+                this.Vendor = (this.Name.IndexOf("Intel") >= 0) ? ProcessorVender.Intel : ProcessorVender.AMD;
             }
 
             UInt32 pProcessorSignature = 0;

@@ -658,7 +658,7 @@ namespace Norrano.EnvironemntControl.CoolingDevice.Fan
                 m_processorInfo = new GenericCPU();
             }
 
-            if (m_processorInfo.Vendor == Norrano.EnvironemntControl.Processor.Vendor.Intel)
+            if (m_processorInfo.Vendor == ProcessorVender.Intel)
             {
                 InitIntelObjects();
             }

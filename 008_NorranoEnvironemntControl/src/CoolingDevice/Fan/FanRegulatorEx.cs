@@ -586,7 +586,8 @@ namespace Norrano.EnvironemntControl.CoolingDevice.Fan
         {
             try
             {
-                fanSpeed = 0.0f;
+                // The CPU fan is fan 0 in both modes.
+                this.GetFanSpeed(0, out fanSpeed);
             }
             catch (Exception /*ex*/)
             {

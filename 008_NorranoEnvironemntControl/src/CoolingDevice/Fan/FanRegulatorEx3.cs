@@ -3,7 +3,8 @@
  * It then treats as controllable only the fan channels whose tachometer is enabled and whose
  * output is in SmartGuardian mode. InitObjects records one flag per register, sizes the control
  * table by the number of flagged channels and hands both arrays to CreateIT87FanControlTable.
- * After that, Support, MaxPwmValue and FanControlCount describe those fans.
+ * After that, Support, MaxPwmValue and FanControlCount describe those fans, and FanCount and
+ * TemperatureCount give the chip's tachometers and temperature inputs.
  * GetFanControlDisplayName depends on this state: it refuses to run until Support is set, and it
  * names channel 0 as the CPU fan.
  */
@@ -116,6 +117,8 @@ namespace Norrano.EnvironemntControl.CoolingDevice.Fan
                 MaxPwmValue = m_iteMgr.MaxPwmValue;
                 m_fanControlTable = new int[idx];
                 FanControlCount = idx;
+                FanCount = m_iteMgr.FanTachometerCount;
+                TemperatureCount = m_iteMgr.TemperatureCount;
                 CreateIT87FanControlTable(ref m_fanControlMode, ref m_fanControlTable);
             }
             catch (Exception)

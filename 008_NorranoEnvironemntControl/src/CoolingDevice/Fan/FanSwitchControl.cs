@@ -412,7 +412,7 @@ namespace Norrano.EnvironemntControl.CoolingDevice.Fan
             }
 
             if (m_iteMgr.chip == Chip.IT8790F ||
-                m_iteMgr.chip == Chip.unknown)
+                m_iteMgr.chip == Chip.Unknown)
             {
                 return;
             }

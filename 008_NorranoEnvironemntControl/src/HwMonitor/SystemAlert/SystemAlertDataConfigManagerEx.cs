@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.IO;
 using System.Reflection;
-using Norrano.EnvironemntControl.Configuration;
 using Norrano.SystemManagement;
 
 namespace Norrano.EnvironemntControl.HwMonitor.SystemAlert

@@ -7,7 +7,6 @@ namespace Norrano.EnvironemntControl.Processor.Intel
     using Norrano.WinRegistry;
     using Microsoft.Win32;
 
-    using Norrano.EnvironemntControl.Utility;
     using Norrano.NativeAPI;
 
     internal class IntelCPU : GenericCPU

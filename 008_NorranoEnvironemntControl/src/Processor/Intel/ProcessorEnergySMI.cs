@@ -6,7 +6,8 @@ namespace Norrano.EnvironemntControl.Processor.Intel
     {
         Time = 0,
         Energy = 1,
-        Power = 2
+        Power = 2,
+        Unknown = 0xFF
     }
 
     enum IntelEnergySensorTypes
