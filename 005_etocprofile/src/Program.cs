@@ -18,7 +18,7 @@ namespace etocprofile
             bool bTuning = false;
             string path = string.Empty;
             var overclockAdvCtrl = default(OverclockAdvancedControl);
-            var ocProfileManager = default(OverclockProfileManager);
+            var ocProfileManager = default(OverclockProfileManagement);
             var tuningDataConvert = default(TuningConfigDataConverter);
 
             string str = Process.GetCurrentProcess().MainModule.FileName;
@@ -48,7 +48,7 @@ namespace etocprofile
             Console.Write("Initialize OC objects...\n\r");
 
             overclockAdvCtrl = new OverclockAdvancedControl();
-            ocProfileManager = new OverclockProfileManager();
+            ocProfileManager = new OverclockProfileManagement();
             tuningDataConvert = new TuningConfigDataConverter();
 
             List<TuningConfigData> listHardwareMonitor = new List<TuningConfigData>();

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Linq;
 using Norrano.SystemManagement;
 using Norrano.EasyTune.Common.Preferences;
+using Norrano.EasyTune.Preferences;
 using Norrano.StressTest.SettingRecords;
 using System.IO;
 
@@ -68,10 +69,10 @@ namespace etinit
                     is_reset_setting_by_vsreset = true;
                 }
 
-                AppPreferences ap = null;
+                PreferencesControl ap = null;
                 if (!is_reset_setting_by_vsreset)
                 {
-                    ap = new AppPreferences();
+                    ap = new PreferencesControl();
                     if (ap.IsOverclockConfigAlwaysRunAfterReboot())
                     {
                         System.Console.WriteLine("  run etocfile.exe");

@@ -1,0 +1,9 @@
+namespace Norrano.EasyTune.Common.Preferences
+{
+    public enum EnumProfileSlotNumber
+    {
+        None = 0,
+        ProfileSlot01 = 1,
+        ProfileSlot02 = 2
+    }
+}
