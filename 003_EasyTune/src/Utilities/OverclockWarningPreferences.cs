@@ -160,7 +160,7 @@ namespace EasyTune.Utilities
 
                 try
                 {
-                    m_registryKeyManager.ReadDwordValue(BaseKey, Subkey, valueName, out pValue);
+                    m_registryKeyManager.ReadDwordValue(BaseKey, Subkey, valueName, ref pValue);
                 }
                 catch
                 {

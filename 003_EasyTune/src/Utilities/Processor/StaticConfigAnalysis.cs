@@ -58,7 +58,7 @@ namespace EasyTune.Utilities.Processor
             try
             {
                 uint pValue = 0;
-                handle.ReadDwordValue(RegistryHive.LocalMachine, REG_EASYTUNE_KEY, REG_ENABLCOREISOLATION, out pValue);
+                handle.ReadDwordValue(RegistryHive.LocalMachine, REG_EASYTUNE_KEY, REG_ENABLCOREISOLATION, ref pValue);
                 returnValue = (pValue != 0);
             }
             catch (Exception)

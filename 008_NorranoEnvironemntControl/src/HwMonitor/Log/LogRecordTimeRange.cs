@@ -261,7 +261,7 @@ namespace Norrano.EnvironemntControl.HwMonitor.Log
                 return;
             }
 
-            m_registryMgr.ReadDwordValue(this.HiveMemberName, this.RegistrySubkeyPath, REG_NAME_RECORD_INTERVAL, out tempInterval);
+            m_registryMgr.ReadDwordValue(this.HiveMemberName, this.RegistrySubkeyPath, REG_NAME_RECORD_INTERVAL, ref tempInterval);
             // Convert.ToInt32 throws OverflowException for a stored DWORD above Int32.MaxValue.
             pCurrentRecordInterval = Convert.ToInt32(tempInterval);
         }
@@ -325,7 +325,7 @@ namespace Norrano.EnvironemntControl.HwMonitor.Log
 
                 // 拿取檢查間隔
                 tempInterval = 0;
-                m_registryMgr.ReadDwordValue(this.HiveMemberName, this.RegistrySubkeyPath, REG_NAME_RECORD_INTERVAL, out tempInterval);
+                m_registryMgr.ReadDwordValue(this.HiveMemberName, this.RegistrySubkeyPath, REG_NAME_RECORD_INTERVAL, ref tempInterval);
                 if (tempInterval == 0)
                 {
                     return;
@@ -335,7 +335,7 @@ namespace Norrano.EnvironemntControl.HwMonitor.Log
 
                 // 拿取檢查時間長度
                 tempInterval = 0;
-                m_registryMgr.ReadDwordValue(this.HiveMemberName, this.RegistrySubkeyPath, REG_NAME_RECORD_DURATION, out tempInterval);
+                m_registryMgr.ReadDwordValue(this.HiveMemberName, this.RegistrySubkeyPath, REG_NAME_RECORD_DURATION, ref tempInterval);
                 if (tempInterval == 0)
                 {
                     return;
@@ -413,7 +413,7 @@ namespace Norrano.EnvironemntControl.HwMonitor.Log
 
                 // 拿取檢查時間長度
                 tempInterval = 0;
-                m_registryMgr.ReadDwordValue(this.HiveMemberName, this.RegistrySubkeyPath, REG_NAME_RECORD_DURATION, out tempInterval);
+                m_registryMgr.ReadDwordValue(this.HiveMemberName, this.RegistrySubkeyPath, REG_NAME_RECORD_DURATION, ref tempInterval);
                 if (tempInterval == 0)
                 {
                     return;
