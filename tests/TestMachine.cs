@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Xml.Linq;
 
@@ -10,10 +11,17 @@ namespace Tests
 {
     /// <summary>
     /// The machine of a test: a device state file in a new temp folder, which NORRANO_DEVICE_STATE
-    /// points the device stand-in at, and no HKLM\SOFTWARE\NORRANO key.
+    /// points the device stand-in at, and no HKLM\SOFTWARE\NORRANO key. Mono keeps the registry of
+    /// a test run, and of the programs it starts, in a temp folder of its own.
     /// </summary>
     public static class TestMachine
     {
+        static TestMachine()
+        {
+            string registry = Path.Combine(Path.GetTempPath(), "easytune-registry-" + Process.GetCurrentProcess().Id);
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", registry);
+        }
+
         /// <summary>
         /// Writes &lt;DeviceState&gt;stateXml&lt;/DeviceState&gt; (format: stubs/Device DeviceState),
         /// points the stand-in at it and deletes the NORRANO key. Returns the state file's path.
