@@ -1,0 +1,10 @@
+namespace Norrano.SkinColor
+{
+    /// <summary>
+    /// The accent colours of the user interface.
+    /// </summary>
+    public enum GuiAccentColors
+    {
+        Blue
+    }
+}
