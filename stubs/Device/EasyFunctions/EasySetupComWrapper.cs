@@ -45,6 +45,7 @@ namespace Norrano.EasyFunctions
         public UInt32 ControlType { get; set; }
         public UInt32 DataType { get; set; }
         public String Title { get; set; }
+        public String SpecialString { get; set; }
         public UInt64 CurrentValue { get; set; }
         public UInt64 DefaultValue { get; set; }
         public EasySetupAttribute Attribute { get; set; }
@@ -115,6 +116,7 @@ namespace Norrano.EasyFunctions
                 ControlType = (UInt32)DeviceState.Number(item, "ControlType"),
                 DataType = (UInt32)DeviceState.Number(item, "DataType"),
                 Title = DeviceState.Text(item, "Title"),
+                SpecialString = DeviceState.Text(item, "SpecialString"),
                 CurrentValue = DeviceState.Number(item, "CurrentValue"),
                 DefaultValue = DeviceState.Number(item, "DefaultValue"),
                 Attribute = new EasySetupAttribute

@@ -33,6 +33,8 @@
  *         NormalOptionExistence="false">
  *     <Range BaseValue="0" MaximumValue="2000" Increment="5" Precision="1000"/>
  *   </Item>                                         the BIOS tuning items (EasySetupComWrapper)
+ *       ControlType is the group, DataType the kind (TuningConfigDataType); an optional
+ *       SpecialString="0=Auto,3=High" names single options by their index.
  *   <Sensor DeviceUUID="1" Type="Fan" Title="CPU Fan" Value="1500" Resolution="1"/>
  *       EasyHealthComWrapper; Type is Fan, Temperature or Voltage.
  *   <MemoryInfo>...</MemoryInfo>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Globalization;
 using Norrano.EnvironemntControl.DataStructure;
 
@@ -29,7 +30,7 @@ namespace Norrano.EasyTune.Common
                 control.ApplicationId = data.ApplicationId;
                 control.Title = data.Title;
                 control.IsEditable = data.IsEditable;
-                control.Parameters = new System.Collections.ObjectModel.ObservableCollection<String>(RetrieveParameters(data));
+                control.Parameters = new ObservableCollection<String>(RetrieveParameters(data));
                 control.CurrentIndex = IndexOf(data, data.CurrentValue);
                 control.ActiveIndex = IndexOf(data, data.ActiveValue);
                 control.DefaultIndex = IndexOf(data, data.DefaultValue);
@@ -161,7 +162,7 @@ namespace Norrano.EasyTune.Common
         }
 
         /// <summary>
-        /// The option strings: "Auto" for a name given in SpecialString, otherwise the raw value
+        /// The option strings: the name SpecialString gives the option, otherwise the raw value
         /// divided by Precision, e.g. 1250 at precision 1000 reads "1.25".
         /// </summary>
         private static List<String> RetrieveParameters(TuningConfigData data)
