@@ -1,15 +1,20 @@
 using System;
 using System.Management;
 
-namespace AutoTune.Utilities.Processor
+namespace Norrano.Processor
 {
-    internal enum ProcessorVendors
+    public enum ProcessorVendors
     {
         Intel,
-        AMD
+        INTEL = Intel,
+        VENDOR_INTEL = Intel,
+        AMD,
+        Amd = AMD,
+        VENDOR_AMD = AMD,
+        VENDOR_UNKNOWN
     }
 
-    internal static class ProcessorInterpretor
+    public static class ProcessorInterpretor
     {
         public static void GetManuature(out ProcessorVendors pProcessorVendor, out uint pProcessorSignature)
         {
@@ -118,7 +123,8 @@ namespace AutoTune.Utilities.Processor
                     GetManuature(out pProcessorVendor, out processorSignature);
                     pProcessorSignature = processorSignature;
 
-                    hardwareAid.WriteProcessor(pProcessorVendor.ToString(), processorSignature);
+                    // The vendor's plain name: the enum's other names for it would not read back as "intel".
+                    hardwareAid.WriteProcessor((pProcessorVendor == ProcessorVendors.Intel) ? "Intel" : "AMD", processorSignature);
                 }
                 else
                 {
@@ -142,17 +148,21 @@ namespace AutoTune.Utilities.Processor
             }
         }
 
-        public static void GetCoreThreadCount(out int pCoreCount, out int pThreadCount)
+        public static void GetCoreThreadCount(out uint pCoreCount, out uint pThreadCount)
         { 
             pCoreCount = 0;
             pThreadCount = 0;
 
             ProcessorVendors vendor = ProcessorVendors.Intel;
             uint signature = 0u;
+            int coreCount = 0;
+            int threadCount = 0;
 
             try
             {
-                GetManuature(out vendor, out signature, out pCoreCount, out pThreadCount);
+                GetManuature(out vendor, out signature, out coreCount, out threadCount);
+                pCoreCount = (uint)coreCount;
+                pThreadCount = (uint)threadCount;
             }
             catch
             {

@@ -1,8 +1,9 @@
-namespace AutoTune.Utilities.Processor
+namespace Norrano.Processor.Intel
 {
-    internal enum IntelCodeNames
+    public enum IntelCodeNames
     {
         Unknown,
+        NULL_VALUE = Unknown,
         
         Silvermont,
 
@@ -14,12 +15,20 @@ namespace AutoTune.Utilities.Processor
         Haswell,
         Broadwell,
         HaswellE,
+        Haswell_E = HaswellE,
         BroadwellE,
+        Broadwell_E = BroadwellE,
         
-        Skylake
+        Skylake,
+        Skylake_X,
+        Kabylake,
+        Kabylake_X,
+        Coffeelake,
+        Cometlake,
+        Icelake
     }
 
-    internal enum IntelSocketTypes
+    public enum IntelSocketTypes
     { 
         Unknown,
 
@@ -33,30 +42,7 @@ namespace AutoTune.Utilities.Processor
         LGA1151
     }
 
-    internal enum AmdCodeNames
-    { 
-        Unknown,
-
-        Deneb,
-
-        Zambezi,
-        Trinity,
-
-        Richland,
-        Kaveri
-    }
-
-    internal enum AmdSocketTypes
-    { 
-        Unknown,
-
-        AM3,
-        AM3Plus,
-        FM2,
-        FM2Plus
-    }
-
-    internal static class ProcessorConverter
+    public static class IntelCPUParser
     {
         public static void ToCodeName(uint processorSignature, out IntelCodeNames pDieCodeName)
         {
@@ -109,9 +95,30 @@ namespace AutoTune.Utilities.Processor
             {
                 pDieCodeName = IntelCodeNames.HaswellE;
             }
+            else if (0x000406F0 == dieCodeNameFlag)
+            {
+                pDieCodeName = IntelCodeNames.BroadwellE;
+            }
             else if (0x000506E0 == dieCodeNameFlag)
             {
                 pDieCodeName = IntelCodeNames.Skylake;
+            }
+            else if (0x00050650 == dieCodeNameFlag)
+            {
+                pDieCodeName = IntelCodeNames.Skylake_X;
+            }
+            else if (0x000906E0 == dieCodeNameFlag)
+            {
+                // Kaby Lake and Coffee Lake share the model; Coffee Lake starts at stepping 0xA.
+                pDieCodeName = ((processorSignature & 0x0F) < 0x0A) ? IntelCodeNames.Kabylake : IntelCodeNames.Coffeelake;
+            }
+            else if (0x000A0650 == dieCodeNameFlag)
+            {
+                pDieCodeName = IntelCodeNames.Cometlake;
+            }
+            else if (0x000706E0 == dieCodeNameFlag)
+            {
+                pDieCodeName = IntelCodeNames.Icelake;
             }
             else
             {
@@ -157,88 +164,6 @@ namespace AutoTune.Utilities.Processor
                     pSocketType = IntelSocketTypes.Unknown;
                     break;
             }
-        }
-
-        public static void ToCodeName(uint processorSignature, out AmdCodeNames pDieCodeName)
-        {
-            AmdSocketTypes socketType;
-
-            ToCodeName(processorSignature, out pDieCodeName, out socketType);
-        }
-
-        public static void ToCodeName(uint processorSignature, out AmdCodeNames pDieCodeName, out AmdSocketTypes pSocketType)
-        {
-            uint extendedFamily = 0;
-            uint extendedModel = 0;
-            uint stepping = 0;
-
-            pDieCodeName = AmdCodeNames.Unknown;
-            pSocketType = AmdSocketTypes.Unknown;
-
-            if (0 == processorSignature)
-            {
-                return;
-            }
-
-            CalcExtendedFamilyAndModel(processorSignature, out extendedFamily, out extendedModel, out stepping);
-            RetrieveCodeName(extendedFamily, extendedModel, out pDieCodeName, out pSocketType);
-        }
-
-        private static void RetrieveCodeName(uint extendedFamily, uint extendedModel, out AmdCodeNames pDieCodeName, out AmdSocketTypes pAmdSocket)
-        {
-            switch (extendedFamily)
-            {
-                case 0x10:
-
-                    pDieCodeName = AmdCodeNames.Deneb;
-                    pAmdSocket = AmdSocketTypes.AM3;
-                    break;
-
-                case 0x15:
-                    if (extendedModel < 0x10)
-                    {
-                        pDieCodeName = AmdCodeNames.Kaveri;
-                        pAmdSocket = AmdSocketTypes.FM2;
-                    }
-                    else if (0x10 <= extendedModel && 0x1F >= extendedModel)
-                    {
-                        pDieCodeName = AmdCodeNames.Trinity;
-                        pAmdSocket = AmdSocketTypes.FM2;
-                    }
-                    else if (0x30 <= extendedModel && 0x3F >= extendedModel)
-                    {
-                        pDieCodeName = AmdCodeNames.Kaveri;
-                        pAmdSocket = AmdSocketTypes.FM2Plus;
-                    }
-                    else
-                    {
-                        pDieCodeName = AmdCodeNames.Zambezi;
-                        pAmdSocket = AmdSocketTypes.AM3Plus;
-                    }
-                    break;
-
-                default:
-
-                    pDieCodeName = AmdCodeNames.Unknown;
-                    pAmdSocket = AmdSocketTypes.Unknown;
-                    break;
-            }
-        }
-        
-        private static void CalcExtendedFamilyAndModel(uint processorSignature, out uint pExtendedFamily, out uint pExtendedModel, out uint pStepping)
-        {
-            pExtendedFamily = 0;
-            pExtendedModel = 0;
-            pStepping = 0;
-
-            if (0 == processorSignature)
-            {
-                return;
-            }
-
-            pExtendedFamily = ((processorSignature >> 20) & 0xFF) + ((processorSignature >> 8) & 0x0F);
-            pExtendedModel = (((processorSignature >> 16) & 0x0F) << 4) + ((processorSignature >> 4) & 0x0F);
-            pStepping = processorSignature & 0x0F;
         }
     }
 }
