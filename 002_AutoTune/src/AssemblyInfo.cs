@@ -1,6 +1,7 @@
 #region Using directives
 using System;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 #endregion
 
@@ -17,6 +18,9 @@ using System.Runtime.InteropServices;
 // This sets the default COM visibility of types in the assembly to invisible.
 // If you need to expose a type to COM, use [ComVisible(true)] on that type.
 [assembly: ComVisible(false)]
+
+// The tests reach the optimizers, which are internal.
+[assembly: InternalsVisibleTo("Tests")]
 
 //The following GUID is for the ID of the typelib if this project is exposed to COM
 [assembly: Guid("C5ADF536-23A9-40BF-8053-A2E30A961E7E")]

@@ -1,6 +1,11 @@
 using System;
+using System.Windows.Media;
+using System.Windows.Shapes;
 using MahApps.Metro.Controls;
+using Norrano.SkinColor;
+using Norrano.StressTest.SettingRecords;
 using AutoTune.Features;
+using AutoTune.Themes;
 
 namespace AutoTune
 {
@@ -11,11 +16,24 @@ namespace AutoTune
     public partial class MainWindow : MetroWindow
     {
         #region CONSTRUCTORS
+        /// <summary>
+        /// A run flag that is still set tells that the last run did not finish, so the window
+        /// opens on its result, as failed.
+        /// </summary>
         public MainWindow()
         {
             InitializeComponent();
 
-            ShowFeature(AppFeatures.Description);
+            ApplySkin(MotherboardProductTypes.Default);
+
+            if (new ProcessorSettingRecord().IsEnableRunFlag())
+            {
+                ShowFeature(AppFeatures.ResultSummary, true);
+            }
+            else
+            {
+                ShowFeature(AppFeatures.Description);
+            }
         }
         #endregion
 
@@ -24,7 +42,8 @@ namespace AutoTune
         /// Shows the screen of one step of the flow.
         /// </summary>
         /// <param name="newFeature">The step to show.</param>
-        private void ShowFeature(AppFeatures newFeature)
+        /// <param name="bAutoTuneFailed">For the result, whether the run failed.</param>
+        private void ShowFeature(AppFeatures newFeature, bool bAutoTuneFailed = false)
         {
             switch (newFeature)
             {
@@ -41,7 +60,59 @@ namespace AutoTune
                     countdown.ExitButtonClicked += (sender, e) => Close();
                     featureContentControl.Content = countdown;
                     break;
+
+                case AppFeatures.StressTesting:
+                    StressTestingUserControl stressTesting = new StressTestingUserControl();
+                    stressTesting.ExitButtonClicked += (sender, e) => ShowFeature(AppFeatures.ResultSummary);
+                    stressTesting.Overheat += (sender, e) => ShowFeature(AppFeatures.ResultSummary, true);
+                    featureContentControl.Content = stressTesting;
+                    break;
+
+                case AppFeatures.ResultSummary:
+                    ResultSummaryUserControl resultSummary = new ResultSummaryUserControl(null, bAutoTuneFailed);
+                    resultSummary.BackButtonClicked += (sender, e) => ShowFeature(AppFeatures.Description);
+                    resultSummary.ExitButtonClicked += (sender, e) =>
+                    {
+                        resultSummary.Save();
+                        ShowFeature(AppFeatures.ResetCountdown);
+                    };
+                    featureContentControl.Content = resultSummary;
+                    break;
+
+                case AppFeatures.ResetCountdown:
+                    // The screen asks for the restart when it is unloaded, which closing the
+                    // window does, whichever way it ends.
+                    ResetCountdownUserControl resetCountdown = new ResetCountdownUserControl();
+                    resetCountdown.StartButtonClicked += (sender, e) => Close();
+                    resetCountdown.ExitButtonClicked += (sender, e) => Close();
+                    featureContentControl.Content = resetCountdown;
+                    break;
             }
+        }
+
+        /// <summary>
+        /// Paints the window, its title and its banner in the look of the product line.
+        /// </summary>
+        private void ApplySkin(MotherboardProductTypes productType)
+        {
+            double width = 0;
+            double height = 0;
+
+            Background = AppColorThemeFinder.FindWindowBackgroundBrush(this, productType);
+            BorderBrush = AppColorThemeFinder.FindWindowGlowBrush(this, productType);
+            leftTitleBorder.Background = AppColorThemeFinder.FindLeftBackgroundWindowTitleBrush(this, productType);
+            rightTitleBorder.Background = AppColorThemeFinder.FindRightBackgroundWindowTitleBrush(this, productType);
+
+            ShowArt(appLogoRectangle, AppColorThemeFinder.FindAppLogoWindowTitleBrush(this, productType, out width, out height), width, height);
+            ShowArt(companyLogoRectangle, AppColorThemeFinder.FindCompanyLogoWindowTitleBrush(this, productType, out width, out height), width, height);
+            ShowArt(bannerRectangle, AppColorThemeFinder.FindAppBannerBrush(this, productType, out width, out height), width, height);
+        }
+
+        private static void ShowArt(Rectangle rectangle, Brush art, double width, double height)
+        {
+            rectangle.Fill = art;
+            rectangle.Width = width;
+            rectangle.Height = height;
         }
         #endregion
     }

@@ -15,6 +15,7 @@ namespace AutoTune.Features
     using Norrano.StressTest.Processor;
     using Norrano.StressTest.SettingRecords;
     using Norrano.Utilities;
+    using Norrano.EnvironemntControl.DataStructure;
     using MahApps.Metro.Controls;
 
     /// <summary>

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Norrano.StressTest;
 using Norrano.StressTest.SettingRecords;
 using Norrano.Utilities;
+using Norrano.EnvironemntControl.DataStructure;
 
 namespace AutoTune.Optimization
 {

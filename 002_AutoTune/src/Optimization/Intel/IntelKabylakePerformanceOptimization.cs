@@ -7,6 +7,7 @@ using Norrano.EasyTune.Common.Profiles;
 using Norrano.OverClock;
 using Norrano.OverClock.Process;
 using Norrano.Processor;
+using Norrano.EnvironemntControl.DataStructure;
 
 namespace AutoTune.Optimization.Intel
 {

@@ -4,6 +4,7 @@ using Norrano.EasyTune.Common;
 using Norrano.EasyTune.Common.Overclock;
 using Norrano.EasyTune.Common.Overclock.Voltage;
 using Norrano.Engine.EasyTune.Overclock;
+using TuningValueRange = Norrano.EnvironemntControl.DataStructure.TuningValueRange;
 
 namespace AutoTune.Optimization.Intel
 {

@@ -1,0 +1,24 @@
+// Namespaces that AutoTune's files import and take nothing from: they hold no type.
+namespace Norrano.StressTest.Intel
+{
+}
+
+namespace Norrano.StressTest.Encoder
+{
+}
+
+namespace Norrano.StressTest.EncoderGen11
+{
+}
+
+namespace Norrano.StressTest.EncoderGen12
+{
+}
+
+namespace Norrano.OverClock.Process
+{
+}
+
+namespace Norrano.Engine.EasyTune.Misc
+{
+}
