@@ -395,8 +395,9 @@ namespace AutoTune.Features
         }
 
         /// <summary>
-        /// After a failed tune with the run flag set, the record is marked completed and reset
-        /// before reading, so the shown values reflect the hardware rather than a pending run.
+        /// After a failed tune with the run flag set, the ratio goes one step below the recorded
+        /// one, at which the run stopped, and the record is marked completed and reset before
+        /// reading, so the shown values reflect the hardware rather than a pending run.
         /// </summary>
         private void RefreshOverclockStatusEx( bool bAutoTuneFailed, out double pBaseClock, out double pRatio, out double pDefaultRatio)
         {
@@ -410,6 +411,7 @@ namespace AutoTune.Features
 
             if ( bAutoTuneFailed == true && m_processorSettingRecordManager.IsEnableRunFlag() == true)
             {
+                SetupProcessorRatio();
                 m_processorSettingRecordManager.Completed();
                 m_processorSettingRecordManager.Reset();
             }
