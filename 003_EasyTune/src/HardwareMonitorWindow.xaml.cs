@@ -2,8 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using etlib;
-using etlib.Sensor;
+using Norrano.EnvironemntControl.HwMonitor;
+using HwMonitoredData = Norrano.EnvironemntControl.HwMonitor.HardwareMonitoredData;
+using HwMonitoredDataCollection = Norrano.EnvironemntControl.HwMonitor.HardwareMonitoredDataCollection;
 using System.Windows.Threading;
 using Microsoft.Research.DynamicDataDisplay;
 using Microsoft.Research.DynamicDataDisplay.ViewportRestrictions;
@@ -42,7 +43,7 @@ namespace EasyTune
             this.Loaded += new RoutedEventHandler(HardwareMonitorWindow_Loaded);
             this.Unloaded += new RoutedEventHandler(HardwareMonitorWindow_Unloaded);
 
-            m_hwmMgr.Initialize(HW_MONITOR_SOURCE_TYPE.HW_MONITOR_SOURCE_LM);
+            m_hwmMgr.Initialize(HardwareMonitorSourceTypes.HwRegister);
 
             HwMonitoredDataCollection temp = new HwMonitoredDataCollection();
             m_hwmMgr.GetCurrentMonitoredData(ref temp);
@@ -185,7 +186,7 @@ namespace EasyTune
 
             foreach (HwMonitoredData data in pHwMonitoredDatas)
             {
-                if (data.Type == SENSOR_TYPE.SENSOR_TYPE_VOLTAGE)
+                if (data.Type == SensorTypes.Voltage)
                 {
                     VoltagePointCollection voltagesCollection = new VoltagePointCollection();
 
@@ -220,7 +221,7 @@ namespace EasyTune
 
             foreach (HwMonitoredData data in pHwMonitoredDatas)
             {
-                if (data.Type == SENSOR_TYPE.SENSOR_TYPE_TEMPERATURE)
+                if (data.Type == SensorTypes.Temperature)
                 {
                     TemperaturePointCollection tempsCollection = new TemperaturePointCollection();
 
@@ -255,7 +256,7 @@ namespace EasyTune
 
             foreach (HwMonitoredData data in pHwMonitoredDatas)
             {
-                if (data.Type == SENSOR_TYPE.SENSOR_TYPE_FAN)
+                if (data.Type == SensorTypes.Fan)
                 {
                     FanPointCollection fansCollection = new FanPointCollection();
 
@@ -283,7 +284,7 @@ namespace EasyTune
 
             foreach (HwMonitoredData data in pHwMonitoredDatas)
             {
-                if (data.Type == SENSOR_TYPE.SENSOR_TYPE_VOLTAGE)
+                if (data.Type == SensorTypes.Voltage)
                 {
                     VoltagePointCollection voltagesCollection = m_voltageSource[i];
                     voltagesCollection.Add(new VoltagePoint(data.Value, currentTime));
@@ -310,7 +311,7 @@ namespace EasyTune
 
             foreach (HwMonitoredData data in pHwMonitoredDatas)
             {
-                if (data.Type == SENSOR_TYPE.SENSOR_TYPE_TEMPERATURE)
+                if (data.Type == SensorTypes.Temperature)
                 {
                     TemperaturePointCollection tempsCollection = m_temperatureSource[i];
                     tempsCollection.Add(new TemperaturePoint(data.Value, currentTime));
@@ -337,7 +338,7 @@ namespace EasyTune
 
             foreach (HwMonitoredData data in pHwMonitoredDatas)
             {
-                if (data.Type == SENSOR_TYPE.SENSOR_TYPE_FAN)
+                if (data.Type == SensorTypes.Fan)
                 {
                     FanPointCollection fansCollection = m_fanSource[i];
                     fansCollection.Add(new FanPoint(data.Value, currentTime));

@@ -162,6 +162,53 @@ namespace Norrano.EnvironemntControl.HwMonitor
             }
         }
 
+        /// <summary>
+        /// Reads the scan time and the fan and temperature alerts of the alert profile; a missing
+        /// profile is first made from the current readings (needs Initialize).
+        /// </summary>
+        public void LoadAlertConfig(ref int cycleDetectionTime, ref List<SystemAlertDataConfig> pFanAlertConfigs, ref List<SystemAlertDataConfig> pTemperatureAlertConfigs)
+        {
+            try
+            {
+                RetrieveAlertConfigFromFile(ref cycleDetectionTime, ref pFanAlertConfigs, ref pTemperatureAlertConfigs);
+            }
+            catch
+            {
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Writes the scan time and the fan and temperature alerts into the alert profile.
+        /// </summary>
+        public void SaveAlertConfig(int cycleDetectionTime, ref List<SystemAlertDataConfig> pFanAlertConfigs, ref List<SystemAlertDataConfig> pTemperatureAlertConfigs)
+        {
+            try
+            {
+                UpdateAlertConfigFile(cycleDetectionTime, ref pFanAlertConfigs, ref pTemperatureAlertConfigs);
+            }
+            catch
+            {
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// The scan time of the alert profile in seconds (0: monitoring off); the default while
+        /// there is no profile.
+        /// </summary>
+        public void GetCycleDetectionTime(ref int cycleDetectionTime)
+        {
+            try
+            {
+                RetrieveCycleDetectionTime(ref cycleDetectionTime);
+            }
+            catch
+            {
+                throw;
+            }
+        }
+
         //Manage system alert config files
         private void RetrieveCycleDetectionTime(ref int cycleDetectionTime)
         {

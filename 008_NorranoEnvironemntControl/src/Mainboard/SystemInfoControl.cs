@@ -1,3 +1,4 @@
+using Norrano.EnvironemntControl.HwMonitor;
 using Norrano.EnvironemntControl.Memory;
 using Norrano.EnvironemntControl.Processor;
 using Norrano.NativeAPI;
@@ -85,6 +86,34 @@ namespace Norrano.EnvironemntControl.Mainboard
                 pCpuFrequency = "0.00 MHz";
                 pBclkFrequency = "0.00 MHz";
                 pMultipilier = "0.00";
+            }
+        }
+
+        //==================================================================================================================
+        //  Function Name   : GetDDRCurrentFrequency
+        //  Description     : Get current memory frequency, as the hardware monitor computes it from BCLK and memory ratio.
+        //  Parameters      : pDDRFrequency         [out]   :   Memory frequency in Mhz.
+        //  Return          : None.
+        //==================================================================================================================
+        public void GetDDRCurrentFrequency(out String pDDRFrequency)
+        {
+            HardwareMonitoredDataCollection frequencyDatas = new HardwareMonitoredDataCollection();
+
+            pDDRFrequency = "0.00 MHz";
+            try
+            {
+                new HardwareMonitorSmi(false).GetCurrentMonitoredData(SensorTypes.Frequency, ref frequencyDatas);
+                foreach (HardwareMonitoredData frequencyData in frequencyDatas)
+                {
+                    if (frequencyData.DeviceUUID == (UInt16)HardwareMonitorCustomDeviceUUID.MemFrequecny)
+                    {
+                        pDDRFrequency = String.Format(CultureInfo.InvariantCulture, "{0:F2} {1}", frequencyData.Value, frequencyData.Unit);
+                    }
+                }
+            }
+            catch
+            {
+                pDDRFrequency = "0.00 MHz";
             }
         }
 

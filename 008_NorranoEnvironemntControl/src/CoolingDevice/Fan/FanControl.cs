@@ -149,6 +149,15 @@ namespace Norrano.EnvironemntControl.CoolingDevice.Fan
             }
 
         }
+        /// <summary>
+        /// Sets the three slopes of a smart fan curve, in order, as one collection.
+        /// </summary>
+        public void SetProtectValue(int fanCtrlIndex, bool bCalibrateMode, ref SmartGuardianFanConfig slope1, ref SmartGuardianFanConfig slope2, ref SmartGuardianFanConfig slope3)
+        {
+            SmartGuardianFanConfigCollection smartGuardianFanConfigs = new SmartGuardianFanConfigCollection() { slope1, slope2, slope3 };
+
+            SetProtectValue(fanCtrlIndex, bCalibrateMode, ref smartGuardianFanConfigs);
+        }
         public void GetProtectValue(int fanCtrlIndex, ref SmartGuardianFanConfigCollection pSmartGuardianFanConfigs)
         {
             try
