@@ -66,5 +66,32 @@ namespace Tests.EnvironemntControl
                 + "Frequency 1002 BCLK=100 MHZ, Frequency 1003 Multipilier=40 , Frequency 1004 DDR=1600 MHZ", Summary(smiDatas));
             Assert.Equal(new[] { HardwareMonitorSourceTypes.HwRegister, HardwareMonitorSourceTypes.SMI }, new[] { register.SourceType, smi.SourceType });
         }
+        [Fact]
+        public void SnapshotsRoundTripThroughXmlAndZeroReadingsAreFound()
+        {
+            string path = System.IO.Path.GetTempFileName();
+            var control = new HardwareMonitorControl();
+            var datas = new HardwareMonitoredDataCollection
+            {
+                new HardwareMonitoredData { Type = SensorTypes.Fan, DeviceUUID = 0, Title = "CPU FAN", Value = 0, Unit = "RPM" },
+                new HardwareMonitoredData { Type = SensorTypes.Voltage, DeviceUUID = 1, Title = "+3.3V", Value = 3.3046f, Unit = "V" },
+                new HardwareMonitoredData { Type = SensorTypes.Temperature, DeviceUUID = 2, Title = "CPU", Value = 0, Unit = "C" },
+            };
+            var loaded = new HardwareMonitoredDataCollection();
+            bool voltageZero, temperatureZero, fanZero, anyVoltageZero;
+            string xml;
+
+            control.SaveXML(path, ref datas);
+            control.LoadXML(path, ref loaded);
+            control.ConvertToXmlFormat(ref datas, out xml);
+            AnalyzeHardwareMonitorData.IsAnyZero(ref datas, out voltageZero, out temperatureZero);
+            AnalyzeHardwareMonitorData.IsAnyZero(SensorTypes.Fan, ref datas, out fanZero);
+            AnalyzeHardwareMonitorData.IsAnyZero(SensorTypes.Voltage, ref datas, out anyVoltageZero);
+
+            Assert.Equal(Summary(datas), Summary(loaded));
+            Assert.Equal(datas[1].DetectionTime, loaded[1].DetectionTime);
+            Assert.Equal(3, XElement.Parse(xml).Elements().Count(e => (string)e.Element("Title") != null));
+            Assert.Equal(new[] { false, true, true, false }, new[] { voltageZero, temperatureZero, fanZero, anyVoltageZero });
+        }
     }
 }

@@ -38,7 +38,7 @@ namespace Norrano.EnvironemntControl.DataStructure
 		/// <returns>True為攝氏單位，否則為False。</returns>
 		public static bool IsCelsiusUnit(string temperatureUnit)
 		{
-			return (System.String.Compare(temperatureUnit, CelsiusUnit) == 0) ?
+			return (System.String.Compare(temperatureUnit, CelsiusUnit, System.StringComparison.Ordinal) == 0) ?
 						true :
 						false;
 		}

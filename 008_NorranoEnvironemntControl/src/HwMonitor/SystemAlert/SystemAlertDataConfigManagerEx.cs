@@ -50,8 +50,15 @@ namespace Norrano.EnvironemntControl.HwMonitor.SystemAlert
         {
             try
             {
-                List<SystemAlertDataConfig> dummyPowerAlertConfigs = new List<SystemAlertDataConfig>();
-                UpdateAlertConfigFile(cycleDetectionTime, ref pFrequencyAlertConfigs, ref pVoltageAlertConfigs, ref pFanAlertConfigs, ref pTemperatureAlertConfigs, ref dummyPowerAlertConfigs);
+                // This form carries no power settings, so the stored ones are kept.
+                int storedCycleDetectionTime = 0;
+                List<SystemAlertDataConfig> storedFrequencyAlertConfigs = new List<SystemAlertDataConfig>();
+                List<SystemAlertDataConfig> storedVoltageAlertConfigs = new List<SystemAlertDataConfig>();
+                List<SystemAlertDataConfig> storedFanAlertConfigs = new List<SystemAlertDataConfig>();
+                List<SystemAlertDataConfig> storedTemperatureAlertConfigs = new List<SystemAlertDataConfig>();
+                List<SystemAlertDataConfig> powerAlertConfigs = new List<SystemAlertDataConfig>();
+                RetrieveAlertConfigFromFile(ref storedCycleDetectionTime, ref storedFrequencyAlertConfigs, ref storedVoltageAlertConfigs, ref storedFanAlertConfigs, ref storedTemperatureAlertConfigs, ref powerAlertConfigs);
+                UpdateAlertConfigFile(cycleDetectionTime, ref pFrequencyAlertConfigs, ref pVoltageAlertConfigs, ref pFanAlertConfigs, ref pTemperatureAlertConfigs, ref powerAlertConfigs);
             }
             catch
             {
