@@ -42,6 +42,7 @@ namespace Norrano.EnvironemntControl.HwMonitor.Log
             RecordDuration = VAL_DEFAULT_RECORD_DURATION;
             
             InitObjects(null);
+            InitEventHandles();
         }
 
         ~HardwareMonitorRecorder()

@@ -464,6 +464,10 @@ namespace Norrano.EnvironemntControl.HwMonitor.Log
             {
                 detectedSensorType = SensorTypes.Fan;
             }
+            else if (string.Compare(textToken, SensorTypes.Power.ToString(), true) == 0)
+            {
+                detectedSensorType = SensorTypes.Power;
+            }
 
             return detectedSensorType;
         }

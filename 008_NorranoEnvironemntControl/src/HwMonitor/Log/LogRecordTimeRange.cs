@@ -672,9 +672,22 @@ namespace Norrano.EnvironemntControl.HwMonitor.Log
         /// </remarks>
         public void RetrieveConfig(out  DateTime pStartTime, out int pRecordInterval, out int pRecordDuration)
         {
+            string tempStartDateTime = string.Empty;
+            uint tempInterval = 0;
+            uint tempDuration = 0;
+
             pStartTime = DateTime.Now;
-            pRecordInterval = 0;
-            pRecordDuration = 0;
+
+            m_registryMgr.ReadStringValue(this.HiveMemberName, this.RegistrySubkeyPath, REG_NAME_RECORD_STARTTIME, out tempStartDateTime);
+            if (string.IsNullOrEmpty(tempStartDateTime) == false)
+            {
+                pStartTime = DateTime.Parse(tempStartDateTime);
+            }
+
+            m_registryMgr.ReadDwordValue(this.HiveMemberName, this.RegistrySubkeyPath, REG_NAME_RECORD_INTERVAL, ref tempInterval);
+            m_registryMgr.ReadDwordValue(this.HiveMemberName, this.RegistrySubkeyPath, REG_NAME_RECORD_DURATION, ref tempDuration);
+            pRecordInterval = Convert.ToInt32(tempInterval);
+            pRecordDuration = Convert.ToInt32(tempDuration);
         }
 
         /// <summary>
