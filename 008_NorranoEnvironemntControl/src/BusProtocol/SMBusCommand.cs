@@ -144,7 +144,7 @@ namespace Norrano.EnvironemntControl.BusProtocol
                 NativeYccMethods.gb_outp(this.IoPort + 3, bySMBusSlvAddr);
                 NativeYccMethods.gb_outp(this.IoPort + 0, 0xff);
                 NativeYccMethods.gb_outp(this.IoPort + 5, 0xff);
-                NativeYccMethods.gb_outp(this.IoPort + 2, 0x48);
+                NativeYccMethods.gb_outp(this.IoPort + 2, 0x4c);
 
                 Thread.Sleep(10);
 

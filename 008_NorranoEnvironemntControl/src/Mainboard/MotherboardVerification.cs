@@ -14,7 +14,7 @@ namespace Norrano.EnvironemntControl.Mainboard
         protected const String REG_SUBKEY_ROOT = @"SOFTWARE\NORRANO";
         protected const String REG_SUBKEY_FOLDER = "Verification";
         protected const String REG_DEFAULT_PROJECT_NAME = "EasyTune";
-        protected const String REG_MB_MODEL_NAME = "MotherboardModel";
+        protected const String REG_MB_MODEL_NAME = "MoboModel";
 
         //==================================================================================================================
         //  Global Variable Definition

@@ -162,14 +162,15 @@ namespace Norrano.EnvironemntControl.OCPanel
             switch (result)
             {
                 case 0x00:
+                case 0x01:
                     pControlType = OCPanelControlType.Frequency;
                     break;
 
-                case 0x01:
+                case 0x02:
                     pControlType = OCPanelControlType.Voltage;
                     break;
 
-                case 0x02:
+                case 0x04:
                     pControlType = OCPanelControlType.Others;
                     break;
                 default:

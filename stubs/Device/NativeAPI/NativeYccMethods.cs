@@ -210,7 +210,7 @@ namespace Norrano.NativeAPI
 
         /// <summary>
         /// Host ports: +0 status (write 1 to clear), +2 control (0x40 starts; protocol in bits
-        /// 4:2, 2 byte data and 3 word data), +3 slave address and direction, +4 command, +5/+6 data.
+        /// 4:2, 2 byte data and 3 word data), +3 command, +4 slave address and direction, +5/+6 data.
         /// </summary>
         private static void WriteSMBusHost(XElement smbus, UInt32 port, Byte value)
         {
@@ -228,19 +228,19 @@ namespace Norrano.NativeAPI
                 return;
             }
 
-            UInt64 slave = (UInt64)(Latch(host + 3) >> 1);
-            Boolean bRead = (Latch(host + 3) & 0x01) != 0;
+            UInt64 slave = (UInt64)(Latch(host + 4) >> 1);
+            Boolean bRead = (Latch(host + 4) & 0x01) != 0;
             UInt32 count = (((value >> 2) & 0x07) == 3) ? 2u : 1u;
 
             for (UInt32 i = 0; i < count; i++)
             {
                 if (bRead)
                 {
-                    m_latches[host + 5 + i] = (Byte)DeviceState.ReadRegister(smbus, slave, Latch(host + 4) + i, 0xFF);
+                    m_latches[host + 5 + i] = (Byte)DeviceState.ReadRegister(smbus, slave, Latch(host + 3) + i, 0xFF);
                 }
                 else
                 {
-                    DeviceState.WriteRegister(smbus, slave, Latch(host + 4) + i, Latch(host + 5 + i));
+                    DeviceState.WriteRegister(smbus, slave, Latch(host + 3) + i, Latch(host + 5 + i));
                 }
             }
             m_latches[host] = 0x02;
