@@ -93,5 +93,21 @@ namespace Tests.EnvironemntControl
             Assert.Equal(3, XElement.Parse(xml).Elements().Count(e => (string)e.Element("Title") != null));
             Assert.Equal(new[] { false, true, true, false }, new[] { voltageZero, temperatureZero, fanZero, anyVoltageZero });
         }
+        [Fact]
+        public void H2RamBoardReadsItsFirstFansAndLastVoltageFromTheSecondChip()
+        {
+            TestMachine.Start(EnvBoard.Board("0xA001") + EnvBoard.SecondChip);
+            var control = new HardwareMonitorControl();
+            var fans = new HardwareMonitoredDataCollection();
+            var voltages = new HardwareMonitoredDataCollection();
+
+            control.Initialize(HardwareMonitorSourceTypes.HwRegister, false);
+            control.GetCurrentMonitoredData(SensorTypes.Fan, ref fans);
+            control.GetCurrentMonitoredData(SensorTypes.Voltage, ref voltages);
+
+            Assert.Equal("CPU fan=1350 CPU OPT=1125 System fan 1=0 System fan 2=1500 System fan 3=1000 System fan 4=900 System fan 5=1350",
+                string.Join(" ", fans.Select(f => f.Title + "=" + f.Value)));
+            Assert.Equal("8 VCCIOA 1.2", string.Join(" ", voltages.Count, voltages[7].Title, voltages[7].Value));
+        }
     }
 }

@@ -467,8 +467,9 @@ namespace Norrano.EnvironemntControl.HwMonitor
         }
 
         /// <summary>
-        /// This method would detect CPU's power for AMD processors; AmdCPU reads no energy
-        /// counters, so the collection is left empty.
+        /// This method would detect CPU's power for AMD processors. AmdCPU reads no energy
+        /// counters and HardwareMonitorCustomDeviceUUID names only Intel's energy sensors, so the
+        /// collection is left empty.
         /// </summary>
         /// <param name="pHwMonitoredDatas"></param>
         protected void RetrieveCurrentEnergy4Amd(ref HardwareMonitoredDataCollection pHwMonitoredDatas)
