@@ -2,10 +2,8 @@ using System;
 using System.Management;
 using System.Windows;
 using Norrano.EasyTune;
-using Norrano.EasyTune.HwMonitor;
-using Norrano.EasyTune.CpuOverclocking.Helper;
-using Norrano.EasyTune.WinRegistry;
-using Norrano.EasyTune_Message;
+using Norrano.EnvironemntControl.HwMonitor;
+using Norrano.WinRegistry;
 using Microsoft.Win32;
 using System.Linq;
 
