@@ -1,4 +1,7 @@
-using etlib;
+using Norrano.EnvironemntControl.CoolingDevice.Fan;
+using Norrano.SkinColor;
+using Norrano.WinRegistry;
+using Sensor = Norrano.EnvironemntControl.Sensor;
 using System;
 using System.Linq;
 using System.Windows;
@@ -12,7 +15,6 @@ using System.ComponentModel;
 using System.Runtime.Remoting.Messaging;
 using Microsoft.Win32;
 using ctrllib;
-using langlib;
 using System.Security.Principal;
 using Microsoft.Win32.SafeHandles;
 using System.Windows.Threading;
@@ -97,10 +99,10 @@ namespace EasyTune
                 throw new NotSupportedException();
 
             bool[] PreIsSpin4Spec = new bool[Fan.FanControlCount];
-            Sensor.FanSpeedDataCollection[] Fans = new Sensor.FanSpeedDataCollection[Fan.FanControlCount];
+            FanSpeedDataCollection[] Fans = new FanSpeedDataCollection[Fan.FanControlCount];
             for (int idx = 0; idx < Fans.Count(); idx++)
             {
-                Fans[idx] = new Sensor.FanSpeedDataCollection();
+                Fans[idx] = new FanSpeedDataCollection();
                 PreIsSpin4Spec[idx] = false;
             }
             try
@@ -134,7 +136,7 @@ namespace EasyTune
                     //
                     for (int idx = 0; idx < Fan.FanControlCount; idx++)
                     {
-                        Sensor.FanSpeedData OneSpeedData = new Sensor.FanSpeedData();
+                        FanSpeedData OneSpeedData = new FanSpeedData();
                         Fan.GetFanSpeed(idx, PreIsSpin4Spec[idx], out CalRPM);
                         if (CalPwm == 100)
                         {
@@ -286,7 +288,7 @@ namespace EasyTune
         }
 
 
-        private void RearrangeTestResult(ref Sensor.FanSpeedDataCollection pFanSpeedDatas)
+        private void RearrangeTestResult(ref FanSpeedDataCollection pFanSpeedDatas)
         {
             float PreRPM = 0;
             bool IsSpin4Spec = false;
@@ -294,7 +296,7 @@ namespace EasyTune
             if (pFanSpeedDatas.Count == 0) return;
             if (pFanSpeedDatas[0].RPM == 0) return;
 
-            foreach (Sensor.FanSpeedData OneSpeedData in pFanSpeedDatas)
+            foreach (FanSpeedData OneSpeedData in pFanSpeedDatas)
             {
                 if (IsSpin4Spec == false)
                 {

@@ -11,10 +11,10 @@ using Microsoft.Win32;
 
 using Norrano.Themes;
 using Norrano.UserControls;
-using Norrano.UserControls.Diagnostics;
-using Norrano.UserControls.Extensions;
+using Norrano.Diagnostics;
 
 using Norrano.EasyTune;
+using Norrano.EasyTune.Common;
 using Norrano.EasyTune.DataStructure;
 using Norrano.EasyTune.Overclock;
 

@@ -8,6 +8,8 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 
+using Norrano.EasyTune.Common;
+using Norrano.EasyTune.Common.Overclock.Voltage;
 using Norrano.EasyTune.DataStructure;
 using Norrano.EasyTune.Overclock;
 
@@ -97,7 +99,7 @@ namespace EasyTune
 			}
 			catch (Exception e)
 			{
-				Norrano.UserControls.Diagnostics.DebugConsole.WriteLine(e, EventLogEntryType.Warning);
+				Norrano.Diagnostics.DebugConsole.WriteLine(e, EventLogEntryType.Warning);
                 Norrano.UserControls.CustomMessageBox.Show(STR_MESSAGEBOX_TITLE, e.Message);
 			}
 			return;
@@ -272,7 +274,7 @@ namespace EasyTune
 			}
 			catch(Exception ex)
 			{
-				Norrano.UserControls.Diagnostics.DebugConsole.WriteLine(ex, EventLogEntryType.Warning);
+				Norrano.Diagnostics.DebugConsole.WriteLine(ex, EventLogEntryType.Warning);
 			}
 
 
@@ -404,7 +406,7 @@ namespace EasyTune
 					}
 					catch (Exception ex)
 					{
-						Norrano.UserControls.Diagnostics.DebugConsole.WriteLine(ex, EventLogEntryType.Warning);
+						Norrano.Diagnostics.DebugConsole.WriteLine(ex, EventLogEntryType.Warning);
 					}
 				}
 			));
@@ -426,7 +428,7 @@ namespace EasyTune
 			}
 			catch(Exception ex)
 			{
-				Norrano.UserControls.Diagnostics.DebugConsole.WriteLine(ex, EventLogEntryType.Warning);
+				Norrano.Diagnostics.DebugConsole.WriteLine(ex, EventLogEntryType.Warning);
 			}
 
 
@@ -447,7 +449,7 @@ namespace EasyTune
 			}
 			catch (Exception ex)
 			{
-				Norrano.UserControls.Diagnostics.DebugConsole.WriteLine(ex, EventLogEntryType.Error);
+				Norrano.Diagnostics.DebugConsole.WriteLine(ex, EventLogEntryType.Error);
 			}
 	
 			return;
@@ -476,7 +478,7 @@ namespace EasyTune
             }
             catch (Exception ex)
             {
-                Norrano.UserControls.Diagnostics.DebugConsole.WriteLine(ex, EventLogEntryType.Warning);
+                Norrano.Diagnostics.DebugConsole.WriteLine(ex, EventLogEntryType.Warning);
             }
             return;
         }
@@ -495,7 +497,7 @@ namespace EasyTune
             }
             catch (Exception ex)
             {
-                Norrano.UserControls.Diagnostics.DebugConsole.WriteLine(ex, EventLogEntryType.Warning);
+                Norrano.Diagnostics.DebugConsole.WriteLine(ex, EventLogEntryType.Warning);
             }
 
             return;
@@ -524,7 +526,7 @@ namespace EasyTune
 			}
 			catch(Exception ex)
 			{
-				Norrano.UserControls.Diagnostics.DebugConsole.WriteLine(ex, EventLogEntryType.Warning);
+				Norrano.Diagnostics.DebugConsole.WriteLine(ex, EventLogEntryType.Warning);
 			}
 
 			return;
@@ -544,7 +546,7 @@ namespace EasyTune
             }
             catch (Exception ex)
             {
-                Norrano.UserControls.Diagnostics.DebugConsole.WriteLine(ex, EventLogEntryType.Warning);
+                Norrano.Diagnostics.DebugConsole.WriteLine(ex, EventLogEntryType.Warning);
             }
 			return;
 		}

@@ -6,9 +6,10 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using ctrllib;
-using etlib;
-using etlib.DataStructure;
+using Norrano.EnvironemntControl.HwMonitor;
+using Norrano.EnvironemntControl.HwMonitor.SystemAlert;
+using Norrano.Themes;
+using Norrano.UserControls;
 
 namespace EasyTune
 {
@@ -123,7 +124,7 @@ namespace EasyTune
             m_temperatureAlertProbeConfigsOrg = new List<SystemAlertDataConfig>();
             m_enableAudio4Temperature = new List<bool>();
             int cycleDetection = 0;
-            m_hwmMgr.Initialize(HW_MONITOR_SOURCE_TYPE.SOURCE_CONTROL);
+            m_hwmMgr.Initialize(HardwareMonitorSourceTypes.HwRegister);
             m_hwmMgr.LoadAlertConfig(ref cycleDetection, 
                 ref m_fanAlertProbeConfigsOrg, 
                 ref m_temperatureAlertProbeConfigsOrg);
@@ -158,12 +159,12 @@ namespace EasyTune
                 return;
             }
 
-            if (pFanDatas[0].Type != Sensor.SENSOR_TYPE.FAN)
+            if (pFanDatas[0].Type != SensorTypes.Fan)
             {
                 throw (new ArgumentException());
             }
 
-            if (pTemperatureDatas[0].Type != Sensor.SENSOR_TYPE.THERMAL)
+            if (pTemperatureDatas[0].Type != SensorTypes.Temperature)
             {
                 throw (new ArgumentException());
             }

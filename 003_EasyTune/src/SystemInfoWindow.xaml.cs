@@ -1,6 +1,6 @@
 /*
  * Fills the panel's clock, memory, motherboard and processor groups, mostly through one shared
- * etlib.SystemInfoControl. Each constructor picks how clocks refresh. If the hardware monitor is
+ * SystemInfoControl of 008. Each constructor picks how clocks refresh. If the hardware monitor is
  * off, it creates a DispatcherTimer that is started on Loaded, stopped on Unloaded, and re-reads
  * the clocks each tick. If the monitor is on, it reads the clocks once and starts a WMI event
  * watcher that pushes new clock values. Watcher events arrive off the UI thread, so their values
@@ -16,9 +16,8 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using System.Windows.Media.Effects;
-using etlib.Motherboard;
-using etlib.CPU; 
-using etlib.Memory;
+using Norrano.EnvironemntControl.Mainboard;
+using Norrano.EnvironemntControl.Memory;
 
 namespace EasyTune
 {
@@ -43,7 +42,7 @@ namespace EasyTune
         /// Source for clock, DDR, memory-slot and processor data; either supplied by the caller or
         /// created here, and never null after construction.
         /// </summary>
-        private etlib.SystemInfoControl m_systemInfoMgr;
+        private SystemInfoControl m_systemInfoMgr;
         /// <summary>
         /// Stays null when the hardware monitor is enabled, which is why Loaded and Unloaded
         /// null-check it.
@@ -66,7 +65,7 @@ namespace EasyTune
             // 先確認特定硬體監控是否有啟動，如果有則使用Event方式來自動取得資訊的變化，
             //    若否則每3秒自動更新CPU & DDR資訊。
 
-            m_systemInfoMgr = new etlib.SystemInfoControl();
+            m_systemInfoMgr = new SystemInfoControl();
 
             RegCpuClockSummary regCCSummary = new RegCpuClockSummary();
            // Exactly one refresh mode is set up: the timer here, or the event watcher in the else
@@ -90,7 +89,7 @@ namespace EasyTune
         /// Lets the caller pass in an existing SystemInfoControl; a null argument falls back to a
         /// new one, and the rest matches the parameterless constructor.
         /// </summary>
-        public SystemInfoWindow(etlib.SystemInfoControl systemInfoManager)
+        public SystemInfoWindow(SystemInfoControl systemInfoManager)
         {
             InitializeComponent();
             this.Loaded += new RoutedEventHandler(SystemInfoWindow_Loaded);
@@ -102,7 +101,7 @@ namespace EasyTune
             }
             else
             {
-                m_systemInfoMgr = new etlib.SystemInfoControl();
+                m_systemInfoMgr = new SystemInfoControl();
             }
 
             // 先確認特定硬體監控是否有啟動，如果有則使用Event方式來自動取得資訊的變化，
@@ -148,7 +147,7 @@ namespace EasyTune
             }
             catch (Exception ex)
             {
-                ctrllib.CustomMessageBox.Show(SystemInfoWindow.STR_MESSAGEBOX_TITLE, ex.Message);
+                Norrano.UserControls.CustomMessageBox.Show(SystemInfoWindow.STR_MESSAGEBOX_TITLE, ex.Message);
             }
         }
 
@@ -197,7 +196,7 @@ namespace EasyTune
 
             try
             {
-                m_systemInfoMgr.GetProcessorCurrentFrequency(out strCoreFrequency, out strBclkFrequency, out strMultiplier);
+                m_systemInfoMgr.GetCurrentProcessorFrequency(out strCoreFrequency, out strBclkFrequency, out strMultiplier);
 
                 // 為解決COM物件第一次取值為0問題。如為0則略過，待下次更新再取。
                 if (strMultiplier == "0.00")
@@ -238,7 +237,7 @@ namespace EasyTune
 
         private void UpdateProcessorGroupInfo()
         {
-            etlib.CPU.ProcessorInfo objProcessorInfo = new ProcessorInfo();
+            ProcessorInfo objProcessorInfo = new ProcessorInfo();
             try
             {
                 // The empty ProcessorInfo is passed by ref to be filled; core and thread counts
@@ -264,7 +263,7 @@ namespace EasyTune
         /// </summary>
         private void UpdateMemoryGroupInfo()
         {
-            etlib.Memory.MemoryInfoCollection collectMemInfos = new MemoryInfoCollection();
+            MemoryInfoCollection collectMemInfos = new MemoryInfoCollection();
             try
             {
                 m_systemInfoMgr.GetMemoryInfos(ref collectMemInfos);
@@ -332,7 +331,7 @@ namespace EasyTune
             }
             catch (ManagementException ex)
             {
-                ctrllib.CustomMessageBox.Show(SystemInfoWindow.STR_MESSAGEBOX_TITLE, "An error occurred while trying to receive an event: " + ex.Message);
+                Norrano.UserControls.CustomMessageBox.Show(SystemInfoWindow.STR_MESSAGEBOX_TITLE, "An error occurred while trying to receive an event: " + ex.Message);
             }
         }
 

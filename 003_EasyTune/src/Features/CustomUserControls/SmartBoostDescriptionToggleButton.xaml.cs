@@ -5,7 +5,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Globalization;
 
-using EasyTune.Common;
 using Norrano.EasyTune.Common.Overclock.QuickBoost;
 using MahApps.Metro.Controls;
 using System.Windows.Media;

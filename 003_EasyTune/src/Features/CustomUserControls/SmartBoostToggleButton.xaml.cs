@@ -12,7 +12,6 @@ namespace EasyTune.Features.CustomUserControls
 {
     #region Using Directives
 
-    using TResources = Properties.Resources;
 
     #endregion
 
@@ -420,7 +419,7 @@ namespace EasyTune.Features.CustomUserControls
 
         #region Change GPU Related
 
-        private void ChangeGraphicsCardTitle4ControlObjects(string newFrequency)
+        private void ChangeGraphicsCardFrequency4ControlObjects(string newFrequency)
         {
             #region *************** New + Default Title String ***************
 
@@ -441,7 +440,7 @@ namespace EasyTune.Features.CustomUserControls
             graphicsCardFrequencyTextBlock.Text = newGPUTitle;
         }
 
-        private void ChangeGraphicsCardFrequency4ControlObjects(string newGraphicsCardTitle)
+        private void ChangeGraphicsCardTitle4ControlObjects(string newGraphicsCardTitle)
         {
             #region *************** New + Default Frequency String ***************
 

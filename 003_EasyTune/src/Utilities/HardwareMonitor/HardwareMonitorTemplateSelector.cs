@@ -3,7 +3,7 @@ namespace EasyTune.Utilities.HardwareMonitor
     using System.Globalization;
     using System.Windows;
     using System.Windows.Controls;
-    using Norrano.EnvironmentControl.Common.HardwareMonitor;
+    using Norrano.EnvironemntControl.HwMonitor;
     
     public class HardwareMonitorTemplateSelector : DataTemplateSelector
     {
@@ -26,10 +26,7 @@ namespace EasyTune.Utilities.HardwareMonitor
 
                 switch (hwmdata.Type)
                 {
-                    case SensorTypes.CPUCoreTemperature:
-                        compareStr = "CPU";
-                        break;
-                    case SensorTypes.CorePerformanceVID:
+                    case SensorTypes.Voltage:
                         compareStr = "CPU Vcore";
                         break;
                     case SensorTypes.Temperature:
@@ -43,7 +40,7 @@ namespace EasyTune.Utilities.HardwareMonitor
                         break;
                 }
 
-                if (hwmdata.Type != SensorTypes.CorePerformanceVID)
+                if (hwmdata.Type != SensorTypes.Voltage)
                 {
                     if (0 == string.Compare(hwmdata.Title, compareStr, true, CultureInfo.InvariantCulture))
                         isEmphasis = true;
