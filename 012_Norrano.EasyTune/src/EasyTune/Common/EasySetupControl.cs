@@ -17,11 +17,19 @@ namespace Norrano.EasyTune.Common
         /// </summary>
         public static List<TuningConfigData> Read(UInt32 controlType)
         {
+            return Read<TuningConfigData>(controlType);
+        }
+
+        /// <summary>
+        /// The items of the group as T, a TuningConfigData that carries more; see Read.
+        /// </summary>
+        public static List<T> Read<T>(UInt32 controlType) where T : TuningConfigData, new()
+        {
             List<EasySetupDeviceDescription> descriptions = new List<EasySetupDeviceDescription>();
 
             new EasySetupComWrapper().GetCurrentValue(controlType, ref descriptions);
 
-            return descriptions.Select(item => new TuningConfigData()
+            return descriptions.Select(item => new T()
             {
                 ApplicationId = item.ApplicationId,
                 Title = item.Title,

@@ -25,17 +25,7 @@ namespace Norrano.EasyTune.Common
 
             foreach (TuningConfigData data in pSrcDatas)
             {
-                ControlConfigData control = new ControlConfigData();
-
-                control.ApplicationId = data.ApplicationId;
-                control.Title = data.Title;
-                control.IsEditable = data.IsEditable;
-                control.Parameters = new ObservableCollection<String>(RetrieveParameters(data));
-                control.CurrentIndex = IndexOf(data, data.CurrentValue);
-                control.ActiveIndex = IndexOf(data, data.ActiveValue);
-                control.DefaultIndex = IndexOf(data, data.DefaultValue);
-
-                pDestDatas.Add(control);
+                pDestDatas.Add(ToControl<ControlConfigData>(data));
             }
         }
 
@@ -112,6 +102,57 @@ namespace Norrano.EasyTune.Common
             }
         }
 
+        /// <summary>
+        /// Selects the default option of every control; nothing is written.
+        /// </summary>
+        public void ToDefaultIndex(ref ControlConfigDataCollection pControlDatas)
+        {
+            foreach (ControlConfigData control in pControlDatas)
+            {
+                control.CurrentIndex = control.DefaultIndex;
+            }
+        }
+
+        #endregion
+
+        #region Internal Methods
+
+        /// <summary>
+        /// The control of one item, as T: a ControlConfigData that carries more.
+        /// </summary>
+        internal static T ToControl<T>(TuningConfigData data) where T : ControlConfigData, new()
+        {
+            T control = new T();
+
+            control.ApplicationId = data.ApplicationId;
+            control.Title = data.Title;
+            control.IsEditable = data.IsEditable;
+            control.Parameters = new ObservableCollection<String>(RetrieveParameters(data));
+            control.CurrentIndex = IndexOf(data, data.CurrentValue);
+            control.ActiveIndex = IndexOf(data, data.ActiveValue);
+            control.DefaultIndex = IndexOf(data, data.DefaultValue);
+
+            return control;
+        }
+
+        /// <summary>
+        /// The raw value of an option, or the item's current value for an index outside the options.
+        /// </summary>
+        internal static UInt32 ValueAt(TuningConfigData data, Int32 index)
+        {
+            foreach (TuningValueRange range in data.ValueRanges)
+            {
+                if (index >= 0 && index < CountOf(range))
+                {
+                    return range.BaseValue + (UInt32)index * Math.Max(range.Increment, 1u);
+                }
+
+                index -= CountOf(range);
+            }
+
+            return data.CurrentValue;
+        }
+
         #endregion
 
         #region Private Methods
@@ -136,24 +177,6 @@ namespace Norrano.EasyTune.Common
             }
 
             return -1;
-        }
-
-        /// <summary>
-        /// The raw value of an option, or the item's current value for an index outside the options.
-        /// </summary>
-        private static UInt32 ValueAt(TuningConfigData data, Int32 index)
-        {
-            foreach (TuningValueRange range in data.ValueRanges)
-            {
-                if (index >= 0 && index < CountOf(range))
-                {
-                    return range.BaseValue + (UInt32)index * Math.Max(range.Increment, 1u);
-                }
-
-                index -= CountOf(range);
-            }
-
-            return data.CurrentValue;
         }
 
         private static Int32 CountOf(TuningValueRange range)
