@@ -37,6 +37,9 @@
  *       SpecialString="0=Auto,3=High" names single options by their index.
  *   <Sensor DeviceUUID="1" Type="Fan" Title="CPU Fan" Value="1500" Resolution="1"/>
  *       EasyHealthComWrapper; Type is Fan, Temperature or Voltage.
+ *   <Gpu Vendor="Nvidia" Name="NVIDIA GeForce GTX 970" EngineClock="1050" MemoryClock="3505"/>
+ *       GraphicsDriver, the graphics drivers: Vendor is Nvidia, Amd or Intel (integrated); clocks
+ *       in MHz.
  *   <MemoryInfo>...</MemoryInfo>
  *       One memory slot each, in the XmlSerializer form of the callers' MemoryInfo (MemorySPD and
  *       spddump.exe hand them on).
