@@ -5,11 +5,9 @@ using System.Management;
 using Microsoft.Win32;
 
 using System.Windows.Forms;
-using Norrano.EasyTune.PMgr;
 using Norrano.EasyTune.Overclock;
-using Norrano.EasyTune.Overclock.Common;
-using Norrano.EasyTune.Overclock.AdvFSB;
 using Norrano.EasyTune.Overclock.QuickBoost;
+using Norrano.EasyTune.Common.Overclock.QuickBoost;
 using System.Globalization;
 
 namespace EasyTune

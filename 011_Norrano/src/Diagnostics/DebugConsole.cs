@@ -16,5 +16,15 @@ namespace Norrano.Diagnostics
         {
             Trace.WriteLine(message);
         }
+
+        /// <summary>
+        /// Writes an exception, after the severity of its event log entry.
+        /// </summary>
+        /// <param name="exception">The exception to write.</param>
+        /// <param name="entryType">The severity.</param>
+        public static void WriteLine(Exception exception, EventLogEntryType entryType)
+        {
+            Trace.WriteLine(String.Format("{0}: {1}", entryType, exception));
+        }
     }
 }

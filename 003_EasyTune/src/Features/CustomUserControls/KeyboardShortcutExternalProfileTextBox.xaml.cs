@@ -9,8 +9,8 @@ using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
 using Norrano.EasyTune.Common.Preferences;
-using Norrano.EasyTune.Common.Utilities;
 using EasyTune.Utilities;
+using EasyTune.Features.FunctionPage.KeyboardShortcut;
 
 namespace EasyTune.Features.CustomUserControls
 {

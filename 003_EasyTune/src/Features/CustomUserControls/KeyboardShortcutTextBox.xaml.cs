@@ -4,6 +4,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using Norrano.EasyTune.Common.Preferences;
 using EasyTune.Utilities;
+using EasyTune.Features.FunctionPage.KeyboardShortcut;
 
 namespace EasyTune.Features.CustomUserControls
 {
