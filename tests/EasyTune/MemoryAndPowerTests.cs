@@ -1,8 +1,13 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Xunit;
 
 using Norrano.EasyTune.Common;
+using Norrano.EasyTune.Common.Overclock.Voltage;
+using Norrano.EasyTune.Common.Profiles;
+using Norrano.Engine.EasyTune.Overclock;
+using Norrano.SystemManagement;
 using Norrano.EasyTune.Overclock.Memory;
 using static Tests.Core.CoreTestItems;
 
@@ -41,6 +46,36 @@ namespace Tests.EasyTune
 
             TestMachine.Start(Item(9, 0x03, 800, 800, 3200, 133));
             Assert.False(timing.IsSupport);
+        }
+    
+        [Fact]
+        public void PowerDefaultsApplyThroughTheModuleWhichTellsItsListenersAndTheProfileKeepsThem()
+        {
+            TestMachine.Start("<Item ApplicationId='0x80' ControlType='0x41' CurrentValue='450' DefaultValue='300'>"
+                                             + "<Range BaseValue='200' MaximumValue='500' Increment='50' Precision='1'/></Item>");
+            PowerProtectionControlModule power = new PowerProtectionControlModule();
+            TuningConfigDataConverter converter = new TuningConfigDataConverter();
+            List<TuningConfigData> datas = new List<TuningConfigData>();
+            ControlConfigDataCollection controls = new ControlConfigDataCollection();
+            List<SaveTunningConfigData> saves = new List<SaveTunningConfigData>();
+            List<SaveTunningConfigData> none = new List<SaveTunningConfigData>();
+            string profile = Path.Combine(WorkingDirectory.GetCurrentDirectory(true), "Profile", "OverclockProfile0.xml");
+            int changes = 0;
+
+            File.Delete(profile);
+            power.Changed += (sender, e) => changes++;
+            power.GetData(PowerProtectionTypes.TYPE_FREQUENCY, ref datas);
+            converter.ToControlConfigData(ref datas, ref controls);
+            converter.ToDefaultIndex(ref controls);
+            Assert.Equal(new[] { 2, 5 }, new[] { controls[0].CurrentIndex, controls[0].ActiveIndex });
+
+            converter.ToSaveTunningConfigData(ref datas, ref controls, ref saves);
+            power.SetData(PowerProtectionTypes.TYPE_FREQUENCY, ref saves);
+            new OverclockProfileManagement().WritePowerConfig(ref saves, ref none, ref none);
+
+            Assert.Equal(1, changes);
+            Assert.Equal("300", (string)TestMachine.State.Element("Item").Attribute("CurrentValue"));
+            Assert.Contains("<CurrentValue>300</CurrentValue>", File.ReadAllText(profile));
         }
     }
 }

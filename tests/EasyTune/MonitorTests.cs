@@ -1,15 +1,42 @@
 using System.Collections.Generic;
 using Xunit;
 
+using Norrano.Engine.EnvironmentControl.Mainboard;
 using Norrano.Engine.GraphicsCard;
 using Norrano.Engine.GraphicsCard.Amd;
 using Norrano.Engine.GraphicsCard.Nvidia;
+using Norrano.EnvironemntControl.Mainboard;
+using Norrano.EnvironemntControl.Memory;
 using Norrano.GraphicsCard.Common;
+using Tests.EnvironemntControl;
 
 namespace Tests.EasyTune
 {
     public class MonitorTests
     {
+        [Fact]
+        public void SystemInfoModuleTellsTheBoardProcessorMemoryAndTheirClocks()
+        {
+            TestMachine.Start(EnvBoard.Board("0") + "<Sensor DeviceUUID='1' Type='Fan' Title='CPU Fan' Value='1500' Resolution='1'/><MemoryInfo><Manufacture>Kingston</Manufacture></MemoryInfo>"
+                              + "<Item ApplicationId='9' CurrentValue='1600'><Range BaseValue='800' MaximumValue='3200' Increment='100' Precision='100'/></Item>"
+                              + "<Gpu Vendor='Intel' Name='HD Graphics 4600' EngineClock='1150' MemoryClock='800'/>");
+            SystemInfoControlModule systemInfo = new SystemInfoControlModule();
+            MotherboardInfo motherboard = new MotherboardInfo();
+            ProcessorInfo processor = new ProcessorInfo();
+            MemoryInfoCollection memories = new MemoryInfoCollection();
+            string cpu, graphics, aperture, memory;
+
+            systemInfo.GetMotherboardInfo(ref motherboard);
+            systemInfo.GetProcessorInfo(ref processor);
+            systemInfo.GetMemoryInfos(ref memories);
+            Assert.Equal(new[] { "Z97X-UD3H", "F8", "Intel(R) Core(TM) i7-4790K CPU", "Kingston" },
+                         new[] { motherboard.Model, motherboard.BiosVersion, processor.Name, memories[0].Manufacture });
+
+            systemInfo.GetCurrentProcessorFrequency(out cpu, out graphics, out aperture, out memory);
+            Assert.Equal(new[] { "1150.00 MHz", "800.00 MHz", "1600.00 MHz" }, new[] { graphics, aperture, memory });
+            Assert.StartsWith("4000.00", cpu);
+        }
+
         [Fact]
         public void GraphicsModulesReadEachVendorsCardsAndTheirEngineClockAnew()
         {

@@ -20,7 +20,6 @@ namespace EasyTune.Features
     using Norrano.Engine.EasyTune.Overclock;
     using Norrano.EasyTune.Common.Overclock.Voltage;
     using Norrano.EasyTune.Common.Overclock.QuickBoost;
-    using Norrano.Resources.EasyTune;
     using System.Windows.Media;
 
     /// <summary>

@@ -283,7 +283,7 @@ namespace EasyTune.Features
 
             try
             {
-                Norrano.EnvironmentControl.Common.Mainboard.MotherboardInfo moboInfo = new Norrano.EnvironmentControl.Common.Mainboard.MotherboardInfo();
+                Norrano.EnvironemntControl.Mainboard.MotherboardInfo moboInfo = new Norrano.EnvironemntControl.Mainboard.MotherboardInfo();
                 this.m_systemInfoMgr.GetMotherboardInfo(ref moboInfo);
                 this.motherboardSummary.Caption = moboInfo.Model;
                 this.motherboardSummary.ContentEmphasis = string.Format("BIOS: {0}", moboInfo.BiosVersion);
@@ -308,7 +308,7 @@ namespace EasyTune.Features
                 {
                     if (null != m_systemInfoMgr)
                     {
-                        Norrano.EnvironmentControl.Common.Mainboard.ProcessorInfo cpuInfo = new Norrano.EnvironmentControl.Common.Mainboard.ProcessorInfo();
+                        Norrano.EnvironemntControl.Mainboard.ProcessorInfo cpuInfo = new Norrano.EnvironemntControl.Mainboard.ProcessorInfo();
                         this.m_systemInfoMgr.GetProcessorInfo(ref cpuInfo);
                         this.processorSummary.Caption = cpuInfo.Name;
                     }
@@ -340,7 +340,7 @@ namespace EasyTune.Features
                 {
                     if (null != m_systemInfoMgr)
                     {
-                        Norrano.EnvironmentControl.Common.Mainboard.MemoryInfoCollection memoryInfos = new Norrano.EnvironmentControl.Common.Mainboard.MemoryInfoCollection();
+                        Norrano.EnvironemntControl.Memory.MemoryInfoCollection memoryInfos = new Norrano.EnvironemntControl.Memory.MemoryInfoCollection();
                         this.m_systemInfoMgr.GetMemoryInfos(ref memoryInfos);
                         if (memoryInfos.Count == 0)
                         {

@@ -5,16 +5,16 @@ using System.Diagnostics;
 using System.Windows.Threading;
 using System.Windows.Controls;
 
-using Norrano.Globalization;
+using MeasurementSystemManagement = Norrano.EnvironemntControl.Preferences.ThermalConsolePreferencesControl;
 using Norrano.Engine.EnvironmentControl.HardwareMonitor;
-using Norrano.EnvironmentControl.Common.HardwareMonitor;
-using Norrano.Globalization.Temperature;
+using Norrano.EnvironemntControl.HwMonitor;
+using TemperatureUnitConverter = Norrano.EnvironemntControl.DataStructure.TemperatureConvert;
 using Norrano.Diagnostics;
 using EasyTune.Features.CustomUserControls;
 using EasyTune.Utilities.HardwareMonitor;
 
 using MessageBox = System.Windows.MessageBox;
-using Norrano.EnvironmentControl.Common;
+using Norrano.EnvironemntControl.DataStructure;
 namespace EasyTune.Features
 {
     /// <summary>
@@ -371,7 +371,7 @@ namespace EasyTune.Features
                             if (oData.Value != 0)
                             {
                                 dbRoundValue = Convert.ToDouble(Math.Round(oData.Value, 5, MidpointRounding.AwayFromZero));
-                                correctedData.Value = Convert.ToSingle(TemperatureUnitConverter.CelsiusToFahrenheit(dbRoundValue));
+                                correctedData.Value = Convert.ToSingle(TemperatureUnitConverter.ToFahrenheit(dbRoundValue));
                             }
                             
                             correctedData.Unit = TemperatureUnitConverter.FahrenheitUnit;
@@ -443,7 +443,7 @@ namespace EasyTune.Features
                                 if (oData.Value != 0)
                                 {
                                     dbRoundValue = Convert.ToDouble(Math.Round(oData.Value, 5, MidpointRounding.AwayFromZero));
-                                    destinationDatas[iIndex].Value = Convert.ToSingle(TemperatureUnitConverter.CelsiusToFahrenheit(dbRoundValue));
+                                    destinationDatas[iIndex].Value = Convert.ToSingle(TemperatureUnitConverter.ToFahrenheit(dbRoundValue));
                                 }
                               
                                 destinationDatas[iIndex].Unit = TemperatureUnitConverter.FahrenheitUnit;
@@ -459,7 +459,7 @@ namespace EasyTune.Features
 
                 // Updates the EmphasisValue and EmphasisUnit;
                 iIndex = 0;
-                iIndex = Norrano.EnvironmentControl.Common.FindData.IndexOf(targetType, (int)oUserCtrl.EmphasisDeviceUUID, ref sourceDatas);
+                iIndex = FindData.IndexOf(targetType, (int)oUserCtrl.EmphasisDeviceUUID, ref sourceDatas);
                 if (iIndex >= 0)
                 {
                     oMonitoredData = sourceDatas[iIndex];
@@ -474,7 +474,7 @@ namespace EasyTune.Features
                             if (oMonitoredData.Value != 0)
                             {
                                 dbRoundValue = Convert.ToDouble(Math.Round(oMonitoredData.Value, 5, MidpointRounding.AwayFromZero));
-                                oUserCtrl.EmphasisValue = Convert.ToDouble(TemperatureUnitConverter.CelsiusToFahrenheit(dbRoundValue));
+                                oUserCtrl.EmphasisValue = Convert.ToDouble(TemperatureUnitConverter.ToFahrenheit(dbRoundValue));
                             }
                             
                             oUserCtrl.EmphasisUnit = TemperatureUnitConverter.FahrenheitUnit;

@@ -3,6 +3,7 @@ namespace EasyTune.Features
     #region Using Directives
 
     using EasyTune.Features.CustomUserControls;
+    using AutoTune.Themes;
     using EasyTune.Themes;
     using Norrano.SkinColor;
     using Norrano.SystemManagement;

@@ -8,7 +8,6 @@
  * and device id properties have no callbacks and only store what is bound to them.
  */
 using Norrano.EasyTune.Common;
-using Norrano.GraphicsCard.Common.Data;
 using System.Collections;
 using System.Collections.Specialized;
 using System.ComponentModel;
@@ -141,6 +140,8 @@ namespace EasyTune.Features.CustomUserControls
                 // not attached twice.
                 newValueINotifyCollectionChanged.CollectionChanged += newValueINotifyCollectionChanged_CollectionChanged;
             }
+
+            this.dataListView.ItemsSource = newValue;
 
         }
 

@@ -45,7 +45,7 @@ namespace EasyTune.Features.CustomUserControls
         }
 
         public static readonly DependencyProperty ContentEmphasisProperty =
-            DependencyProperty.Register(name: "ContentEmphasisFrequency",
+            DependencyProperty.Register(name: "ContentEmphasis",
                                         propertyType: typeof(String),
                                         ownerType: typeof(HardwareComponentSummaryUserControl),
                                         typeMetadata: new UIPropertyMetadata(STR_UNKNOWN_TEXT, OnContentEmphasisChanged));

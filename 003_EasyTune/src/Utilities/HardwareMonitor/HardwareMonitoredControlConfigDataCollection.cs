@@ -3,9 +3,7 @@ using System.Collections.Concurrent;
 
 using System.Collections.ObjectModel;
 
-using Norrano.EnvironmentControl.Common.HardwareMonitor;
-using Norrano.EnvironmentControl.Common.HardwareMonitor.Configuration;
-using Norrano.EnvironmentControl.Common.FanControl.Configuration;
+using Norrano.EnvironemntControl.HwMonitor;
 
 namespace EasyTune.Utilities.HardwareMonitor
 {
