@@ -1,10 +1,13 @@
 using System.Collections.Generic;
+using System.Linq;
 using Xunit;
 
+using EasyTune.Utilities.HardwareMonitor;
 using Norrano.Engine.EnvironmentControl.Mainboard;
 using Norrano.Engine.GraphicsCard;
 using Norrano.Engine.GraphicsCard.Amd;
 using Norrano.Engine.GraphicsCard.Nvidia;
+using Norrano.EnvironemntControl.HwMonitor;
 using Norrano.EnvironemntControl.Mainboard;
 using Norrano.EnvironemntControl.Memory;
 using Norrano.GraphicsCard.Common;
@@ -14,6 +17,34 @@ namespace Tests.EasyTune
 {
     public class MonitorTests
     {
+        private static HardwareMonitoredControlConfigDataCollection Readings(SensorTypes type, params string[] titles)
+        {
+            HardwareMonitoredControlConfigDataCollection datas = new HardwareMonitoredControlConfigDataCollection();
+            ushort uuid = 10;
+
+            foreach (string title in titles)
+            {
+                datas.Add(new HardwareMonitoredControlConfigData { Type = type, Title = title, DeviceUUID = uuid-- });
+            }
+            return datas;
+        }
+
+        [Fact]
+        public void EmphasisSorterLeadsWithTheProcessorsReadingThenOrdersByDeviceUUID()
+        {
+            HardwareMonitoredControlConfigDataCollection volts = Readings(SensorTypes.Volt, "+12V", "CPU VRIN", "+5V", "CPU Vcore");
+            HardwareMonitoredControlConfigDataCollection fans = Readings(SensorTypes.Fan, "SYSTEM FAN 1", "CPU FAN");
+            HardwareMonitoredControlConfigDataCollection clocks = Readings(SensorTypes.Clock, "DDR", "BCLK", "CPU");
+
+            HardwareMonitorDataSorter.Sort(SensorTypes.Volt, ref volts);
+            HardwareMonitorDataSorter.Sort(SensorTypes.Fan, ref fans);
+            HardwareMonitorDataSorter.Sort(SensorTypes.Clock, ref clocks);
+
+            Assert.Equal(new[] { "CPU Vcore", "CPU VRIN", "+5V", "+12V" }, volts.Select(d => d.Title));
+            Assert.Equal(new[] { "CPU FAN", "SYSTEM FAN 1" }, fans.Select(d => d.Title));
+            Assert.Equal(new[] { "CPU", "BCLK", "DDR" }, clocks.Select(d => d.Title));
+        }
+
         [Fact]
         public void SystemInfoModuleTellsTheBoardProcessorMemoryAndTheirClocks()
         {

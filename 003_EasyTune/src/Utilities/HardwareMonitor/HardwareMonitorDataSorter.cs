@@ -36,7 +36,10 @@ namespace EasyTune.Utilities.HardwareMonitor
                                                                          .ThenBy(data => data.DeviceUUID).ToList();
 
             pDatas.Clear();
-            sortedDatas.ForEach(data => pDatas.Add(data));
+            foreach (HardwareMonitoredControlConfigData data in sortedDatas)
+            {
+                pDatas.Add(data);
+            }
         }
 
         #endregion
