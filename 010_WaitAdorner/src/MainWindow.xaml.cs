@@ -10,6 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Norrano.MultiLanguage;
+using Norrano.SkinColor;
 using Norrano.UserControls;
 
 namespace WaitAdorner
