@@ -10,6 +10,7 @@ using System.Windows;
 using Norrano.EasyTune.AutoTuning;
 using Norrano.EasyTune.Overclock;
 using Norrano.EasyTune.Preferences;
+using Norrano.EasyTune.Common;
 using Norrano.EasyTune.DataStructure;
 using System.Collections.Generic;
 

@@ -8,8 +8,9 @@
  * loading and boost changes, and that work runs only while the marker reads None.
  */
 using Norrano.EasyTune.AutoTuning;
+using Norrano.EasyTune.Common;
 using Norrano.EasyTune.DataStructure;
-using Norrano.EasyTune.EasyFunctions;
+using Norrano.EnvironemntControl.EasyFunctions;
 using Norrano.EasyTune.Overclock;
 using Norrano.EasyTune.Overclock.QuickBoost;
 using Norrano.EasyTune.Preferences;

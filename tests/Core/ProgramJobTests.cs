@@ -18,7 +18,7 @@ namespace Tests.Core
 {
     public class ProgramJobTests
     {
-        private static string Value(uint applicationId, string attribute = "CurrentValue")
+        internal static string Value(uint applicationId, string attribute = "CurrentValue")
         {
             return (string)TestMachine.State.Elements("Item").First(e => (string)e.Attribute("ApplicationId") == applicationId.ToString()).Attribute(attribute);
         }
