@@ -30,6 +30,14 @@ namespace Norrano.UserControls
     /// </summary>
     public static class CustomMessageBox
     {
+        /// <summary>
+        /// The text with an OK button.
+        /// </summary>
+        public static CustomMessageBoxResult Show(string title, string text)
+        {
+            return (CustomMessageBoxResult)MessageBox.Show(text, title);
+        }
+
         public static CustomMessageBoxResult Show(string title, string text, CustomMessageBoxButton button, CustomMessageBoxImage image)
         {
             return (CustomMessageBoxResult)MessageBox.Show(text, title, (MessageBoxButton)button, (MessageBoxImage)image);
