@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using Norrano.SystemManagement;
 using Norrano.EasyTune.Overclock;
@@ -13,14 +14,14 @@ namespace EasyTune
     using System.Windows.Media;
     using System.Windows.Media.Animation;
     using Norrano.SystemManagement;
-    using Norrano.UserControls.Diagnostics;
+    using Norrano.Diagnostics;
     using Norrano.EasyTune.DataStructure;
     using Norrano.EasyTune.Overclock;
     using Norrano.MultiLanguage;
     using System.Windows.Controls;
-    using Norrano.Themes;
     using Norrano.UserControls;
-    using Norrano.EnvironmentControl;
+    using Norrano.EasyTune.Common;
+    using Norrano.EasyTune.Common.Overclock;
     using Norrano.EasyTune.Overclock.Memory;
 
     /// <summary>
@@ -134,7 +135,7 @@ namespace EasyTune
                     {
                         bFrequency = true;
                         this.m_configDataConverter.ToSaveTunningConfigData(ref this.m_frequencySrcOrg, ref this.m_frequencySrc, ref saveDatas);
-                        if (oConfigData.ApplicationId == (byte)XmlOCDEnum.MEMDIVIDER)
+                        if (this.m_frequencySrc.Any(oData => oData.IsChanged && oData.ApplicationId == (byte)XmlOCDEnum.MEMDIVIDER))
                         {
                             foreach (SaveTunningConfigData data in saveDatas)
                             {
@@ -145,6 +146,7 @@ namespace EasyTune
                             }
                         }
                         this.m_overclockMgr.SetData(OverClockControlTypes.Advanced, ref saveDatas, out bReboot);
+                        break;
                     }
                 }
 

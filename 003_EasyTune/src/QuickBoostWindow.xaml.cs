@@ -3,13 +3,15 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Windows.Threading;
 
+using Norrano.EasyTune.Common;
+using Norrano.EasyTune.Common.Overclock.QuickBoost;
 using Norrano.EasyTune.DataStructure;
 using Norrano.EasyTune.Overclock;
 using Norrano.EasyTune.Overclock.QuickBoost;
 using Norrano.MultiLanguage;
 using Norrano.SystemManagement;
 using Norrano.UserControls;
-using Norrano.UserControls.Diagnostics;
+using Norrano.Diagnostics;
 using System.Windows;
 using System.Windows.Navigation;
 using System.Diagnostics;

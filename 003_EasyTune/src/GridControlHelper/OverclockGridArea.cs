@@ -208,7 +208,7 @@ namespace EasyTune.GridControlHelper
 
             GoalAutoDefinition.Height = new GridLength(1, GridUnitType.Auto);
             GoalStarDefinition.Height = new GridLength(1, GridUnitType.Star);
-            GoalStarDefinition.Height = new GridLength(1, GridUnitType.Auto);
+            GoalStarDefinition1.Height = new GridLength(1, GridUnitType.Auto);
 
             pNewConfigDataGrid.RowDefinitions.Add(GoalAutoDefinition);
             pNewConfigDataGrid.RowDefinitions.Add(GoalStarDefinition);
@@ -364,6 +364,7 @@ namespace EasyTune.GridControlHelper
             if (null == pFrequencyGridArea || null == pVoltageGridArea || null == pGraphicGridArea) return;
 
             if(pMainGridArea.Children.Count > 0) pMainGridArea.Children.Clear();
+            if (null != pSubGroupGridArea && pSubGroupGridArea.Children.Count > 0) pSubGroupGridArea.Children.Clear();
 
             Image TitleSplitlineImage;
             Image VerticalSplitLineImage;

@@ -69,6 +69,8 @@ namespace EasyTune.Features.CustomUserControls
             {
                 notifyNewValue.CollectionChanged += newValueINotifyCollectionChanged_CollectionChanged;
             }
+
+            this.dataListView.ItemsSource = newValue;
         }
 
         private void newValueINotifyCollectionChanged_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)

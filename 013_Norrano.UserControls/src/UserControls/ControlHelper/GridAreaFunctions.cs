@@ -4,9 +4,9 @@ using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Windows.Media;
 
-namespace EasyTune.UserInterface
+namespace Norrano.UserControls.ControlHelper
 {
-    internal static class GridAreaFunctions
+    public static class GridAreaFunctions
     {
         public static void DefineColumns(int columnCount, bool bSplitLine,ref Grid pNewGrid)
         {
