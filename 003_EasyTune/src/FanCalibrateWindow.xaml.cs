@@ -224,9 +224,9 @@ namespace EasyTune
                             Sensor.SmartFanConfig ExtFanConfig = new Sensor.SmartFanConfig();
 
                             Fan.ReadFanConfigFromProfile(idx, ref ExtFanConfig);
-                            if (ExtFanConfig.Mode == Sensor.FanConfigMode.Full)
+                            if (ExtFanConfig.Mode == Sensor.FanConfigMode.RpmFixedMode)
                             {
-                                ExtFanConfig.Mode = Sensor.FanConfigMode.Smart;
+                                ExtFanConfig.Mode = Sensor.FanConfigMode.SmartFanMode;
                                 Fan.WriteFanConfigInProfile(idx, ref ExtFanConfig);
                             }
 
@@ -255,7 +255,7 @@ namespace EasyTune
                         Sensor.SmartFanConfig ExtFanConfig = new Sensor.SmartFanConfig();
 
                         Fan.ReadFanConfigFromProfile(idx, ref ExtFanConfig);
-                        if (ExtFanConfig.Mode == Sensor.FanConfigMode.Smart)
+                        if (ExtFanConfig.Mode == Sensor.FanConfigMode.SmartFanMode)
                         {
                             Sensor.SmartGuardianFanConfig Way1 = new Sensor.SmartGuardianFanConfig();
                             Sensor.SmartGuardianFanConfig Way2 = new Sensor.SmartGuardianFanConfig();

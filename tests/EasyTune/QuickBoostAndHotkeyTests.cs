@@ -1,4 +1,5 @@
 using System.Windows.Input;
+using ModifierKeys = System.Windows.Input.ModifierKeys;
 using Xunit;
 
 using EasyTune;

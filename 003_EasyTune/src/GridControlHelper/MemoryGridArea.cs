@@ -269,6 +269,7 @@ namespace EasyTune.GridControlHelper
             {
                 pMainGridArea.Children.Clear();
             }
+            if (null != pSubGroupGridArea && pSubGroupGridArea.Children.Count > 0) pSubGroupGridArea.Children.Clear();
 
             GridAreaFunctions.DefineColumns(2, true, ref pMainGridArea);
             GridAreaFunctions.DefineRows(2, true, ref pSubGroupGridArea);

@@ -319,6 +319,8 @@ namespace EasyTune.GridControlHelper
 			// Create grid area to wrap all sub-grids and split lines
 			GridAreaFunctions.DefineColumns(2, true, ref pMainGridArea); //2: set the column count; true: means divide them equally
 
+			if (null != pSubGroupGridArea && pSubGroupGridArea.Children.Count > 0) pSubGroupGridArea.Children.Clear();
+
 			// Create a grid area to place the pVoltageGridArea and pFrequencyGridArea
 			GridAreaFunctions.DefineRows(2, true, ref pSubGroupGridArea); //2: set the row count; true: means divide them equally
 

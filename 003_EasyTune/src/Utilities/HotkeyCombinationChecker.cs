@@ -1,9 +1,10 @@
 using System;
 using System.Linq;
-using System.Windows.Input;
 
 namespace EasyTune.Utilities
 {
+    using System.Windows.Input;
+
     /// <summary>
     /// The rules of a profile hotkey: the keys that may end it, the text it reads as
     /// ("Control + Alt + Shift + K"), and the combinations that Windows and its programs already use.

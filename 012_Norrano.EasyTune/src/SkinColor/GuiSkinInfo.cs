@@ -6,13 +6,16 @@ using Norrano.SystemManagement;
 namespace Norrano.SkinColor
 {
     /// <summary>
-    /// The skin colours of the product lines.
+    /// The skin colours of the product lines, also named by their colour: blue, green and orange.
     /// </summary>
     public enum GuiSkinColor
     {
         Normal,
+        Blue = Normal,
         Amd,
+        Green = Amd,
         Intel,
+        Orange = Intel,
         Partners
     }
 
