@@ -59,9 +59,9 @@ namespace Tests.EasyTune7
         }
 
         [Fact]
-        public void DdrFrequencyIsBclkTimesTheMemoryRatio()
+        public void DdrFrequencyIsBclkTimesTheMemoryRatioWithoutSmiSensors()
         {
-            TestMachine.Start(EnvBoard.Board("0") + HardwareMonitorTests.Extras);
+            TestMachine.Start(EnvBoard.Board("0") + "<Item ApplicationId='9' CurrentValue='1600' DefaultValue='1333'><Range BaseValue='800' MaximumValue='3200' Increment='100' Precision='100'/></Item>");
             string ddr;
 
             new SystemInfoControl().GetDDRCurrentFrequency(out ddr);

@@ -119,7 +119,7 @@ namespace Norrano.EnvironemntControl.HwMonitor
         /// Analysis current freqency - CPU, BCLK, Multipilier
         /// </summary>
         /// <param name="pHwMonitoredDatas">A collection to save hardware monitored data.</param>
-        protected void RetrieveCurrentFrequency(ref HardwareMonitoredDataCollection pHwMonitoredDatas)
+        protected internal void RetrieveCurrentFrequency(ref HardwareMonitoredDataCollection pHwMonitoredDatas)
         {
             if (pHwMonitoredDatas.Count > 0)
             {

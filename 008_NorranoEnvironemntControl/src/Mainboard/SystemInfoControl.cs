@@ -102,7 +102,7 @@ namespace Norrano.EnvironemntControl.Mainboard
             pDDRFrequency = "0.00 MHz";
             try
             {
-                new HardwareMonitorSmi(false).GetCurrentMonitoredData(SensorTypes.Frequency, ref frequencyDatas);
+                new HardwareMonitorSmi(false).RetrieveCurrentFrequency(ref frequencyDatas);
                 foreach (HardwareMonitoredData frequencyData in frequencyDatas)
                 {
                     if (frequencyData.DeviceUUID == (UInt16)HardwareMonitorCustomDeviceUUID.MemFrequecny)
