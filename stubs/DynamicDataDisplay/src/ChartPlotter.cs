@@ -16,7 +16,7 @@ namespace Microsoft.Research.DynamicDataDisplay
 {
     public class ChartPlotter : Grid
     {
-        private static readonly Brush[] s_lineBrushes = { Brushes.RoyalBlue, Brushes.Red, Brushes.Green, Brushes.Orange, Brushes.Purple, Brushes.Brown };
+        private static readonly Brush[] m_lineBrushes = { Brushes.RoyalBlue, Brushes.Red, Brushes.Green, Brushes.Orange, Brushes.Purple, Brushes.Brown };
 
         private Canvas m_graphCanvas = new Canvas() { ClipToBounds = true };
         private StackPanel m_legendPanel = new StackPanel() { HorizontalAlignment = HorizontalAlignment.Right, Margin = new Thickness(4) };
@@ -56,7 +56,7 @@ namespace Microsoft.Research.DynamicDataDisplay
 
         internal void AddLine(IPointDataSource dataSource, double lineThickness, string description)
         {
-            Brush lineBrush = s_lineBrushes[m_lineGraphs.Count % s_lineBrushes.Length];
+            Brush lineBrush = m_lineBrushes[m_lineGraphs.Count % m_lineBrushes.Length];
             Polyline line = new Polyline() { Stroke = lineBrush, StrokeThickness = lineThickness };
 
             m_graphCanvas.Children.Add(line);

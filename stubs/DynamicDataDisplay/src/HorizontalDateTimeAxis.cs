@@ -22,7 +22,7 @@ namespace Microsoft.Research.DynamicDataDisplay
             return dateTime.Ticks;
         }
 
-        public DateTime ConvertFromDouble(double value)
+        private DateTime ConvertFromDouble(double value)
         {
             return new DateTime((long)value);
         }
