@@ -103,7 +103,7 @@ namespace Tests.SmallPrograms
             string voltage = "<Item ApplicationId=\"{0}\" ControlType=\"35\" DataType=\"2\" Title=\"Item {0}\" CurrentValue=\"1250\" DefaultValue=\"1000\" Editable=\"{1}\">" +
                              "<Range BaseValue=\"0\" MaximumValue=\"2000\" Increment=\"1\" Precision=\"1000\"/></Item>";
             TestMachine.Start("<Processor CPUID_PROCNAME=\"Intel(R) Pentium(R) CPU G3258\" BUSCLK_FREQUENCY=\"100\"/>" +
-                              "<Msr><Reg Index=\"0xCE\" Value=\"0x10000000\"/></Msr><Pci><Reg Index=\"0x8000F800\" Value=\"0x8C448086\"/></Pci>" +
+                              "<Msr><Reg Index=\"0xCE\" Value=\"0x10000000\"/></Msr>" +
                               Item(3, 0x24, 36, 8, 50) + String.Concat(new uint[] { 0x1102, 0x1103, 0x1104, 0x1105 }.Select(id => String.Format(voltage, id, id % 2 == 0))));
             new RegistryKeyHandle().WriteDwordValue(RegistryHive.LocalMachine, REG_SUBKEY_EASYTUNE, "QBCurrentLevel", (uint)QUICK_BOOST_LEVEL.QUICK_BOOST_LEVEL3);
             OverclockControl overclockMgr = new OverclockControl();
@@ -114,9 +114,6 @@ namespace Tests.SmallPrograms
             string frequency = string.Empty;
             UInt64 perfControl = 0;
 
-            // CheckZSeriesChipsets
-            NativeYccMethods.gb_outpd(0xCF8, 0x8000F800);
-            Assert.Equal(0x8C448086u, NativeYccMethods.gb_inpd(0xCFC));
             Assert.True(overclockMgr.IsPentiumK && overclockMgr.IsAutoQuickBoost);
 
             regQuickBoostType.GetMethod("EstermateAllFrequency").Invoke(regqb, null);
