@@ -8,10 +8,6 @@ namespace Norrano.Diagnostics
     /// </summary>
     public static class DebugConsole
     {
-        /// <summary>
-        /// Writes a message followed by a line terminator.
-        /// </summary>
-        /// <param name="message">The message to write.</param>
         public static void WriteLine(string message)
         {
             Trace.WriteLine(message);
@@ -20,8 +16,6 @@ namespace Norrano.Diagnostics
         /// <summary>
         /// Writes an exception, after the severity of its event log entry.
         /// </summary>
-        /// <param name="exception">The exception to write.</param>
-        /// <param name="entryType">The severity.</param>
         public static void WriteLine(Exception exception, EventLogEntryType entryType)
         {
             Trace.WriteLine(String.Format("{0}: {1}", entryType, exception));

@@ -31,9 +31,6 @@ namespace Norrano.StressTest.SettingRecords
 
         #region Properties
 
-        /// <summary>
-        /// The number of processor cores.
-        /// </summary>
         public int CoreCount
         {
             get
@@ -80,9 +77,6 @@ namespace Norrano.StressTest.SettingRecords
             WriteValue(REG_VOLTAGE_RESET_FLAG, 0);
         }
 
-        /// <summary>
-        /// Clears the record.
-        /// </summary>
         public void Reset()
         {
             WriteValue(REG_RUN_FLAG, 0);
