@@ -1,7 +1,7 @@
 /*
  * Stand-in for the vendor's EasySetup COM component, the BIOS tuning items behind the SMI
  * interface. The items are the state's Item elements (see DeviceState), in file order; a write
- * changes one item's current value, and its editable flag when given, and saves the state file.
+ * changes one item's current value and its editable flag, and saves the state file.
  */
 using System;
 using System.Collections.Generic;
@@ -72,24 +72,10 @@ namespace Norrano.EasyFunctions
         }
 
         /// <summary>
-        /// Writes the current value of the item with this application id; false when there is none.
-        /// </summary>
-        public Boolean SetCurrentValue(UInt32 applicationId, UInt64 newValue)
-        {
-            return UpdateItem(applicationId, newValue, null);
-        }
-
-        /// <summary>
-        /// Writes the current value and the editable flag of the item with this application id.
+        /// Writes the current value and the editable flag of the item with this application id;
+        /// false when there is none.
         /// </summary>
         public Boolean SetCurrentValue(UInt32 applicationId, UInt64 newValue, Boolean bEditable)
-        {
-            return UpdateItem(applicationId, newValue, bEditable);
-        }
-        #endregion
-
-        #region PRIVATE METHODS
-        private static Boolean UpdateItem(UInt32 applicationId, UInt64 newValue, Boolean? bEditable)
         {
             XElement item = DeviceState.Root.Elements("Item").FirstOrDefault(e => DeviceState.Number(e, "ApplicationId") == applicationId);
             if (item == null)
@@ -98,14 +84,13 @@ namespace Norrano.EasyFunctions
             }
 
             item.SetAttributeValue("CurrentValue", newValue);
-            if (bEditable.HasValue)
-            {
-                item.SetAttributeValue("Editable", bEditable.Value);
-            }
+            item.SetAttributeValue("Editable", bEditable);
             DeviceState.Save();
             return true;
         }
+        #endregion
 
+        #region PRIVATE METHODS
         private static EasySetupDeviceDescription ToDescription(XElement item)
         {
             UInt32 applicationId = (UInt32)DeviceState.Number(item, "ApplicationId");
