@@ -19,6 +19,7 @@ namespace EasyTune
     using Norrano.EasyTune.Overclock;
     using Norrano.MultiLanguage;
     using System.Windows.Controls;
+    using Norrano.Themes;
     using Norrano.UserControls;
     using Norrano.EasyTune.Common;
     using Norrano.EasyTune.Common.Overclock;
