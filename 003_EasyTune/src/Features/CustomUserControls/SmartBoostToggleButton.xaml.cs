@@ -421,7 +421,7 @@ namespace EasyTune.Features.CustomUserControls
 
         private void ChangeGraphicsCardFrequency4ControlObjects(string newFrequency)
         {
-            #region *************** New + Default Title String ***************
+            #region *************** New + Default Frequency String ***************
 
             string newGPUTitle = string.Empty;
 
@@ -434,7 +434,7 @@ namespace EasyTune.Features.CustomUserControls
                 newGPUTitle = STR_EMPTY_FREQUENCY;
             }
 
-            #endregion /// *************** New + Default Title String ***************
+            #endregion /// *************** New + Default Frequency String ***************
 
 
             graphicsCardFrequencyTextBlock.Text = newGPUTitle;
@@ -442,7 +442,7 @@ namespace EasyTune.Features.CustomUserControls
 
         private void ChangeGraphicsCardTitle4ControlObjects(string newGraphicsCardTitle)
         {
-            #region *************** New + Default Frequency String ***************
+            #region *************** New + Default Title String ***************
 
             string newGPUFrequency = string.Empty;
 
@@ -455,7 +455,7 @@ namespace EasyTune.Features.CustomUserControls
                 newGPUFrequency = STR_TITLE_GPU;
             }
 
-            #endregion /// *************** New + Default Frequency String ***************
+            #endregion /// *************** New + Default Title String ***************
 
 
             graphicsCardTitleTextBlock.Text = newGPUFrequency;
