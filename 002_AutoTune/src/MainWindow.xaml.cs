@@ -63,7 +63,13 @@ namespace AutoTune
 
                 case AppFeatures.StressTesting:
                     StressTestingUserControl stressTesting = new StressTestingUserControl();
-                    stressTesting.ExitButtonClicked += (sender, e) => ShowFeature(AppFeatures.ResultSummary);
+                    // The run has ended: Stop() cancels the test and clears the unfinished-run
+                    // record, so the next boot does not take it for a failed run.
+                    stressTesting.ExitButtonClicked += (sender, e) =>
+                    {
+                        stressTesting.Stop();
+                        ShowFeature(AppFeatures.ResultSummary);
+                    };
                     stressTesting.Overheat += (sender, e) => ShowFeature(AppFeatures.ResultSummary, true);
                     featureContentControl.Content = stressTesting;
                     break;
@@ -80,10 +86,16 @@ namespace AutoTune
                     break;
 
                 case AppFeatures.ResetCountdown:
-                    // The screen asks for the restart when it is unloaded, which closing the
-                    // window does, whichever way it ends.
+                    // The screen asks for the restart when it is unloaded. On Continue or at zero
+                    // it is taken out, and the window closes once it has unloaded. Exit only
+                    // closes the window, the last one: WPF unloads nothing during the shutdown,
+                    // so no restart is asked for.
                     ResetCountdownUserControl resetCountdown = new ResetCountdownUserControl();
-                    resetCountdown.StartButtonClicked += (sender, e) => Close();
+                    resetCountdown.StartButtonClicked += (sender, e) =>
+                    {
+                        resetCountdown.Unloaded += (unloadedSender, unloadedArgs) => Close();
+                        featureContentControl.Content = null;
+                    };
                     resetCountdown.ExitButtonClicked += (sender, e) => Close();
                     featureContentControl.Content = resetCountdown;
                     break;

@@ -26,13 +26,29 @@ namespace Tests.AutoTune
         private const uint RATIO = 0x200;
         private const string CPU_SENSOR = "<Sensor DeviceUUID=\"1\" Type=\"Temperature\" Title=\"CPU\" Value=\"50\" Resolution=\"1\"/>";
 
+        /// <summary>
+        /// The ratio item, listed as the BIOS does in the group that the optimizers write
+        /// (VoltageRatio) and in the one that the result screen reads (RatioControl).
+        /// </summary>
+        private static string RatioItem(uint current)
+        {
+            return Item(RATIO, 0x0D, Ratio, current, 40) + Item(RATIO, 0x08, Ratio, current, 40);
+        }
+
+        private static uint SummaryRatio(OverclockAdvancedControlModule module)
+        {
+            List<TuningConfigData> datas = new List<TuningConfigData>();
+            module.GetData(OverClockControlTypes.RatioControl, ref datas);
+            return datas[0].CurrentValue;
+        }
+
         [Fact]
         public void AutoTuneResetsQuickBoostRecordsTheRatioAndRaisesItAfterAPassThatPasses()
         {
             RunWorkerCompletedEventArgs args;
             uint ratio;
 
-            TestMachine.Start(Item(0x20, 0x24, Ratio, 44, 40, 50) + Item(RATIO, 0x0D, Ratio, 40, 40) + CPU_SENSOR);
+            TestMachine.Start(Item(0x20, 0x24, Ratio, 44, 40, 50) + RatioItem(40) + CPU_SENSOR);
             QuickBoostControlModule quickBoost = new QuickBoostControlModule();
             ProcessorPerformanceOptimization optimizer = new ProcessorPerformanceOptimization();
             ProcessorSettingRecord record = new ProcessorSettingRecord();
@@ -49,6 +65,11 @@ namespace Tests.AutoTune
             record.ReadRatio(out ratio);
             Assert.Equal(new uint[] { 41, 41 }, new[] { Value(RATIO), ratio });
             Assert.True(record.IsEnableRunFlag());
+
+            // The run ends: the host's Stop() clears the record, and the result shows the tuned ratio.
+            record.Reset();
+            Assert.False(record.IsEnableRunFlag());
+            Assert.Equal(41u, SummaryRatio(new OverclockAdvancedControlModule()));
         }
 
         [Fact]
@@ -57,11 +78,12 @@ namespace Tests.AutoTune
             OverClockControlTypes[] groups = { OverClockControlTypes.RatioControl, OverClockControlTypes.BCLKControl, OverClockControlTypes.MEMControl,
                                                OverClockControlTypes.VoltageControl, OverClockControlTypes.AdvanceControl };
             List<SaveTunningConfigData>[] saves = groups.Select(group => new List<SaveTunningConfigData>()).ToArray();
-            OverclockAdvancedControlModule module = new OverclockAdvancedControlModule();
             OverclockProfileManagement profiles = new OverclockProfileManagement();
             int current;
 
-            TestMachine.Start(Item(RATIO, 0x08, Ratio, 45, 40) + Item(1, 0x09, Range, 10000, 10000, 20000, 100) + Item(0x600, 0x0A, Range, 2, 2, 10));
+            TestMachine.Start(RatioItem(40) + Item(1, 0x09, Range, 10000, 10000, 20000, 100) + Item(0x600, 0x0A, Range, 2, 2, 10));
+            Assert.True(new ProcessorPerformanceOptimization().SetRatio(45));
+            OverclockAdvancedControlModule module = new OverclockAdvancedControlModule();
             for (int i = 0; i < groups.Length; i++)
             {
                 List<TuningConfigData> datas = new List<TuningConfigData>();

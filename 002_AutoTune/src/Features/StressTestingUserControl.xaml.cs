@@ -424,7 +424,8 @@ namespace AutoTune.Features
         /// <summary>
         /// On overheating the recovery record is cleared first. The ratio is then stepped back by
         /// one, but only while it is more than two above DefaultRatio. For example, with
-        /// DefaultRatio 35, a ratio of 38 drops to 37, while 37 stays at 37.
+        /// DefaultRatio 35, a ratio of 38 drops to 37, while 37 stays at 37. On AMD it steps back
+        /// by 50 while more than 200 above, as AmdStress steps: 3800 over 3500 drops to 3750.
         /// </summary>
         private void CpuStressTester_Overheat(object sender, RunWorkerCompletedEventArgs e)
         {
@@ -440,9 +441,15 @@ namespace AutoTune.Features
                 this.m_processorSettingRecordManager.Reset();
             }
             
-            if (this.Ratio > (this.DefaultRatio + 2))
+            if (this.cpuVender == ProcessorVendors.AMD)
             {
-                // A single decrement is applied here even on AMD, where each step is 50.
+                if (this.Ratio > (this.DefaultRatio + 200))
+                {
+                    this.Ratio -= 50;
+                }
+            }
+            else if (this.Ratio > (this.DefaultRatio + 2))
+            {
                 this.Ratio--;
             }
 

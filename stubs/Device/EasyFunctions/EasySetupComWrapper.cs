@@ -1,7 +1,8 @@
 /*
  * Stand-in for the vendor's EasySetup COM component, the BIOS tuning items behind the SMI
  * interface. The items are the state's Item elements (see DeviceState), in file order; a write
- * changes one item's current value and its editable flag, and saves the state file.
+ * changes one item's current value and its editable flag, in every group that lists it, and
+ * saves the state file.
  */
 using System;
 using System.Collections.Generic;
@@ -72,19 +73,22 @@ namespace Norrano.EasyFunctions
         }
 
         /// <summary>
-        /// Writes the current value and the editable flag of the item with this application id;
-        /// false when there is none.
+        /// Writes the current value and the editable flag of the item with this application id,
+        /// in every group that lists it; false when there is none.
         /// </summary>
         public Boolean SetCurrentValue(UInt32 applicationId, UInt64 newValue, Boolean bEditable)
         {
-            XElement item = DeviceState.Root.Elements("Item").FirstOrDefault(e => DeviceState.Number(e, "ApplicationId") == applicationId);
-            if (item == null)
+            List<XElement> items = DeviceState.Root.Elements("Item").Where(e => DeviceState.Number(e, "ApplicationId") == applicationId).ToList();
+            if (items.Count == 0)
             {
                 return false;
             }
 
-            item.SetAttributeValue("CurrentValue", newValue);
-            item.SetAttributeValue("Editable", bEditable);
+            foreach (XElement item in items)
+            {
+                item.SetAttributeValue("CurrentValue", newValue);
+                item.SetAttributeValue("Editable", bEditable);
+            }
             DeviceState.Save();
             return true;
         }

@@ -34,7 +34,8 @@
  *     <Range BaseValue="0" MaximumValue="2000" Increment="5" Precision="1000"/>
  *   </Item>                                         the BIOS tuning items (EasySetupComWrapper)
  *       ControlType is the group, DataType the kind (TuningConfigDataType); an optional
- *       SpecialString="0=Auto,3=High" names single options by their index.
+ *       SpecialString="0=Auto,3=High" names single options by their index. One item may be
+ *       listed in several groups, an Item element each: a write reaches every one.
  *   <Sensor DeviceUUID="1" Type="Fan" Title="CPU Fan" Value="1500" Resolution="1"/>
  *       EasyHealthComWrapper; Type is Fan, Temperature or Voltage.
  *   <Gpu Vendor="Nvidia" Name="NVIDIA GeForce GTX 970" EngineClock="1050" MemoryClock="3505"/>
