@@ -15,6 +15,7 @@ using Norrano.StressTest.SettingRecords;
 using AutoTune.Optimization;
 using static Norrano.EasyTune.Common.TuningConfigDataType;
 using static Tests.AutoTune.AutoTuneItems;
+using static Tests.Core.CoreTestItems;
 
 namespace Tests.AutoTune
 {
@@ -27,13 +28,10 @@ namespace Tests.AutoTune
         private const string CPU_SENSOR = "<Sensor DeviceUUID=\"1\" Type=\"Temperature\" Title=\"CPU\" Value=\"50\" Resolution=\"1\"/>";
 
         /// <summary>
-        /// The ratio item, listed as the BIOS does in the group that the optimizers write
+        /// The ratio item at 40, listed as the BIOS does in the group that the optimizers write
         /// (VoltageRatio) and in the one that the result screen reads (RatioControl).
         /// </summary>
-        private static string RatioItem(uint current)
-        {
-            return Item(RATIO, 0x0D, Ratio, current, 40) + Item(RATIO, 0x08, Ratio, current, 40);
-        }
+        private static readonly string RATIO_ITEMS = Item(RATIO, 0x0D, 40, 0, 60) + Item(RATIO, 0x08, 40, 0, 60);
 
         private static uint SummaryRatio(OverclockAdvancedControlModule module)
         {
@@ -48,7 +46,7 @@ namespace Tests.AutoTune
             RunWorkerCompletedEventArgs args;
             uint ratio;
 
-            TestMachine.Start(Item(0x20, 0x24, Ratio, 44, 40, 50) + RatioItem(40) + CPU_SENSOR);
+            TestMachine.Start(Item(0x20, 0x24, 44, 0, 50, defaultValue: 40) + RATIO_ITEMS + CPU_SENSOR);
             QuickBoostControlModule quickBoost = new QuickBoostControlModule();
             ProcessorPerformanceOptimization optimizer = new ProcessorPerformanceOptimization();
             ProcessorSettingRecord record = new ProcessorSettingRecord();
@@ -81,7 +79,7 @@ namespace Tests.AutoTune
             OverclockProfileManagement profiles = new OverclockProfileManagement();
             int current;
 
-            TestMachine.Start(RatioItem(40) + Item(1, 0x09, Range, 10000, 10000, 20000, 100) + Item(0x600, 0x0A, Range, 2, 2, 10));
+            TestMachine.Start(RATIO_ITEMS + Item(1, 0x09, 10000, 0, 20000, 1, 100, type: Range) + Item(0x600, 0x0A, 2, 0, 10, type: Range));
             Assert.True(new ProcessorPerformanceOptimization().SetRatio(45));
             OverclockAdvancedControlModule module = new OverclockAdvancedControlModule();
             for (int i = 0; i < groups.Length; i++)

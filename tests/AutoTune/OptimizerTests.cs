@@ -6,6 +6,7 @@ using AutoTune.Optimization.Amd;
 using AutoTune.Optimization.Intel;
 using static Norrano.EasyTune.Common.TuningConfigDataType;
 using static Tests.AutoTune.AutoTuneItems;
+using static Tests.Core.CoreTestItems;
 
 namespace Tests.AutoTune
 {
@@ -27,8 +28,8 @@ namespace Tests.AutoTune
             uint ratio;
             double vcore;
 
-            TestMachine.Start(Item(RATIO, VOLTAGE_RATIO, Ratio, 40, 40) + Item(0x20, MULTIPLIER, Ratio, 42, 40) +
-                              Item(5, VOLTAGE_MODE, Range, 1200, 1200, 2000, 1000));
+            TestMachine.Start(Item(RATIO, VOLTAGE_RATIO, 40, 0, 60) + Item(0x20, MULTIPLIER, 42, 0, 60, defaultValue: 40) +
+                              Item(5, VOLTAGE_MODE, 1200, 0, 2000, 1, 1000, type: Range));
             ProcessorPerformanceOptimization optimizer = new ProcessorPerformanceOptimization();
 
             Assert.True(optimizer.IsSupported);
@@ -48,8 +49,8 @@ namespace Tests.AutoTune
         [Fact]
         public void SkylakeTakesTheFirstVrOptionAndRaisesTheVcoreWithTheRatio()
         {
-            TestMachine.Start(Item(RATIO, VOLTAGE_RATIO, Ratio, 40, 40) + Item(27, VRDDC, Range, 2, 0, 3) +
-                              Item(5, VOLTAGE_MODE, Range, 1200, 1200, 2000, 1000));
+            TestMachine.Start(Item(RATIO, VOLTAGE_RATIO, 40, 0, 60) + Item(27, VRDDC, 2, 0, 3, type: Range, defaultValue: 0) +
+                              Item(5, VOLTAGE_MODE, 1200, 0, 2000, 1, 1000, type: Range));
             IntelSkylakePerformanceOptimization optimizer = new IntelSkylakePerformanceOptimization();
 
             Assert.Equal(new double[] { 99, 45 }, new[] { optimizer.MaximumTemperature, optimizer.MaximumRatio });
@@ -60,8 +61,8 @@ namespace Tests.AutoTune
         [Fact]
         public void SkylakeXUpToTenCoresChoosesTheHighVrOption()
         {
-            TestMachine.Start("<Processor CPUID_CORES=\"8\"/>" + Item(RATIO, VOLTAGE_RATIO, Ratio, 40, 40) +
-                              Item(27, VRDDC, Range, 0, 0, 3, 1, "0=Auto,3=High") + Item(VCORE, VOLTAGE_MODE, Range, 1200, 1200, 2000, 1000));
+            TestMachine.Start("<Processor CPUID_CORES=\"8\"/>" + Item(RATIO, VOLTAGE_RATIO, 40, 0, 60) +
+                              Item(27, VRDDC, 0, 0, 3, 1, 1, "SpecialString=\"0=Auto,3=High\"", type: Range) + Item(VCORE, VOLTAGE_MODE, 1200, 0, 2000, 1, 1000, type: Range));
             IntelSkylakeXPerformanceOptimization optimizer = new IntelSkylakeXPerformanceOptimization();
 
             Assert.Equal(43u, optimizer.MaximumRatio);
@@ -72,8 +73,8 @@ namespace Tests.AutoTune
         [Fact]
         public void KabylakeOfStockRatio45TakesThreeStepsAndTheHigherVcore()
         {
-            TestMachine.Start(Item(RATIO, VOLTAGE_RATIO, Ratio, 45, 45) + Item(VCCSA, ALL_IN_ONE, Range, 2, 1, 3) +
-                              Item(VCORE, OVERCLOCK, Range, 1200, 1200, 2000, 1000) + Item(SETTING_RATIO, OVERCLOCK_SETTING, RangeValueList, 45, 45));
+            TestMachine.Start(Item(RATIO, VOLTAGE_RATIO, 45, 0, 60) + Item(VCCSA, ALL_IN_ONE, 2, 0, 3, type: Range, defaultValue: 1) +
+                              Item(VCORE, OVERCLOCK, 1200, 0, 2000, 1, 1000, type: Range) + Item(SETTING_RATIO, OVERCLOCK_SETTING, 45, 0, 60, type: RangeValueList));
             IntelKabylakePerformanceOptimization optimizer = new IntelKabylakePerformanceOptimization();
 
             Assert.Equal(48u, optimizer.MaximumRatio);
@@ -84,8 +85,8 @@ namespace Tests.AutoTune
         [Fact]
         public void KabylakeXTakesTheLastVccsaOption()
         {
-            TestMachine.Start(Item(RATIO, VOLTAGE_RATIO, Ratio, 42, 42) + Item(VCCSA, ALL_IN_ONE, Range, 1, 1, 3) +
-                              Item(VCORE, OVERCLOCK, Range, 1200, 1200, 2000, 1000) + Item(SETTING_RATIO, OVERCLOCK_SETTING, RangeValueList, 42, 42));
+            TestMachine.Start(Item(RATIO, VOLTAGE_RATIO, 42, 0, 60) + Item(VCCSA, ALL_IN_ONE, 1, 0, 3, type: Range) +
+                              Item(VCORE, OVERCLOCK, 1200, 0, 2000, 1, 1000, type: Range) + Item(SETTING_RATIO, OVERCLOCK_SETTING, 42, 0, 60, type: RangeValueList));
             IntelKabylakeXPerformanceOptimization optimizer = new IntelKabylakeXPerformanceOptimization();
 
             Assert.Equal(51u, optimizer.MaximumRatio);
@@ -96,8 +97,8 @@ namespace Tests.AutoTune
         [Fact]
         public void HaswellEAndBroadwellEHaveFixedLimitsAndFixTheVcoreUpToRatio44()
         {
-            TestMachine.Start(Item(RATIO, VOLTAGE_RATIO, Ratio, 40, 40) + Item(VCCSA, ALL_IN_ONE, Range, 0, 0, 3, 1, "2=High") +
-                              Item(VCORE, OVERCLOCK, Range, 1200, 1200, 2000, 1000) + Item(SETTING_RATIO, OVERCLOCK_SETTING, RangeValueList, 40, 40));
+            TestMachine.Start(Item(RATIO, VOLTAGE_RATIO, 40, 0, 60) + Item(VCCSA, ALL_IN_ONE, 0, 0, 3, 1, 1, "SpecialString=\"2=High\"", type: Range) +
+                              Item(VCORE, OVERCLOCK, 1200, 0, 2000, 1, 1000, type: Range) + Item(SETTING_RATIO, OVERCLOCK_SETTING, 40, 0, 60, type: RangeValueList));
             IntelHaswellEPerformanceOptimization haswellE = new IntelHaswellEPerformanceOptimization();
             IntelBroadwellEPerformanceOptimization broadwellE = new IntelBroadwellEPerformanceOptimization();
 
@@ -109,9 +110,9 @@ namespace Tests.AutoTune
         [Fact]
         public void CoffeelakeRestoresTheOffsetsOnceThenSetsVcoreRingAndCoreRatio()
         {
-            TestMachine.Start(Item(RATIO, VOLTAGE_RATIO, Ratio, 40, 40) + Item(0x1202, POWER_CONTROL, Range, 0, 0, 3) +
-                              Item(0x1107, ADVANCE_VOLTAGE, Range, 7, 3, 20) + Item(VCORE, ADVANCE_VOLTAGE, Range, 1200, 1100, 2000, 1000) +
-                              Item(0x400, ADVANCE_CORE, Range, 40, 40));
+            TestMachine.Start(Item(RATIO, VOLTAGE_RATIO, 40, 0, 60) + Item(0x1202, POWER_CONTROL, 0, 0, 3, type: Range) +
+                              Item(0x1107, ADVANCE_VOLTAGE, 7, 0, 20, type: Range, defaultValue: 3) + Item(VCORE, ADVANCE_VOLTAGE, 1200, 0, 2000, 1, 1000, type: Range, defaultValue: 1100) +
+                              Item(0x400, ADVANCE_CORE, 40, 0, 60, type: Range));
             IntelCoffeelakePerformanceOptimization optimizer = new IntelCoffeelakePerformanceOptimization();
 
             Assert.Equal(new double[] { 92, 46 }, new[] { optimizer.MaximumTemperature, optimizer.MaximumRatio });
@@ -122,9 +123,9 @@ namespace Tests.AutoTune
         [Fact]
         public void CometlakeTakesDefaultPlusTwoForRatioZero()
         {
-            TestMachine.Start(Item(RATIO, VOLTAGE_RATIO, Ratio, 40, 40) + Item(VCCSA, ALL_IN_ONE, Range, 0, 0, 3) +
-                              Item(0x1101, OVERCLOCK, Range, 0, 1, 20) + Item(0x1103, OVERCLOCK, Range, 4, 2, 20) +
-                              Item(VCORE, OVERCLOCK, Range, 1200, 1100, 2000, 1000) + Item(SETTING_RATIO, OVERCLOCK_SETTING, RangeValueList, 40, 40));
+            TestMachine.Start(Item(RATIO, VOLTAGE_RATIO, 40, 0, 60) + Item(VCCSA, ALL_IN_ONE, 0, 0, 3, type: Range) +
+                              Item(0x1101, OVERCLOCK, 0, 0, 20, type: Range, defaultValue: 1) + Item(0x1103, OVERCLOCK, 4, 0, 20, type: Range, defaultValue: 2) +
+                              Item(VCORE, OVERCLOCK, 1200, 0, 2000, 1, 1000, type: Range, defaultValue: 1100) + Item(SETTING_RATIO, OVERCLOCK_SETTING, 40, 0, 60, type: RangeValueList));
             IntelCometlakePerformanceOptimization optimizer = new IntelCometlakePerformanceOptimization();
 
             Assert.Equal(new double[] { 92, 46 }, new[] { optimizer.MaximumTemperature, optimizer.MaximumRatio });
@@ -137,8 +138,8 @@ namespace Tests.AutoTune
         {
             uint ratio;
 
-            TestMachine.Start(Item(RATIO, VOLTAGE_RATIO, Ratio, 3600, 3600, 5000) + Item(0x20, MULTIPLIER, Ratio, 3600, 3600, 5000) +
-                              Item(5, VOLTAGE_MODE, CPUVoltage, 1200, 1200, 2000, 1000));
+            TestMachine.Start(Item(RATIO, VOLTAGE_RATIO, 3600, 0, 5000) + Item(0x20, MULTIPLIER, 3600, 0, 5000) +
+                              Item(5, VOLTAGE_MODE, 1200, 0, 2000, 1, 1000, type: CPUVoltage));
             AmdPerformanceOptimization optimizer = new AmdPerformanceOptimization();
 
             Assert.Equal(new double[] { 85, 4000 }, new[] { optimizer.MaximumTemperature, optimizer.MaximumRatio });

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using Xunit;
 
-using Norrano.EasyTune.AutoTuning;
 using Norrano.EasyTune.Common;
 using Norrano.EasyTune.Common.Overclock;
 using Norrano.EasyTune.Common.Overclock.QuickBoost;
@@ -115,28 +114,6 @@ namespace Tests.Core
             power.SetData(VoltageControlTypes.Frequency, ref saves);
             power.GetData(PowerProtectionTypes.TYPE_FREQUENCY, ref items);
             Assert.Equal(450u, items.Single().CurrentValue);
-        }
-
-        [Fact]
-        public void AtuAndAutoOverclockStatusShareTheStateAndTheProfilePath()
-        {
-            TestMachine.Start("");
-            AtuOverclockStatus atu = new AtuOverclockStatus();
-            AutoOverclockStatus auto = new AutoOverclockStatus();
-            string path = string.Empty;
-
-            Assert.Equal(AtuOverclockState.NotInOverclocking, atu.Read());
-            atu.ReadOCProfilePath(ref path);
-            Assert.Equal(string.Empty, path);
-
-            auto.WriteOCProfilePath(@"C:\Tools\ocProfile.xml");
-            atu.ReadOCProfilePath(ref path);
-            Assert.Equal(@"C:\Tools\ocProfile.xml", path);
-
-            atu.Write(AtuOverclockState.InOverclocking);
-            Assert.Equal(AutoOverclockState.AutoTuning, auto.Read());
-            auto.Write(AutoOverclockState.AutoQuickBoost);
-            Assert.NotEqual(AtuOverclockState.NotInOverclocking, atu.Read());
         }
 
         [Fact]

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Reflection;
 
+using Norrano.EasyTune.Common;
+
 namespace Tests.Core
 {
     /// <summary>
@@ -9,11 +11,16 @@ namespace Tests.Core
     /// </summary>
     public static class CoreTestItems
     {
-        public static string Item(uint applicationId, uint group, uint value, uint minimum, uint maximum, uint increment = 1, uint precision = 1, string attributes = "")
+        /// <summary>
+        /// An item whose raw values run from minimum to maximum; its default is its value unless
+        /// defaultValue is given.
+        /// </summary>
+        public static string Item(uint applicationId, uint group, uint value, uint minimum, uint maximum, uint increment = 1, uint precision = 1,
+                                  string attributes = "", TuningConfigDataType type = TuningConfigDataType.Ratio, uint? defaultValue = null)
         {
-            return String.Format("<Item ApplicationId=\"{0}\" ControlType=\"{1}\" DataType=\"2\" Title=\"Item {0}\" CurrentValue=\"{2}\" DefaultValue=\"{2}\" {7}>" +
+            return String.Format("<Item ApplicationId=\"{0}\" ControlType=\"{1}\" DataType=\"{8}\" Title=\"Item {0}\" CurrentValue=\"{2}\" DefaultValue=\"{9}\" {7}>" +
                                  "<Range BaseValue=\"{3}\" MaximumValue=\"{4}\" Increment=\"{5}\" Precision=\"{6}\"/></Item>",
-                                 applicationId, group, value, minimum, maximum, increment, precision, attributes);
+                                 applicationId, group, value, minimum, maximum, increment, precision, attributes, (int)type, defaultValue ?? value);
         }
 
         /// <summary>

@@ -51,8 +51,7 @@ namespace Tests.EasyTune
         [Fact]
         public void PowerDefaultsApplyThroughTheModuleWhichTellsItsListenersAndTheProfileKeepsThem()
         {
-            TestMachine.Start("<Item ApplicationId='0x80' ControlType='0x41' CurrentValue='450' DefaultValue='300'>"
-                                             + "<Range BaseValue='200' MaximumValue='500' Increment='50' Precision='1'/></Item>");
+            TestMachine.Start(Item(0x80, 0x41, 450, 200, 500, 50, defaultValue: 300));
             PowerProtectionControlModule power = new PowerProtectionControlModule();
             TuningConfigDataConverter converter = new TuningConfigDataConverter();
             List<TuningConfigData> datas = new List<TuningConfigData>();

@@ -12,6 +12,7 @@ using Norrano.EnvironemntControl.Mainboard;
 using Norrano.EnvironemntControl.Memory;
 using Norrano.GraphicsCard.Common;
 using Tests.EnvironemntControl;
+using static Tests.Core.CoreTestItems;
 
 namespace Tests.EasyTune
 {
@@ -49,7 +50,7 @@ namespace Tests.EasyTune
         public void SystemInfoModuleTellsTheBoardProcessorMemoryAndTheirClocks()
         {
             TestMachine.Start(EnvBoard.Board("0") + "<Sensor DeviceUUID='1' Type='Fan' Title='CPU Fan' Value='1500' Resolution='1'/><MemoryInfo><Manufacture>Kingston</Manufacture></MemoryInfo>"
-                              + "<Item ApplicationId='9' CurrentValue='1600'><Range BaseValue='800' MaximumValue='3200' Increment='100' Precision='100'/></Item>"
+                              + Item(9, 0, 1600, 800, 3200, 100, 100)
                               + "<Gpu Vendor='Intel' Name='HD Graphics 4600' EngineClock='1150' MemoryClock='800'/>");
             SystemInfoControlModule systemInfo = new SystemInfoControlModule();
             MotherboardInfo motherboard = new MotherboardInfo();
@@ -64,7 +65,7 @@ namespace Tests.EasyTune
                          new[] { motherboard.Model, motherboard.BiosVersion, processor.Name, memories[0].Manufacture });
 
             systemInfo.GetCurrentProcessorFrequency(out cpu, out graphics, out aperture, out memory);
-            Assert.Equal(new[] { "1150.00 MHz", "800.00 MHz", "1600.00 MHz" }, new[] { graphics, aperture, memory });
+            Assert.Equal(new[] { "1150.00 MHz", "800.00 MHz", "1600.00 MHZ" }, new[] { graphics, aperture, memory });
             Assert.StartsWith("4000.00", cpu);
         }
 

@@ -1,3 +1,5 @@
+using System;
+using System.Reflection;
 using System.Windows.Input;
 using ModifierKeys = System.Windows.Input.ModifierKeys;
 using Xunit;
@@ -7,6 +9,7 @@ using EasyTune.Utilities;
 using Norrano.EasyTune.Common.Overclock.QuickBoost;
 using Norrano.EasyTune.Common.Preferences;
 using Norrano.EasyTune.Overclock;
+using Norrano.EasyTune.Overclock.QuickBoost;
 using static Tests.Core.CoreTestItems;
 
 namespace Tests.EasyTune
@@ -43,6 +46,24 @@ namespace Tests.EasyTune
             regQuickBoost.EstermateAllFrequency();
             Assert.False(regQuickBoost.IsEnable(QuickBoostLevels.QB1_MODE1) || regQuickBoost.IsEnableAutoTuning());
             Assert.True(regQuickBoost.IsEnable(QuickBoostLevels.DEFAULT1));
+        }
+
+        [Fact]
+        public void AfterPowerSavingSmiInfosStartStoresPowerSavingForTheSmartBoostPage()
+        {
+            TestMachine.Start(Item(3, 0x24, 40, 8, 50) + Item(0x30, 0x01, 40, 8, 50) + Item(0x31, 0x01, 40, 8, 50));
+            OverclockAdvancedControl overclockMgr = new OverclockAdvancedControl();
+            Type regQuickBoostType = Assembly.Load("SmiInfo").GetType("SmiInfo.RegQuickBoost");
+            QuickBoostLevels level;
+
+            // Power Saving on the page, then SmiInfo at the next start.
+            overclockMgr.SetSaving(1, 2);
+            regQuickBoostType.GetMethod("EstermateAllFrequency").Invoke(Activator.CreateInstance(regQuickBoostType, overclockMgr), null);
+
+            new RegQuickBoost().GetCurrentLevel(out level);
+            Assert.Equal(QuickBoostLevels.BOOST_LEVEL_1, level);
+            overclockMgr.SetSaving(0, 2);
+            Assert.Equal(QuickBoostLevels.DEFAULT1, new QuickBoostControl(overclockMgr).CurrentLevel);
         }
 
         [Fact]

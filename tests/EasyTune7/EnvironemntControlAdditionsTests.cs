@@ -8,6 +8,7 @@ using Norrano.EnvironemntControl.HwMonitor.SystemAlert;
 using Norrano.EnvironemntControl.Mainboard;
 using Norrano.EnvironemntControl.Sensor;
 using Tests.EnvironemntControl;
+using static Tests.Core.CoreTestItems;
 
 namespace Tests.EasyTune7
 {
@@ -61,7 +62,7 @@ namespace Tests.EasyTune7
         [Fact]
         public void DdrFrequencyIsBclkTimesTheMemoryRatioWithoutSmiSensors()
         {
-            TestMachine.Start(EnvBoard.Board("0") + "<Item ApplicationId='9' CurrentValue='1600' DefaultValue='1333'><Range BaseValue='800' MaximumValue='3200' Increment='100' Precision='100'/></Item>");
+            TestMachine.Start(EnvBoard.Board("0") + Item(9, 0, 1600, 800, 3200, 100, 100, defaultValue: 1333));
             string ddr;
 
             new SystemInfoControl().GetDDRCurrentFrequency(out ddr);

@@ -5,6 +5,7 @@ using Norrano.EnvironemntControl.Diagnostics;
 using Norrano.EnvironemntControl.EasyFunctions;
 using Norrano.EnvironemntControl.Mainboard;
 using Norrano.NativeStructure;
+using static Tests.Core.CoreTestItems;
 
 namespace Tests.EnvironemntControl
 {
@@ -20,7 +21,7 @@ namespace Tests.EnvironemntControl
         [Fact]
         public void VerificationNoticesAnotherBoardAndRevisesTheStoredModel()
         {
-            TestMachine.Start(EnvBoard.Board("0") + "<Item ApplicationId='9' CurrentValue='1866' DefaultValue='1333'><Range BaseValue='800' MaximumValue='3200' Increment='1' Precision='100'/></Item>");
+            TestMachine.Start(EnvBoard.Board("0") + Item(9, 0, 1866, 800, 3200, 1, 100, defaultValue: 1333));
             var verification = new MotherboardVerification();
             var table = new EasyTableControl();
             float ratio;

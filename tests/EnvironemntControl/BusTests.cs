@@ -18,7 +18,7 @@ namespace Tests.EnvironemntControl
             bool byteWritten = smbus.WriteByte(0xA0, 0x10, 0x5A);
             bool wordWritten = smbus.WriteWord(0xA0, 0x20, 0x1234);
 
-            Assert.Equal(new uint[] { 0x8000F800, 0xF80F8000, 0x80000000, 0xF8000000 }, new[] { parser.ToConfigAddress4Pci(0, 0x1F, 0, 0), parser.ToConfigAddress4PciE(0, 0x1F, 0, 0), parser.BaseAddress4Pci, parser.BaseAddress4PciE });
+            Assert.Equal(new uint[] { 0x8000F800, 0xF8110010, 0x80000000, 0xF8000000 }, new[] { parser.ToConfigAddress4Pci(0, 0x1F, 0, 0), parser.ToConfigAddress4PciE(1, 2, 0, 0x10), parser.BaseAddress4Pci, parser.BaseAddress4PciE });
             Assert.Equal(new[] { 0x0B, 0x5A, 0x1234, 0x5678, 0 }, new int[] { spdType, smbus.ReadByte(0xA0, 0x10), smbus.ReadWord(0xA0, 0x20), smbus.ReadWord(0xA0, 0x30), new SMBusCommand().ReadByte(0xA0, 0x02) });
             Assert.Equal(new[] { true, true }, new[] { byteWritten, wordWritten });
         }

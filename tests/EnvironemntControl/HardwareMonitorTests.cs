@@ -6,6 +6,7 @@ using Xunit;
 
 using Norrano.EnvironemntControl.HwMonitor;
 using Norrano.NativeStructure;
+using static Tests.Core.CoreTestItems;
 
 namespace Tests.EnvironemntControl
 {
@@ -14,10 +15,10 @@ namespace Tests.EnvironemntControl
         /// <summary>
         /// Three SMI sensors, the DDR ratio item (16) and the RAPL registers: energy unit 1/16384 J.
         /// </summary>
-        public const string Extras = "<Sensor DeviceUUID='2' Type='Voltage' Title='CPU Vcore' Value='1150' Resolution='1000'/>"
+        public static readonly string Extras = "<Sensor DeviceUUID='2' Type='Voltage' Title='CPU Vcore' Value='1150' Resolution='1000'/>"
             + "<Sensor DeviceUUID='1' Type='Fan' Title='CPU Fan' Value='1500' Resolution='1'/>"
             + "<Sensor DeviceUUID='3' Type='Temperature' Title='System' Value='400' Resolution='10'/>"
-            + "<Item ApplicationId='9' CurrentValue='1600' DefaultValue='1333'><Range BaseValue='800' MaximumValue='3200' Increment='100' Precision='100'/></Item>"
+            + Item(9, 0, 1600, 800, 3200, 100, 100, defaultValue: 1333)
             + "<Msr><Reg Index='0x606' Value='0xA0E03'/><Reg Index='0x611' Value='0x1000'/><Reg Index='0x619' Value='0x1000'/>"
             + "<Reg Index='0x639' Value='0x1000'/><Reg Index='0x641' Value='0x1000'/></Msr>";
 

@@ -100,11 +100,9 @@ namespace Tests.SmallPrograms
         [Fact]
         public void SmiInfoSetsThePentiumKVoltagesAndTheAutomaticQuickBoostLevel()
         {
-            string voltage = "<Item ApplicationId=\"{0}\" ControlType=\"35\" DataType=\"2\" Title=\"Item {0}\" CurrentValue=\"1250\" DefaultValue=\"1000\" Editable=\"{1}\">" +
-                             "<Range BaseValue=\"0\" MaximumValue=\"2000\" Increment=\"1\" Precision=\"1000\"/></Item>";
             TestMachine.Start("<Processor CPUID_PROCNAME=\"Intel(R) Pentium(R) CPU G3258\" BUSCLK_FREQUENCY=\"100\"/>" +
                               "<Msr><Reg Index=\"0xCE\" Value=\"0x10000000\"/></Msr>" +
-                              Item(3, 0x24, 36, 8, 50) + String.Concat(new uint[] { 0x1102, 0x1103, 0x1104, 0x1105 }.Select(id => String.Format(voltage, id, id % 2 == 0))));
+                              Item(3, 0x24, 36, 8, 50) + String.Concat(new uint[] { 0x1102, 0x1103, 0x1104, 0x1105 }.Select(id => Item(id, 35, 1250, 0, 2000, 1, 1000, "Editable=\"" + (id % 2 == 0).ToString().ToLower() + "\"", defaultValue: 1000))));
             new RegistryKeyHandle().WriteDwordValue(RegistryHive.LocalMachine, REG_SUBKEY_EASYTUNE, "QBCurrentLevel", (uint)QUICK_BOOST_LEVEL.QUICK_BOOST_LEVEL3);
             OverclockControl overclockMgr = new OverclockControl();
             OverclockControlEx ocMgr = new OverclockControlEx();

@@ -3,18 +3,6 @@ namespace Norrano.StressTest.Intel
 {
 }
 
-namespace Norrano.StressTest.Encoder
-{
-}
-
-namespace Norrano.StressTest.EncoderGen11
-{
-}
-
-namespace Norrano.StressTest.EncoderGen12
-{
-}
-
 namespace Norrano.OverClock.Process
 {
 }

@@ -686,8 +686,8 @@ namespace EasyTune.Features
                 strModifierKey = strModifierKey + "Shift" + " + ";
             }
 
-            // Get the KeyCombinationText
-            strEndOfLine = e.Key.ToString();
+            // Get the KeyCombinationText; while Alt is held the pressed key comes as SystemKey.
+            strEndOfLine = ((e.Key == Key.System) ? e.SystemKey : e.Key).ToString();
             pKeyCombinationText = strModifierKey + strEndOfLine;
         }
 

@@ -125,6 +125,13 @@ namespace EasyTune.Utilities
             string msgString = string.Empty;
             try
             {
+                // The first start records the running processor, which the later starts compare with.
+                Norrano.EnvironemntControl.Mainboard.MotherboardVerification verification = new Norrano.EnvironemntControl.Mainboard.MotherboardVerification();
+                if (!verification.IsHardwareRegInfoExist())
+                {
+                    verification.CreateHardwareRegInfo();
+                }
+
                 returnValue = Norrano.Diagnostics.HardwareAid.IsDifferentState("EasyTune");
                 if (!returnValue)
                 {

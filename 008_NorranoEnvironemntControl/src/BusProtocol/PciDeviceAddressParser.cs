@@ -107,7 +107,7 @@ namespace Norrano.EnvironemntControl.BusProtocol
 
             configAddress = this.BaseAddress4PciE;
 
-            configAddress |= ( (indexBus << 21) |
+            configAddress |= ( (indexBus << 20) |
                               (indexDevice << 15) |
                               (indexFunction << 12) |
                              offset);

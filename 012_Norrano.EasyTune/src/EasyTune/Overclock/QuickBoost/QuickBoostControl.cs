@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Norrano.EasyTune.Common;
+using Norrano.EasyTune.Common.Overclock;
 using Norrano.EasyTune.Common.Overclock.QuickBoost;
 using Norrano.NativeAPI;
 
@@ -72,13 +73,19 @@ namespace Norrano.EasyTune.Overclock.QuickBoost
         }
 
         /// <summary>
-        /// The level whose ratio the first ratio item holds; NONE for any other ratio.
+        /// The level whose ratio the first ratio item holds; NONE for any other ratio. Energy
+        /// saving while OverclockAdvancedControl.SetSaving has it on, which leaves the ratio alone.
         /// </summary>
         public QuickBoostLevels CurrentLevel
         {
             get
             {
                 List<TuningConfigData> ratios = ReadRatios();
+
+                if (IsSaving())
+                {
+                    return QuickBoostLevels.ENERGYSAVE2;
+                }
 
                 return (ratios.Count == 0) ? QuickBoostLevels.NONE :
                     m_levels.FirstOrDefault(level => RatioOf(level, ratios[0]) == ratios[0].CurrentValue);
@@ -176,6 +183,18 @@ namespace Norrano.EasyTune.Overclock.QuickBoost
 
             m_overclockMgr.GetData(OVERCLOCK_CONTROL_TYPE.MULTIPLIER_CONTROL, ref ratios);
             return ratios;
+        }
+
+        /// <summary>
+        /// Energy saving is on: every processor frequency item is at its lowest value, below its
+        /// default.
+        /// </summary>
+        private static bool IsSaving()
+        {
+            List<TuningConfigData> cores = EasySetupControl.Read((UInt32)OverClockControlTypes.OVERCLOCK_CPUFREQUENCY);
+
+            return cores.Count > 0 && cores.All(data => data.ValueRanges.Count > 0 && data.CurrentValue == data.ValueRanges[0].BaseValue &&
+                                                        data.CurrentValue < data.DefaultValue);
         }
 
         private static UInt32 RatioOf(QuickBoostLevels level, TuningConfigData data)

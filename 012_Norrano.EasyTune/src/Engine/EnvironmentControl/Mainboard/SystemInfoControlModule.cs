@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using Norrano.EnvironemntControl.HwMonitor;
 using Norrano.EnvironemntControl.Mainboard;
 using Norrano.GraphicsCard.Common.Protocols;
 
@@ -9,8 +8,8 @@ namespace Norrano.Engine.EnvironmentControl.Mainboard
 {
     /// <summary>
     /// The engine's SystemInfoControl, which also tells the clocks that the monitor shows: the
-    /// processor's, the memory's (as the hardware monitor reads it) and the integrated graphics',
-    /// each as "#.## MHz".
+    /// processor's, the memory's (GetDDRCurrentFrequency) and the integrated graphics', each as
+    /// "#.## MHz".
     /// </summary>
     public class SystemInfoControlModule : SystemInfoControl, IDisposable
     {
@@ -18,21 +17,8 @@ namespace Norrano.Engine.EnvironmentControl.Mainboard
 
         private const string STR_INTEGRATED_GRAPHICS_VENDOR = "Intel";
         private const string STR_FREQUENCY_FORMAT = "{0:0.00} MHz";
-        private const UInt16 VAL_MEMORY_FREQUENCY_UUID = 1004;
 
         #endregion
-
-        #region Variables
-
-        private HardwareMonitorControl m_hardwareMonitorMgr;
-
-        #endregion
-
-        public SystemInfoControlModule()
-        {
-            m_hardwareMonitorMgr = new HardwareMonitorControl();
-            m_hardwareMonitorMgr.Initialize(HardwareMonitorSourceTypes.SMI, false);
-        }
 
         #region Public Methods
 
@@ -45,15 +31,10 @@ namespace Norrano.Engine.EnvironmentControl.Mainboard
         {
             String bclkFrequency = String.Empty;
             String multiplier = String.Empty;
-            HardwareMonitoredDataCollection datas = new HardwareMonitoredDataCollection();
-            HardwareMonitoredData memoryData = null;
             GraphicsAdapter integratedGraphics = RetrieveIntegratedGraphics();
 
             GetCurrentProcessorFrequency(out pProcessorFrequency, out bclkFrequency, out multiplier);
-
-            m_hardwareMonitorMgr.GetCurrentMonitoredData(SensorTypes.Frequency, ref datas);
-            memoryData = datas.FirstOrDefault(data => data.DeviceUUID == VAL_MEMORY_FREQUENCY_UUID);
-            pMemoryFrequency = ToFrequencyText((memoryData == null) ? 0 : memoryData.Value);
+            GetDDRCurrentFrequency(out pMemoryFrequency);
 
             pIntegratedGraphicsFrequency = ToFrequencyText((integratedGraphics == null) ? 0 : integratedGraphics.EngineClock);
             pApertureFrequency = ToFrequencyText((integratedGraphics == null) ? 0 : integratedGraphics.MemoryClock);
