@@ -80,12 +80,12 @@ namespace Norrano.EasyTune.Overclock.QuickBoost
         {
             get
             {
-                List<TuningConfigData> ratios = ReadRatios();
-
                 if (IsSaving())
                 {
                     return QuickBoostLevels.ENERGYSAVE2;
                 }
+
+                List<TuningConfigData> ratios = ReadRatios();
 
                 return (ratios.Count == 0) ? QuickBoostLevels.NONE :
                     m_levels.FirstOrDefault(level => RatioOf(level, ratios[0]) == ratios[0].CurrentValue);

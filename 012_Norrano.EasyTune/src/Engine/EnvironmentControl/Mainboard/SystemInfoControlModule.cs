@@ -8,8 +8,7 @@ namespace Norrano.Engine.EnvironmentControl.Mainboard
 {
     /// <summary>
     /// The engine's SystemInfoControl, which also tells the clocks that the monitor shows: the
-    /// processor's, the memory's (GetDDRCurrentFrequency) and the integrated graphics', each as
-    /// "#.## MHz".
+    /// processor's, the memory's (GetDDRCurrentFrequency) and the integrated graphics' ("#.## MHz").
     /// </summary>
     public class SystemInfoControlModule : SystemInfoControl, IDisposable
     {
