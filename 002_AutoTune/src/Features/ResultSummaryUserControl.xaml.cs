@@ -422,6 +422,7 @@ namespace AutoTune.Features
             pDefaultRatio = defaultRatio;
             pRatio = ratio;
 
+            this.BaseClock = baseClock;
             ChangeRatio4ControlObjects( defaultRatio, ratio);
         }
 
