@@ -259,7 +259,7 @@ namespace AutoTune.Optimization.Amd
 
                 foreach (var item in dataRepo)
                 {
-                    if( (item.Type != TuningConfigDataType.CPUVoltage) &&
+                    if( (item.Type != TuningConfigDataType.CPUVoltage) ||
                         (item.ApplicationId != APPID_VCORE))
                     {
                         bException = true;
@@ -326,7 +326,7 @@ namespace AutoTune.Optimization.Amd
                 {
                     if (item.ApplicationId == APPID_VCORE)
                     {
-                        pCurrentVoltage = item.CurrentValue;
+                        pCurrentVoltage = (double)item.CurrentValue / item.ValueRanges[0].Precision;
                     }
                 }
             }
