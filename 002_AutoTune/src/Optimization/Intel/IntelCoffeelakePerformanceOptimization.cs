@@ -233,7 +233,7 @@ namespace AutoTune.Optimization.Intel
                         }
 
                         if (iACCol.ActiveValue > iACCol.ValueRanges[0].MaximumValue ||
-                            iACCol.ActiveValue < iACCol.ValueRanges[0].MaximumValue)
+                            iACCol.ActiveValue < iACCol.ValueRanges[0].BaseValue)
                         {
                             // Fixed vcore ?V
                             iACCol.ActiveValue = iACCol.DefaultValue;
