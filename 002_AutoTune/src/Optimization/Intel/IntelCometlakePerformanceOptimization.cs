@@ -268,10 +268,9 @@ namespace AutoTune.Optimization.Intel
                         {
                             cd.IsEditable = true;
                         }
-                        // Any active value other than the range maximum is replaced with the
-                        // default.
+                        // Any active value outside the range is replaced with the default.
                         if (cd.ActiveValue > cd.ValueRanges[0].MaximumValue ||
-                            cd.ActiveValue < cd.ValueRanges[0].MaximumValue)
+                            cd.ActiveValue < cd.ValueRanges[0].BaseValue)
                         {
                             cd.ActiveValue = cd.DefaultValue;
                         }
