@@ -60,15 +60,20 @@ namespace Norrano.Processor
 
                 int numberOfCores = 0;
 
+                using (managementClass)
+                using (managementObjectCol)
                 foreach (ManagementObject managementObj in managementObjectCol)
                 {
-                    processorId = managementObj.Properties["ProcessorId"].Value.ToString();
+                    using (managementObj)
+                    {
+                        processorId = managementObj.Properties["ProcessorId"].Value.ToString();
 
-                    // Get processor information.
-                    strVendor = managementObj.Properties["Manufacturer"].Value.ToString();
-                    strNumberOfCores = managementObj.Properties["NumberOfCores"].Value.ToString();
-                    strNumberOfLogicalProcessors = managementObj.Properties["NumberOfLogicalProcessors"].Value.ToString();
-                    break;
+                        // Get processor information.
+                        strVendor = managementObj.Properties["Manufacturer"].Value.ToString();
+                        strNumberOfCores = managementObj.Properties["NumberOfCores"].Value.ToString();
+                        strNumberOfLogicalProcessors = managementObj.Properties["NumberOfLogicalProcessors"].Value.ToString();
+                        break;
+                    }
                 }
 
                 string processorId_ = string.Empty;
