@@ -92,6 +92,8 @@ namespace EasyTune.Features
             }
             catch (Exception e)
             {
+                DebugConsole.WriteLine(e, System.Diagnostics.EventLogEntryType.Error);
+                this.ChangeDisplayState4GroupInfo(true);
             }
         }
 
@@ -247,6 +249,7 @@ namespace EasyTune.Features
                 catch (Exception e)
                 {
                     Console.WriteLine(e);
+                    m_systemInfoMgr.Dispose();
                     m_systemInfoMgr = null;
                 }
 
@@ -612,6 +615,10 @@ namespace EasyTune.Features
             if (null != m_systemInfoMgr)
             {
                 m_systemInfoMgr.Dispose();
+            }
+            if (null != m_graphicsCardControlMgr)
+            {
+                m_graphicsCardControlMgr.Dispose();
             }
         }
 
