@@ -111,7 +111,7 @@ namespace EasyTune.Features.CustomUserControls
                 combine_key_display_name_binding);
 
             this.Loaded += KeyboardShortcutExternalProfileTextBox_Loaded;
-            this.Dispatcher.ShutdownStarted += Dispatcher_ShutdownStarted;
+            this.Unloaded += KeyboardShortcutExternalProfileTextBox_Unloaded;
 
             InitFileWatcher(this.FilePath, "*.xml");
         } 
@@ -138,16 +138,32 @@ namespace EasyTune.Features.CustomUserControls
         #region CUSTOM_EVENT_HANDLER
         private void KeyboardShortcutExternalProfileTextBox_Loaded(object sender, RoutedEventArgs e)
         {
+            if (m_fileSystemWatcher == null)
+            {
+                InitFileWatcher(this.FilePath, "*.xml");
+                ChangeFilePath4ControlObjects(this.FilePath);
+            }
+
             string captionText = null;
             string keyCombinationText = null;
             m_profileHotkeyPreferencesMgr.ReadExternalProfile(out captionText, out keyCombinationText);
 
             KeyCombinationText = keyCombinationText;
             Text = captionText;
+
+            this.Dispatcher.ShutdownStarted -= Dispatcher_ShutdownStarted;
+            this.Dispatcher.ShutdownStarted += Dispatcher_ShutdownStarted;
+        }
+
+        private void KeyboardShortcutExternalProfileTextBox_Unloaded(object sender, RoutedEventArgs e)
+        {
+            this.Dispatcher.ShutdownStarted -= Dispatcher_ShutdownStarted;
+            StopFileWatcher();
         }
 
         private void Dispatcher_ShutdownStarted(object sender, EventArgs e)
         {
+            StopFileWatcher();
             m_profileHotkeyPreferencesMgr.Dispose();
         }
         #endregion
@@ -280,6 +296,7 @@ namespace EasyTune.Features.CustomUserControls
             }
 
             m_fileSystemWatcher.Dispose();
+            m_fileSystemWatcher = null;
         }
 
         private void m_fileSystemWatcher_Created(object sender, FileSystemEventArgs e)
@@ -347,10 +364,10 @@ namespace EasyTune.Features.CustomUserControls
                     return;
                 }
 
-                startIndex = filePath.Length + 1;
+                startIndex = filePath.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Length + 1;
                 foreach (string filePathName in fileNamePaths)
                 {
-                    stringLength = filePathName.Length - filePath.Length - 1;
+                    stringLength = filePathName.Length - startIndex;
                     fileNameTag = filePathName.Substring(startIndex, stringLength);
                     pFileNameTags.Add(fileNameTag);
                 }
@@ -488,6 +505,9 @@ namespace EasyTune.Features.CustomUserControls
             {
                 string filePath = string.Empty;
                 filePath = args.NewValue as string;
+
+                ctrl.StopFileWatcher();
+                ctrl.InitFileWatcher(filePath, "*.xml");
 
                 ctrl.ChangeFilePath4ControlObjects(filePath);
             }
