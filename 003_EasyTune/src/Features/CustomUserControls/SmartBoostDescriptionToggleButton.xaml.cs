@@ -375,6 +375,7 @@ namespace EasyTune.Features.CustomUserControls {
                 str2Show = STR_EMPTY_FREQUENCY;
             }
             graphicsCardFrequencyTextBlock.Text = str2Show;
+            ShowGraphicsCardStackPanel();
         }
 
         private void ChangeGraphicsCardTitle4ControlObjects(String newGraphicsCardTitle) {
