@@ -463,6 +463,7 @@ namespace EasyTune.Features.CustomUserControls
             }
 
             this.graphicsCardFrequencyTextBlock.Text = newFrequencyString;
+            ShowGraphicsCardStackPanel();
         }
 
         private void ChangeGraphicsCardMemoryFrequency4ControlObjects(string newFrequency)
