@@ -438,6 +438,9 @@ namespace EasyTune.Features.CustomUserControls
 
 
             graphicsCardFrequencyTextBlock.Text = newGPUTitle;
+
+            // Check GPU group
+            ShowGraphicsCardStackPanel();
         }
 
         private void ChangeGraphicsCardTitle4ControlObjects(string newGraphicsCardTitle)
