@@ -85,6 +85,9 @@ namespace EasyTune.Features
             bool bSuccess = false;
             try
             {
+                this.Dispatcher.ShutdownStarted -= new EventHandler(Dispatcher_ShutdownStarted);
+                this.Dispatcher.ShutdownStarted += new EventHandler(Dispatcher_ShutdownStarted);
+
                 if (!this.HasLoaded)
                 {
                     this.HasLoaded = true;
@@ -101,9 +104,15 @@ namespace EasyTune.Features
                             {
                                 this.StartHardwareMonitorTimer();
                             }
+                            else
+                            {
+                                this.HasLoaded = false;
+                            }
                         }
-                        catch
+                        catch (Exception oInitEx)
                         {
+                            Norrano.Diagnostics.DebugConsole.WriteLine(oInitEx, EventLogEntryType.Error);
+                            this.HasLoaded = false;
                             this.StopHardwareMonitorTimer();
                         }
                     }));
@@ -126,6 +135,7 @@ namespace EasyTune.Features
         private void EmphasisHardwareMonitorUserControl_Unloaded(object sender, RoutedEventArgs e) {
             try
             {
+                this.Dispatcher.ShutdownStarted -= new EventHandler(Dispatcher_ShutdownStarted);
                 this.StopHardwareMonitorTimer();
             }
             catch (Exception oEx)
