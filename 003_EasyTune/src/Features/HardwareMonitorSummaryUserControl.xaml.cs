@@ -36,7 +36,7 @@ namespace EasyTune.Features
 
         #region Public Properties
 
-        public static readonly DependencyProperty MotherboardProductTypeProperty = DependencyProperty.Register("MotherboardProductType", typeof(MotherboardProductTypes), typeof(HardwareMonitorSummaryUserControl), new UIPropertyMetadata(MotherboardProductTypes.Default));
+        public static readonly DependencyProperty MotherboardProductTypeProperty = DependencyProperty.Register("MotherboardProductType", typeof(MotherboardProductTypes), typeof(HardwareMonitorSummaryUserControl), new UIPropertyMetadata(MotherboardProductTypes.Default, OnMotherboardProductTypeChanged));
 
         #region MotherboardProductType
         /// <summary>
