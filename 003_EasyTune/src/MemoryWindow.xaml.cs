@@ -177,6 +177,7 @@ namespace EasyTune
                 if (bFrequency)
                 {
                     this.m_configDataConverter.RenewControlConfigData(ref saveDatas, ref this.m_frequencySrcOrg, ref this.m_frequencySrc);
+                    RefreshGroupListView(ref this.m_frequencySrc);
                     RefreshFrequencyListView();
                 }
 
