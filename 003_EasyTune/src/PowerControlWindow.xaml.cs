@@ -55,6 +55,8 @@ namespace EasyTune
         private PowerProtectionControl m_powerControl = null;
 
         private UnsavedChanges m_unsavedChangesRecorder = null;
+
+        private Boolean m_applyFailed = false;
         #endregion
         #endregion
 
@@ -98,6 +100,11 @@ namespace EasyTune
 
 
             this.btnApplyButton_Click(null, null);
+
+            if (this.m_applyFailed)
+            {
+                return;
+            }
 
 
             this.m_unsavedChangesRecorder.SetFlags(false, false);
@@ -234,6 +241,8 @@ namespace EasyTune
             List<SaveTunningConfigData> m_saveParameters_VoltageArrayList = new List<SaveTunningConfigData>();
             WindowsEventLog m_logger = null;
 
+            this.m_applyFailed = false;
+
 
             try
             {
@@ -290,9 +299,13 @@ namespace EasyTune
             }
             catch (Exception ex)
             {
+                this.m_applyFailed = true;
+
                 m_logger = new WindowsEventLog();
 
                 m_logger.Write(ex.Message, EventLogEntryType.Error);
+
+                CustomMessageBox.Show(STR_MESSAGEBOX_TITLE, ex.Message);
             }
         }
 
