@@ -20,7 +20,7 @@ namespace EasyTune
 						DependencyProperty.Register("ShowApplyCheckboxOption",
 						typeof(bool),
 						typeof(PreferencesWindow),
-						new FrameworkPropertyMetadata(true, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+						new FrameworkPropertyMetadata(true, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, new PropertyChangedCallback(OnShowApplyCheckboxOptionPropertyChanged)));
 		public bool ShowApplyCheckboxOption
 		{
 			get { return (bool)GetValue(ShowApplyCheckboxOptionProperty); }
@@ -75,6 +75,7 @@ namespace EasyTune
 			{
 				if (e.ClickCount == 2)
 				{
+					ToggleMaximize();
 					return;
 				}
 			}
@@ -137,6 +138,7 @@ namespace EasyTune
 			}
 			catch (Exception ex)
 			{
+				ctl.IsChecked = !blIsChecked;
 				Norrano.Diagnostics.DebugConsole.WriteLine(ex, EventLogEntryType.Warning);
 			}
 			return;
@@ -209,8 +211,8 @@ namespace EasyTune
 				return;
 			}
 
-			bIsHide = (bool) args.NewValue;
-			_this.Visibility = bIsHide ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
+			bIsHide = !(bool) args.NewValue;
+			_this.chkApplyOption.Visibility = bIsHide ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
 			return;
 		}
 	}
