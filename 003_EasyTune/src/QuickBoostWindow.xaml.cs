@@ -194,6 +194,22 @@ namespace EasyTune
             EnableQuickBoostHintControl(QuickBoostLevels.BOOST_LEVEL_ALL, bIsQuickBoostEnable);
             if (bIsQuickBoostEnable)
             {
+                try
+                {
+                    if (m_overclockMgr == null)
+                    {
+                        m_overclockMgr = new OverclockAdvancedControl();
+                    }
+
+                    if (m_quickBoostMgr == null)
+                    {
+                        m_quickBoostMgr = new QuickBoostControl(m_overclockMgr);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    DebugConsole.WriteLine(ex, System.Diagnostics.EventLogEntryType.Warning);
+                }
                 oRegQuickBoost.GetFrequency(QuickBoostLevels.BOOST_LEVEL_ALL, out strQuickBoostFrequency);
                 UpdateQuickBoostHintControl(QuickBoostLevels.BOOST_LEVEL_ALL, strQuickBoostFrequency);
             }
@@ -391,7 +407,6 @@ namespace EasyTune
             try
             {
                 oRegQuickBoost.GetCurrentLevel(out prevQuickBoostLevel);
-                oRegQuickBoost.SetCurrentLevel(QuickBoostLevels.BOOST_LEVEL_1);
                 // 判斷前後選取值，沒有改變則不進行切換
                 if (prevQuickBoostLevel == QuickBoostLevels.BOOST_LEVEL_1)
                 {
@@ -425,6 +440,7 @@ namespace EasyTune
                 TuningConfigDataReader.ToSaveTunningConfigData(ref m_ptVolts, ref oPTVolts);
                 m_overclockMgr.SetSaving(EnergySavingMode, m_ptCores.Count);
                 m_overclockMgr.WriteDataToProfile(m_profileIndex, ref oPTCores, ref oPTFreqs, ref oPTGraps, ref oPTVolts);
+                oRegQuickBoost.SetCurrentLevel(QuickBoostLevels.BOOST_LEVEL_1);
             }
             catch (Exception ex)
             {
@@ -859,11 +875,11 @@ namespace EasyTune
             switch (level)
             {
                 case QuickBoostLevels.BOOST_LEVEL_ALL:
-                    if (m_overclockMgr.IsIntelCPU())
+                    if (m_overclockMgr != null && m_overclockMgr.IsIntelCPU())
                     {
                         _txtQuickBoostLevelDefaultValue.Text = string.Format("1Core {0}", FreqText);
                     }
-                    else if (!m_quickBoostMgr.IsSupported)
+                    else if (m_quickBoostMgr == null || !m_quickBoostMgr.IsSupported)
                     {
                         _txtQuickBoostLevelDefaultValue.Text = string.Format("{0}", FreqText);
                     }
