@@ -57,7 +57,7 @@ namespace EasyTune
                 else // 64-bit process
                 {
                     pWqlSyntax = string.Format("SELECT * FROM RegistryValueChangeEvent WHERE Hive='{0}' AND KeyPath='{1}' AND ValueName='{2}'",
-                                                REG_WQL_HIV, REG_WQL_EASYTUNE_KEY, REG_BUSY_INDICATOR_NAME);
+                                                REG_WQL_HIV, REG_WQL_EASYTUNE_KEY_WOW64, REG_BUSY_INDICATOR_NAME);
                 }
             }
         }
@@ -106,9 +106,11 @@ namespace EasyTune
 
             try
             {
-                testRegKey = Microsoft.Win32.RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
-                RegistryKey localMachineRkTest = testRegKey.OpenSubKey(REG_SUBKEY_EASYTUNE);
-                result = (int)localMachineRkTest.GetValue(REG_BUSY_INDICATOR_NAME);
+                using (testRegKey = Microsoft.Win32.RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
+                using (RegistryKey localMachineRkTest = testRegKey.OpenSubKey(REG_SUBKEY_EASYTUNE))
+                {
+                    result = (int)localMachineRkTest.GetValue(REG_BUSY_INDICATOR_NAME);
+                }
 
                 bExist = true;
             }
@@ -191,7 +193,7 @@ namespace EasyTune
 
         private void RetieveDwordRegistry(string subKey, string keyName, out int pDwordValue)
         {
-            RegistryKey baseRegKey, theSubKey;
+            RegistryKey baseRegKey = null, theSubKey = null;
             string retrieveValue = string.Empty;
 
             pDwordValue = 0;
@@ -234,6 +236,11 @@ namespace EasyTune
             {
                 throw;
             }
+            finally
+            {
+                if (theSubKey != null) theSubKey.Dispose();
+                if (baseRegKey != null) baseRegKey.Dispose();
+            }
         }
 
         private void UpdateDwordRegistry(string subKey, string keyName, int dwordValue)
@@ -248,9 +255,11 @@ namespace EasyTune
 
             try
             {
-                RegistryKey baseRegKey = Microsoft.Win32.RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
-                RegistryKey theSubKey = baseRegKey.CreateSubKey(subKey);
-                theSubKey.SetValue(keyName, dwordValue, RegistryValueKind.DWord);
+                using (RegistryKey baseRegKey = Microsoft.Win32.RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
+                using (RegistryKey theSubKey = baseRegKey.CreateSubKey(subKey))
+                {
+                    theSubKey.SetValue(keyName, dwordValue, RegistryValueKind.DWord);
+                }
             }
             catch
             {
