@@ -348,7 +348,7 @@ namespace EasyTune
 
         private void RetieveStringRegistry(string subKey, string keyName, out string pValueText)
         {
-            RegistryKey baseRegKey, theSubKey;
+            RegistryKey baseRegKey = null, theSubKey = null;
             string retrieveValue = string.Empty;
 
             pValueText = string.Empty;
@@ -391,6 +391,11 @@ namespace EasyTune
                 Norrano.Diagnostics.DebugConsole.WriteLine(ex, EventLogEntryType.Warning);
                 throw;
             }
+            finally
+            {
+                if (theSubKey != null) theSubKey.Close();
+                if (baseRegKey != null) baseRegKey.Close();
+            }
         }
 
         private void UpdateStringRegistry(string subKey, string keyName, string valueText)
@@ -406,9 +411,11 @@ namespace EasyTune
 
             try
             {
-                RegistryKey baseRegKey = Microsoft.Win32.RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
-                RegistryKey theSubKey = baseRegKey.CreateSubKey(subKey);
-                theSubKey.SetValue(keyName, valueText, RegistryValueKind.String);
+                using (RegistryKey baseRegKey = Microsoft.Win32.RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
+                using (RegistryKey theSubKey = baseRegKey.CreateSubKey(subKey))
+                {
+                    theSubKey.SetValue(keyName, valueText, RegistryValueKind.String);
+                }
             }
             catch (Exception ex)
             {
@@ -419,7 +426,7 @@ namespace EasyTune
 
         private void RetieveDwordRegistry(string subKey, string keyName, out int pDwordValue)
         {
-            RegistryKey baseRegKey, theSubKey;
+            RegistryKey baseRegKey = null, theSubKey = null;
             string retrieveValue = string.Empty;
 
             pDwordValue = 0;
@@ -473,6 +480,11 @@ namespace EasyTune
                 Norrano.Diagnostics.DebugConsole.WriteLine(ex, EventLogEntryType.Warning);
                 throw;
             }
+            finally
+            {
+                if (theSubKey != null) theSubKey.Close();
+                if (baseRegKey != null) baseRegKey.Close();
+            }
         }
 
         private void UpdateDwordRegistry(string subKey, string keyName, int dwordValue)
@@ -487,9 +499,11 @@ namespace EasyTune
 
             try
             {
-                RegistryKey baseRegKey = Microsoft.Win32.RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
-                RegistryKey theSubKey = baseRegKey.CreateSubKey(subKey);
-                theSubKey.SetValue(keyName, dwordValue, RegistryValueKind.DWord);
+                using (RegistryKey baseRegKey = Microsoft.Win32.RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
+                using (RegistryKey theSubKey = baseRegKey.CreateSubKey(subKey))
+                {
+                    theSubKey.SetValue(keyName, dwordValue, RegistryValueKind.DWord);
+                }
             }
             catch (Exception ex)
             {
