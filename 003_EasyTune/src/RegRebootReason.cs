@@ -55,7 +55,7 @@ namespace EasyTune
 
         private void RetieveFlagRegistry(string subKey, string keyName, out int pValue)
         {
-            RegistryKey baseRegKey, theSubKey;
+            RegistryKey baseRegKey = null, theSubKey = null;
             string retrieveValue = string.Empty;
 
             pValue = 0;
@@ -99,6 +99,17 @@ namespace EasyTune
             {
                 throw;
             }
+            finally
+            {
+                if (theSubKey != null)
+                {
+                    theSubKey.Close();
+                }
+                if (baseRegKey != null)
+                {
+                    baseRegKey.Close();
+                }
+            }
         }
 
         private void UpdateFlagRegistry(string subKey, string keyName, int newValue)
@@ -114,9 +125,11 @@ namespace EasyTune
 
             try
             {
-                RegistryKey baseRegKey = Microsoft.Win32.RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
-                RegistryKey theSubKey = baseRegKey.CreateSubKey(subKey);
-                theSubKey.SetValue(keyName, newValue, RegistryValueKind.DWord);
+                using (RegistryKey baseRegKey = Microsoft.Win32.RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
+                using (RegistryKey theSubKey = baseRegKey.CreateSubKey(subKey))
+                {
+                    theSubKey.SetValue(keyName, newValue, RegistryValueKind.DWord);
+                }
             }
             catch (Exception)
             {
