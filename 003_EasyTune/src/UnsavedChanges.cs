@@ -169,7 +169,7 @@ namespace EasyTune
         /// </summary>
         private Boolean IsKeyExist(string keyName)
         {
-            Microsoft.Win32.RegistryKey Hklm, Key;
+            Microsoft.Win32.RegistryKey Hklm = null, Key = null;
             string valName = string.Empty;
             Boolean bKeyExist = false;
 
@@ -210,6 +210,11 @@ namespace EasyTune
             {
                 throw;
             }
+            finally
+            {
+                if (Key != null) Key.Dispose();
+                if (Hklm != null) Hklm.Dispose();
+            }
 
             return bKeyExist;
             
@@ -217,7 +222,7 @@ namespace EasyTune
 
         private void CreateUnsavedChangesKey()
         {
-            Microsoft.Win32.RegistryKey Hklm, Key;
+            Microsoft.Win32.RegistryKey Hklm = null, Key = null;
             string valName = string.Empty;
             int currentFlag = 0;
 
@@ -240,6 +245,11 @@ namespace EasyTune
             {
                 throw;
             }
+            finally
+            {
+                if (Key != null) Key.Dispose();
+                if (Hklm != null) Hklm.Dispose();
+            }
             
         }
 
@@ -247,13 +257,15 @@ namespace EasyTune
         {
             try
             {
-                Microsoft.Win32.RegistryKey Hklm = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
-                Microsoft.Win32.RegistryKey subKey = Hklm.CreateSubKey(REG_SUBKEY_EASY_TUNE);
+                using (Microsoft.Win32.RegistryKey Hklm = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32))
+                using (Microsoft.Win32.RegistryKey subKey = Hklm.CreateSubKey(REG_SUBKEY_EASY_TUNE))
+                {
 
                 // Only the two values are removed; the key itself stays, and DeleteValue throws if
                 // a value is absent.
-                subKey.DeleteValue(REG_CONFIGURE_CHANGE_FLAG);
-                subKey.DeleteValue(REG_CONFIGURE_SAVE_FLAG);
+                    subKey.DeleteValue(REG_CONFIGURE_CHANGE_FLAG);
+                    subKey.DeleteValue(REG_CONFIGURE_SAVE_FLAG);
+                }
             }
             catch (System.Exception)
             {
@@ -339,7 +351,7 @@ namespace EasyTune
         /// </summary>
         private void RetieveFlagRegistry(string keyName, out int pValue)
         {
-            Microsoft.Win32.RegistryKey Hklm, Key;
+            Microsoft.Win32.RegistryKey Hklm = null, Key = null;
             string valName = string.Empty;
 
             // Defaulted to 0 so callers get a defined value even on the early return for an empty
@@ -390,6 +402,11 @@ namespace EasyTune
             catch (Exception)
             {
                 throw;
+            }
+            finally
+            {
+                if (Key != null) Key.Dispose();
+                if (Hklm != null) Hklm.Dispose();
             }
         }
 
@@ -455,7 +472,7 @@ namespace EasyTune
         /// </summary>
         private void UpdateFlagRegistry(string keyName, int newValue)
         {
-            Microsoft.Win32.RegistryKey Hklm, Key;
+            Microsoft.Win32.RegistryKey Hklm = null, Key = null;
             string valName = string.Empty;
 
             if (keyName.Length == 0)
@@ -473,6 +490,11 @@ namespace EasyTune
             catch (Exception)
             {
                 throw;
+            }
+            finally
+            {
+                if (Key != null) Key.Dispose();
+                if (Hklm != null) Hklm.Dispose();
             }
 
         }
