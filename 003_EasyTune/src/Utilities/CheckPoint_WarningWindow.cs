@@ -95,7 +95,7 @@ namespace EasyTune.Utilities
             UILanguage.GetLanguage(out testLang);
             UIlanguageFlow = UILanguage.IsFlowDirectionRightToLeft(testLang) ? FlowDirection.RightToLeft : FlowDirection.LeftToRight;
 
-            oWarningWindow = new WarningWindow(MotherboardProductTypes.EasyTune5_Series);
+            oWarningWindow = new WarningWindow(MotherboardProductType);
 
             if (oWarningWindow.FlowDirection != UIlanguageFlow)
             {
