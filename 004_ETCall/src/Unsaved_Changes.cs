@@ -160,8 +160,8 @@ namespace ETCall
         }
         private Boolean IsKeyExist(string keyName)
         {
-            Microsoft.Win32.RegistryKey localMachine;
-            Microsoft.Win32.RegistryKey easyTuneKey;
+            Microsoft.Win32.RegistryKey localMachine = null;
+            Microsoft.Win32.RegistryKey easyTuneKey = null;
             String[] subKeys = null;
             bool isExist = false;
 
@@ -201,6 +201,11 @@ namespace ETCall
             {
                 throw;
             }
+            finally
+            {
+                if (easyTuneKey != null) easyTuneKey.Dispose();
+                if (localMachine != null) localMachine.Dispose();
+            }
 
             return isExist;
         }
@@ -209,9 +214,10 @@ namespace ETCall
             try
             {
                 //open the local machine key
-                Microsoft.Win32.RegistryKey localMachine = Microsoft.Win32.RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
+                using (Microsoft.Win32.RegistryKey localMachine = Microsoft.Win32.RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
                 // open the easy tune key
-                Microsoft.Win32.RegistryKey easyTuneKey = localMachine.CreateSubKey(REG_SUBKEY_EASY_TUNE);
+                using (Microsoft.Win32.RegistryKey easyTuneKey = localMachine.CreateSubKey(REG_SUBKEY_EASY_TUNE))
+                {
 
                 // Both values start cleared. Any earlier value with the same name is overwritten.
                 string keyName = REG_CONFIGURE_CHANGE_FLAG;
@@ -220,6 +226,7 @@ namespace ETCall
                 keyName = REG_CONFIGURE_SAVE_FLAG;
                 value = VAL_FLAG_DISABLE;
                 easyTuneKey.SetValue(keyName, value, RegistryValueKind.DWord);
+                }
             }
             catch (Exception ex)
             {
@@ -231,13 +238,15 @@ namespace ETCall
             try
             {
                 //open the local machine key
-                Microsoft.Win32.RegistryKey localMachine = Microsoft.Win32.RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
+                using (Microsoft.Win32.RegistryKey localMachine = Microsoft.Win32.RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
                 // open the easy tune key
-                Microsoft.Win32.RegistryKey easyTuneKey = localMachine.CreateSubKey(REG_SUBKEY_EASY_TUNE);
+                using (Microsoft.Win32.RegistryKey easyTuneKey = localMachine.CreateSubKey(REG_SUBKEY_EASY_TUNE))
+                {
                 // Each call throws if its value is absent. If the first value is missing, the
                 // second is not deleted.
                 easyTuneKey.DeleteValue(REG_CONFIGURE_CHANGE_FLAG);
                 easyTuneKey.DeleteValue(REG_CONFIGURE_SAVE_FLAG);
+                }
             }
             catch (Exception ex)
             {
@@ -303,8 +312,8 @@ namespace ETCall
         }
         private void RetieveFlagRegistry(string keyName, out Int32 pValue)
         {
-            Microsoft.Win32.RegistryKey localMachine;
-            Microsoft.Win32.RegistryKey easyTuneKey;
+            Microsoft.Win32.RegistryKey localMachine = null;
+            Microsoft.Win32.RegistryKey easyTuneKey = null;
             string keyImage = string.Empty;
 
             // With an empty name, the caller gets 0 and the registry is not touched.
@@ -350,6 +359,11 @@ namespace ETCall
             catch (Exception ex)
             {
                 throw;
+            }
+            finally
+            {
+                if (easyTuneKey != null) easyTuneKey.Dispose();
+                if (localMachine != null) localMachine.Dispose();
             }
         }
         private void UpdateFlags(bool bDataChanges, bool bSaveChanges)
@@ -414,12 +428,14 @@ namespace ETCall
             try
             {
                 //open the local machine key
-                Microsoft.Win32.RegistryKey localMachine =(RegistryKey)Microsoft.Win32.RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
+                using (Microsoft.Win32.RegistryKey localMachine =(RegistryKey)Microsoft.Win32.RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
                 // open the easy tune key
-                Microsoft.Win32.RegistryKey easyTuneKey = localMachine.CreateSubKey(REG_SUBKEY_EASY_TUNE);
+                using (Microsoft.Win32.RegistryKey easyTuneKey = localMachine.CreateSubKey(REG_SUBKEY_EASY_TUNE))
+                {
                 // SetValue creates the value if it is absent and otherwise overwrites it, always
                 // as a DWORD.
                 easyTuneKey.SetValue(keyName, newValue, RegistryValueKind.DWord);
+                }
             }
             catch (Exception ex)
             {
