@@ -23,6 +23,7 @@ namespace etocprofile
 
             string str = Process.GetCurrentProcess().MainModule.FileName;
             string dir = Path.GetDirectoryName(str);
+            string startDir = System.IO.Directory.GetCurrentDirectory();
             System.IO.Directory.SetCurrentDirectory(dir);
 
             if (args.Count() == 0)
@@ -37,13 +38,13 @@ namespace etocprofile
                 return;
             }
 
-            if (!File.Exists(args[0]))
+            if (!File.Exists(Path.Combine(startDir, args[0])))
             {
                 Console.Write("File not found.\n\r");
                 return;
             }
 
-            path = args[0];
+            path = Path.Combine(startDir, args[0]);
 
             Console.Write("Initialize OC objects...\n\r");
 
@@ -74,6 +75,12 @@ namespace etocprofile
 
             bLoaded = false;
             ocProfileManager.ReadConfig(path, ref listHardwareMonitor, ref listCPUVolt, ref listMemVolt, ref listAWP, ref listDRAM, ref listMemSafetyVolt, true, false, out bLoaded);
+
+            if (!bLoaded)
+            {
+                Console.Write("Failed to load profile.\n\r");
+                return;
+            }
 
             Console.Write("Tuning\n\r");
 
