@@ -475,6 +475,9 @@ namespace Norrano.EnvironemntControl.CoolingDevice.Fan
             // 2. get smart mode config
             SmartGuardianFanConfig currentModeConfig = null;
             SmartGuardianFanConfig profileModeConfig = null;
+            if (profileFanConfig.SmartModeConfig.Count > currentFanConfig.SmartModeConfig.Count)
+                return true;
+
             for (int i = 0; i < profileFanConfig.SmartModeConfig.Count; i++)
             {
                 currentModeConfig = currentFanConfig.SmartModeConfig[i];
