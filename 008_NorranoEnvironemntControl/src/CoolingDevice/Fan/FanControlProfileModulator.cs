@@ -67,7 +67,7 @@ namespace Norrano.EnvironemntControl.CoolingDevice.Fan
 
                 nLow_Temperature_Percetage = VAL_TEMPERATURE_TWO;
                 nMiddle_Temperature_Percetage = nDutyPowerPercetage;
-                nHigh_Temperature_Percetage = (nDutyPowerPercetage + nLow_Temperature_Percetage);
+                nHigh_Temperature_Percetage = Math.Min(100, (nDutyPowerPercetage + nLow_Temperature_Percetage));
 
 
             }
@@ -138,7 +138,7 @@ namespace Norrano.EnvironemntControl.CoolingDevice.Fan
 
                 nLow_Temperature_Percetage = 10;
                 nMiddle_Temperature_Percetage = nDutyPowerPercetage;
-                nHigh_Temperature_Percetage = (nDutyPowerPercetage + nLow_Temperature_Percetage);
+                nHigh_Temperature_Percetage = Math.Min(100, (nDutyPowerPercetage + nLow_Temperature_Percetage));
 
 
             }
