@@ -428,7 +428,15 @@ namespace Norrano.EnvironemntControl.CoolingDevice.Fan
                 delta = 6;
                 dutyPowerStart1 = temperature;
                 dutyPowerStart2 = dutyPowerStart1 + delta;
+                if (VAL_TEMPERATURE_SIX < dutyPowerStart2)
+                {
+                    dutyPowerStart2 = VAL_TEMPERATURE_SIX;
+                }
                 dutyPowerStart3 = dutyPowerStart2 + delta;
+                if (VAL_TEMPERATURE_SIX < dutyPowerStart3)
+                {
+                    dutyPowerStart3 = VAL_TEMPERATURE_SIX;
+                }
             }
             // 1
             fanConfigS1.TemperatureLimitValueOfFanOff = VAL_TEMPERATURE_ONE;
@@ -555,7 +563,7 @@ namespace Norrano.EnvironemntControl.CoolingDevice.Fan
             // All fans are not stable.
             if (0 == pwmIndex)
             {
-                pwmIndex = dataCount - 2;
+                pwmIndex = Math.Max(0, dataCount - 2);
             }
             power = (int)fanSpeedDatas[pwmIndex].PwmPercetage;
             return power;
