@@ -311,7 +311,7 @@ namespace Norrano.EnvironemntControl.CoolingDevice.Fan
             CalculateTemperatureLimit4FanStart(smartGuardianFanConfig.Slope, smartGuardianFanConfig.StartPWM, firstSmartGuardianFanConfig.StartPWM, smartGuardianFanConfig.TemperatureLimitValueOfFanStart, out newTemperatureLimitValueOfFanStart);
 
             pExtendedSmartGuardianFanConfig.TemperatureLimitValueOfFanOff = smartGuardianFanConfig.TemperatureLimitValueOfFanOff;
-            pExtendedSmartGuardianFanConfig.TemperatureLimitValueOfFanStart = (byte)Convert.ToByte(Math.Round(newTemperatureLimitValueOfFanStart, 0));
+            pExtendedSmartGuardianFanConfig.TemperatureLimitValueOfFanStart = (byte)Convert.ToByte(Math.Max(0.0, Math.Round(newTemperatureLimitValueOfFanStart, 0)));
             pExtendedSmartGuardianFanConfig.TemperatureLimitValueOfFanFullSpeed = extraSmartGuardianFanConfig.TemperatureLimitValueOfFanFullSpeed;
             pExtendedSmartGuardianFanConfig.StartPWM = firstSmartGuardianFanConfig.StartPWM;
             pExtendedSmartGuardianFanConfig.Slope = smartGuardianFanConfig.Slope;
