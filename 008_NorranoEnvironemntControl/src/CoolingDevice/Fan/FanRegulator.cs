@@ -730,6 +730,11 @@ namespace Norrano.EnvironemntControl.CoolingDevice.Fan
                     {
                         fanControlTable[j] = 2;
                         j++;
+
+                        if (j >= fanControlTable.Count())
+                        {
+                            break;
+                        }
                     }
 
                     continue;
