@@ -798,6 +798,7 @@ namespace Norrano.EnvironemntControl.CoolingDevice.Fan
             }
             catch (Exception /*ex*/)
             {
+                throw;
             }
         }
 
