@@ -656,7 +656,9 @@ namespace Norrano.EnvironemntControl.CoolingDevice.Fan
                 this.RetrieveFanHardwareMonitorDatas(ref pFanSpeedDatas);
             }
             catch (Exception)
-            { }
+            {
+                throw;
+            }
         }
         #endregion
         #region Private Methods
@@ -763,14 +765,17 @@ namespace Norrano.EnvironemntControl.CoolingDevice.Fan
             switch (healthid)
             {
                 case MotherboardHealthIdentification.MHID_A001:
-                    this.FanControlCount = 7;
-                    this.FanCount = 7;
+                    this.FanControlCount = (true == this.H2RamFlag) ? 7 : 4;
+                    this.FanCount = this.FanControlCount;
                     break;
                 case MotherboardHealthIdentification.MHID_A002:
-                    this.FanControlCount = 6;
-                    this.FanCount = 6;
+                    this.FanControlCount = (true == this.H2RamFlag) ? 6 : 3;
+                    this.FanCount = this.FanControlCount;
                     break;
                 case MotherboardHealthIdentification.MHID_A003:
+                    this.FanControlCount = (true == this.H2RamFlag) ? 5 : 2;
+                    this.FanCount = this.FanControlCount;
+                    break;
                 case MotherboardHealthIdentification.MHID_B001:
                 case MotherboardHealthIdentification.MHID_B002:
                 case MotherboardHealthIdentification.MHID_B003:
