@@ -91,8 +91,8 @@ namespace Norrano.EnvironemntControl.CoolingDevice.Fan
         }
 
         /// <summary>
-        /// Any existing file is deleted before the new XML is built, so an exception during
-        /// conversion or saving leaves no file at FilePath. An empty collection still produces a
+        /// The new XML is saved to a temporary file that then replaces any existing file, so an
+        /// exception during conversion or saving leaves the earlier file in place. An empty collection still produces a
         /// file with an empty FanSpeedDatas root.
         /// </summary>
         public void Write(ref FanSpeedDataCollection pFanSpeedDatas)
@@ -100,11 +100,6 @@ namespace Norrano.EnvironemntControl.CoolingDevice.Fan
             if (FilePath.Length == 0)
             {
                 throw new System.IO.FileNotFoundException();
-            }
-
-            if (File.Exists(FilePath))
-            {
-                File.Delete(this.FilePath);
             }
 
             try
@@ -115,7 +110,16 @@ namespace Norrano.EnvironemntControl.CoolingDevice.Fan
                     XElement _ChildNode = XmlGenerater.ToXElement<FanSpeedData>(_fanSpeedData);
                     _root.Add(_ChildNode);
                 }
-                _root.Save(FilePath);
+                string _tempPath = FilePath + ".tmp";
+                _root.Save(_tempPath);
+                if (File.Exists(FilePath))
+                {
+                    File.Replace(_tempPath, this.FilePath, null);
+                }
+                else
+                {
+                    File.Move(_tempPath, FilePath);
+                }
             }
             catch (Exception)
             {
