@@ -86,7 +86,7 @@ namespace Norrano.EnvironemntControl.EasyFunctions
 		private void RetrieveCurrentValue(ref P.EasySetupDeviceDescription deviceDescription, out float pCurrentValue, out float pDefaultValue)
 		{
 			ulong currentValue = 0;
-			float precision = 0.0f;
+			float precision = 1.0f;
 			
 			pCurrentValue = 0.0f;
 			pDefaultValue = 0.0f;
