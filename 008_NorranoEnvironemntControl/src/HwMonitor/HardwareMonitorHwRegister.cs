@@ -310,7 +310,7 @@ namespace Norrano.EnvironemntControl.HwMonitor
             #endregion
                         
             #region Frequency Datas
-            if (bFrequencyDatas == false)
+            if (bFrequencyDatas == false && bProcessorEnergyDatas == false)
             {
                 return;
             }
@@ -319,7 +319,10 @@ namespace Norrano.EnvironemntControl.HwMonitor
             {
                 HardwareMonitoredDataCollection tmpData = new HardwareMonitoredDataCollection();
 
-                this.RetrieveCurrentFrequency(ref tmpData);
+                if (bFrequencyDatas)
+                {
+                    this.RetrieveCurrentFrequency(ref tmpData);
+                }
 
                 foreach (HardwareMonitoredData data in tmpData)
                 {
