@@ -267,7 +267,7 @@ namespace Norrano.EnvironemntControl.HwMonitor
                         if (devType == EASY_HEALTH_DEVICE_TYPE.EASY_HEALTH_DEVICE_TEMPERATURE_SENSOR)
                         {
                             if (fTmpValue > 128 * 10)//this means temp > 128
-                            { fTmpValue -= 255 * 10; }
+                            { fTmpValue -= 256 * 10; }
                         }
 
                         nData.Value = fTmpValue / fTmpResolution;
@@ -335,7 +335,7 @@ namespace Norrano.EnvironemntControl.HwMonitor
 
         #region Member Variables
         private EasyHealthComWrapper m_easyHealthMgr;
-        private HardwareMonitoredDataCollection m_allDataCollection;
+        private HardwareMonitoredDataCollection m_allDataCollection = new HardwareMonitoredDataCollection();
         #endregion
     }
 
