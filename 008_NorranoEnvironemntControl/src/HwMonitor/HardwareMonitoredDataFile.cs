@@ -132,6 +132,7 @@ namespace Norrano.EnvironemntControl.HwMonitor
             HardwareMonitoredData hwMonitoredData;
             foreach (XElement child in rootElement.Elements())
             {
+                child.Name = "HardwareMonitoredData";
                 hwMonitoredData = DeSerializer(child);
                 pHwMonitoredDatas.Add(hwMonitoredData);
             }
