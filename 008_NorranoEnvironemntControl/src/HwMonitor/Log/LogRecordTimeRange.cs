@@ -756,7 +756,8 @@ namespace Norrano.EnvironemntControl.HwMonitor.Log
         private void HandleIntervalChangeEvent(object sender, EventArrivedEventArgs e)
         {
             int newInterval = 0;
-            if (m_intervalChanged == null)
+            IntervalChangedEventHandler handler = m_intervalChanged;
+            if (handler == null)
             {
                 return;
             }
@@ -769,7 +770,7 @@ namespace Norrano.EnvironemntControl.HwMonitor.Log
             pIntervalChanged.NewValue = newInterval;
 
             // sender is the ManagementEventWatcher, not this object.
-            m_intervalChanged(sender, pIntervalChanged);            
+            handler(sender, pIntervalChanged);            
         }
     }
 }
