@@ -153,6 +153,18 @@ namespace Norrano.EnvironemntControl.HwMonitor.Log
             // ArgumentException if the directory does not exist.
             WatchFilePath    = watchFilePath;
             FilterString     = filterString;
+
+            // Release the previous watcher, if any, before building its replacement.
+            if (m_fileWatcher != null)
+            {
+                m_fileWatcher.EnableRaisingEvents = false;
+                m_fileWatcher.Error   -= new System.IO.ErrorEventHandler(FileWatcher_Error);
+                m_fileWatcher.Changed -= new FileSystemEventHandler(FileWatcher_OnDirectoryChanged);
+                m_fileWatcher.Created -= new FileSystemEventHandler(FileWatcher_OnDirectoryChanged);
+                m_fileWatcher.Dispose();
+                m_fileWatcher = null;
+            }
+
             m_fileWatcher    = new FileSystemWatcher(WatchFilePath);
 
             // LastAccess and Security changes also raise Changed, so a file that is only read, or
