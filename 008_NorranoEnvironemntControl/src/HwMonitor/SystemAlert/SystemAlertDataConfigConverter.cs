@@ -122,15 +122,16 @@ namespace Norrano.EnvironemntControl.HwMonitor.SystemAlert
                 this.Translate2ConfigData(ref _srcConfigData, ref _destConfigData);
 
                 // After scaling, the limit, minimum and maximum pass through TemperatureConvert
-                // and are rounded to whole numbers, and the unit text is replaced to match.
+                // when shown in Fahrenheit (stored limits are already Celsius) and are rounded to
+                // whole numbers, and the unit text is replaced to match.
                 // Math.Round by default rounds halves to the even neighbour, e.g. 84.5 becomes 84.
                 if (bToCelsius)
                 {
                     _destConfigData.Unit = TemperatureConvert.CelsiusUnit;
 
-                    _destConfigData.CurrentLimitValue = Convert.ToSingle(Math.Round(TemperatureConvert.ToCelsius(_destConfigData.CurrentLimitValue)));
-                    _destConfigData.MinimumValue = Convert.ToSingle(Math.Round(TemperatureConvert.ToCelsius(_destConfigData.MinimumValue)));
-                    _destConfigData.MaximumValue = Convert.ToSingle(Math.Round(TemperatureConvert.ToCelsius(_destConfigData.MaximumValue)));
+                    _destConfigData.CurrentLimitValue = Convert.ToSingle(Math.Round(_destConfigData.CurrentLimitValue));
+                    _destConfigData.MinimumValue = Convert.ToSingle(Math.Round(_destConfigData.MinimumValue));
+                    _destConfigData.MaximumValue = Convert.ToSingle(Math.Round(_destConfigData.MaximumValue));
                 }
                 else
                 {
@@ -228,7 +229,7 @@ namespace Norrano.EnvironemntControl.HwMonitor.SystemAlert
                 {
                     _destData = pDestDatas[_dataIndex];
 
-                    _destData.CurrentLimitValue = _controlAlertDataConfig.CurrentLimitValue;
+                    _destData.CurrentLimitValue = _controlAlertDataConfig.CurrentLimitValue * (Single)(_destData.LimitValueRange.Precision == 0x00 ? 0x01 : _destData.LimitValueRange.Precision);
                     _destData.EnableAudio = _controlAlertDataConfig.EnableAudio;
                     _destData.DisplayItem = _controlAlertDataConfig.DisplayItem;
                     _destData.ReadOnly = _controlAlertDataConfig.ReadOnly;
@@ -289,7 +290,7 @@ namespace Norrano.EnvironemntControl.HwMonitor.SystemAlert
                             _controlAlertDataConfig.CurrentLimitValue)));
                     }
 
-                    _destData.CurrentLimitValue = _chkCurrentLimitValue;
+                    _destData.CurrentLimitValue = _chkCurrentLimitValue * (Single)(_destData.LimitValueRange.Precision == 0x00 ? 0x01 : _destData.LimitValueRange.Precision);
                 }
             }
         }
