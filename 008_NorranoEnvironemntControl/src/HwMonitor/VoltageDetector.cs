@@ -520,7 +520,7 @@ namespace Norrano.EnvironemntControl.HwMonitor
             switch (healthid)
             {
                 case MotherboardHealthIdentification.MHID_A003:
-                    pVoltageCount = pEnvironmentController.VoltageCount;
+                    pVoltageCount = pEnvironmentController.VoltageCount - Math.Max(0, Math.Min(pEnvironmentController.VoltageCount, 4) - 2);//CPU 12V and 5V are not added.
                     break;
 
                 default:
