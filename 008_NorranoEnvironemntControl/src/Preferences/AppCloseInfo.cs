@@ -57,11 +57,14 @@ namespace Norrano.EnvironemntControl.Preferences
                     return;
                 }
 
-                // Stops the watcher first. The removal below then drops the handler, which leaves
-                // the field null when it was the only one, so a later add starts the watcher
-                // again.
-                TerminateNotification();
+                // Drops the handler first, which leaves the field null when it was the only one.
+                // The watcher is then stopped only when no handler remains, so a later add starts
+                // the watcher again.
                 m_closeStatusChanged -= value;
+                if (m_closeStatusChanged == null)
+                {
+                    TerminateNotification();
+                }
             }
         }
         #endregion
@@ -96,7 +99,7 @@ namespace Norrano.EnvironemntControl.Preferences
         private RegistryKeyHandle m_registerMgr                                         = null;
         /// <summary>
         /// Created once by BeginNotification and reused afterwards; TerminateNotification only
-        /// stops it, so it stays non-null once created.
+        /// stops it, so it stays non-null once created until Dispose releases it.
         /// </summary>
         private ManagementEventWatcher m_closeStatusWatcher                             = null;
        
@@ -233,6 +236,12 @@ namespace Norrano.EnvironemntControl.Preferences
             {
                 // Free other state (managed objects).
                 TerminateNotification();
+                if (null != m_closeStatusWatcher)
+                {
+                    m_closeStatusWatcher.EventArrived -= HandleCloseStatusChangeEvent;
+                    m_closeStatusWatcher.Dispose();
+                    m_closeStatusWatcher = null;
+                }
             }
         }
         #endregion
@@ -307,7 +316,8 @@ namespace Norrano.EnvironemntControl.Preferences
         private void HandleCloseStatusChangeEvent(object sender, EventArrivedEventArgs e)
         {
             // With no subscriber attached, the change is dropped.
-            if(null == m_closeStatusChanged)
+            CloseStatusChangedEventHandler handler = m_closeStatusChanged;
+            if(null == handler)
             {
                 return;
             }
@@ -325,7 +335,7 @@ namespace Norrano.EnvironemntControl.Preferences
             // Reads the registry a second time, so the argument reflects the value at this moment;
             // given the check above, it is normally true.
             infoArg.bCloseStatus = IsCloseStatus();
-            m_closeStatusChanged(sender, infoArg);
+            handler(sender, infoArg);
         }
         #endregion
     }
