@@ -100,7 +100,7 @@ namespace Norrano.EnvironemntControl.Preferences
         private EventHandler               m_debugModeChanged          = null;
         /// <summary>
         /// Each watcher is built on the first Start call that reaches construction; afterwards it
-        /// is only stopped and restarted, never rebuilt or released.
+        /// is only stopped and restarted until Dispose releases it.
         /// </summary>
         private ManagementEventWatcher      m_temperatureUnitWatcher        = null;
         private ManagementEventWatcher      m_debugModeWatcher              = null;
@@ -393,6 +393,16 @@ namespace Norrano.EnvironemntControl.Preferences
                 // Free other state (managed objects).
                 StopTemperatureUnitNotification();
                 StopDebugModeNotification();
+                if (null != m_temperatureUnitWatcher)
+                {
+                    m_temperatureUnitWatcher.Dispose();
+                    m_temperatureUnitWatcher = null;
+                }
+                if (null != m_debugModeWatcher)
+                {
+                    m_debugModeWatcher.Dispose();
+                    m_debugModeWatcher = null;
+                }
             }
         }
         #endregion
@@ -527,12 +537,13 @@ namespace Norrano.EnvironemntControl.Preferences
         /// </summary>
         private void HandleTemperatureUnitChangeEvent(Object sender, EventArrivedEventArgs e)
         {
-            if(null == m_temperatureUnitChanged)
+            EventHandler handler = m_temperatureUnitChanged;
+            if(null == handler)
             {
                 return;
             }
 
-            m_temperatureUnitChanged(sender, e);
+            handler(sender, e);
         }
 
         /// <summary>
@@ -540,12 +551,13 @@ namespace Norrano.EnvironemntControl.Preferences
         /// </summary>
         private void HandleDebugModeChangeEvent(Object sender, EventArrivedEventArgs e)
         {
-            if(null == m_debugModeChanged)
+            EventHandler handler = m_debugModeChanged;
+            if(null == handler)
             {
                 return;
             }
 
-            m_debugModeChanged(sender, e);
+            handler(sender, e);
         }
         #endregion
     }
