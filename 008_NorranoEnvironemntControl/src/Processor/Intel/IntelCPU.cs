@@ -512,7 +512,7 @@ namespace Norrano.EnvironemntControl.Processor.Intel
                         powerUnit = 1f / (1 << (int)((rawValue >> 16) & 0x01FF));
                         break;
                     case IntelPackagePowerSkuUnits.Energy:
-                        powerUnit = 1f / (1 << (int)((rawValue >> 8) & 0x01FF));
+                        powerUnit = 1f / (1 << (int)((rawValue >> 8) & 0x1F));
                         break;
                     case IntelPackagePowerSkuUnits.Power:
                         powerUnit = 1f / (1 << (int)(rawValue & 0x01FF));
@@ -537,7 +537,7 @@ namespace Norrano.EnvironemntControl.Processor.Intel
             float energyUnitMultiplier = 0;
             float overAllEnegryConsumed = 0;
 
-            if (this.m_lastEnergCounters.Count == 0)
+            if (this.m_lastEnergCounters == null || this.m_lastEnergCounters.Count == 0)
             {
                 return;
             }
@@ -580,8 +580,12 @@ namespace Norrano.EnvironemntControl.Processor.Intel
                         //calculate the seconds to be delta seconds
 
                         deltaSeconds = Convert.ToSingle((current.DetectTime - lastCounter.DetectTime).TotalSeconds);
+                        if (deltaSeconds <= 0)
+                        {
+                            continue;
+                        }
 
-                        overAllEnegryConsumed = energyUnitMultiplier * (current.Value - lastCounter.Value) / deltaSeconds;
+                        overAllEnegryConsumed = energyUnitMultiplier * (uint)(current.Value - lastCounter.Value) / deltaSeconds;
 
                         pEnergyConsumptions.Add(new IntelEnergyConsumption()
                         {
