@@ -18,15 +18,15 @@ namespace Norrano.EnvironemntControl.Processor
 
                 //native API : accessing MSR.
                 NativeYccMethods.ReadMSR(idx, out pValue);
-
-				//restore original process affinity
-				processorAffinity.RestoreProcessAffinityMask();
-
-
 			}
 			catch (Exception)
 			{
 				throw;
+			}
+			finally
+			{
+				//restore original process affinity
+				processorAffinity.RestoreProcessAffinityMask();
 			}
 		}
 
@@ -40,13 +40,15 @@ namespace Norrano.EnvironemntControl.Processor
 				processorAffinity.SetProcessToOneOfProcessors(processorIndex);
 
                 NativeYccMethods.WriteMSR(idx, ref newValue);
-
-				//restore original process affinity
-				processorAffinity.RestoreProcessAffinityMask();
 			}
 			catch (Exception)
 			{
 				throw;
+			}
+			finally
+			{
+				//restore original process affinity
+				processorAffinity.RestoreProcessAffinityMask();
 			}
 		}
 	}
