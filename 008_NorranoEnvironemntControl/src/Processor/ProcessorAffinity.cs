@@ -167,14 +167,14 @@ namespace Norrano.EnvironemntControl.Processor
                     Console.WriteLine("The last Win32 Error was: " + nError);
 
                     //This call is failed
-                    throw new Win32Exception(Marshal.GetLastWin32Error(),
+                    throw new Win32Exception(nError,
                                                         "Error");
                 }
 
                 // Both masks are narrowed to 32 bits to match the fields and the public
                 // signatures.
-                pProcessAffinityMask = ProcessAffinityMask.ToUInt32();
-                pSystemAffinityMask = SystemAffinityMask.ToUInt32();
+                pProcessAffinityMask = unchecked((UInt32)ProcessAffinityMask.ToUInt64());
+                pSystemAffinityMask = unchecked((UInt32)SystemAffinityMask.ToUInt64());
             }
             catch (Exception)
             {
@@ -205,7 +205,7 @@ namespace Norrano.EnvironemntControl.Processor
                     Console.WriteLine("The last Win32 Error was: " + nError);
 
                     //This call is failed
-                    throw new Win32Exception(Marshal.GetLastWin32Error(),
+                    throw new Win32Exception(nError,
                                                         "Error");
                 }
             }
