@@ -401,7 +401,7 @@ namespace Norrano.EnvironemntControl.Sensor
                 else
                 {
                     currentValue |= 0x84; // '1000,0100'
-                    currentValue &= 0x40; // '0100,0000'
+                    currentValue &= 0xBF; // '1011,1111'
                     bResult = WriteByte(registerToRead, currentValue);
                 }
             }
