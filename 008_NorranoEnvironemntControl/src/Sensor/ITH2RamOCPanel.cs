@@ -245,6 +245,11 @@ namespace Norrano.EnvironemntControl.Sensor
                 }
                 else
                 {
+                    if (pDeviceControlConfigDatas != null)
+                    {
+                        pDeviceControlConfigDatas.Clear();
+                    }
+
                     var deviceControlConfigDatas = new List<OCPanel.OCPanelConfigData>();
                     this.RetrieveDataFromShareMemory(ref deviceControlConfigDatas);
                     foreach (var deviceControlConfigData in deviceControlConfigDatas)
