@@ -222,9 +222,11 @@ namespace Norrano.EnvironemntControl.Sensor
             {
                 System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(SmartGuardianFanConfig));
                 // A FileStream is needed to read the XML document.
-                System.IO.Stream fs = new System.IO.FileStream(FilePath, System.IO.FileMode.Open);
-                pSmartGuardianFanConfig = (SmartGuardianFanConfig)serializer.Deserialize(fs);
-                fs.Close();
+                using (System.IO.Stream fs = new System.IO.FileStream(FilePath, System.IO.FileMode.Open))
+                {
+                    pSmartGuardianFanConfig = (SmartGuardianFanConfig)serializer.Deserialize(fs);
+                    fs.Close();
+                }
             }
             catch (Exception)
             {
