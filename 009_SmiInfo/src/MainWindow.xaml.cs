@@ -336,7 +336,7 @@ namespace SmiInfo
                     for (int i = 0; i < ownerTCDsFromProfile.Count; ++i)
                     {
                         if (ownerTCDsFromProfile[i].ApplicationId == 9)
-                        { ownerTCDsFromProfile.Remove(ownerTCDsFromProfile[i]); }
+                        { ownerTCDsFromProfile.Remove(ownerTCDsFromProfile[i]); --i; }
                     }
                     // blWillCheckWholeSystemIsStable starts false and is passed by ref; its value
                     // after the call is not used here.
