@@ -158,7 +158,7 @@ namespace SmiInfo
             currentLevel = (int)quickBoostCtl.CurrentLevel;
             // The level is stored only when the manager is not in auto QuickBoost mode, so in auto
             // mode the previously stored choice stays in place.
-            if (m_overclockMgr.IsAutoQuickBoost == false)
+            if ((m_overclockMgr ?? new OverclockControl()).IsAutoQuickBoost == false)
             {
                 UpdateDwordRegistry(REG_SUBKEY_EASYTUNE, REG_QB_CURRENT_LEVEL, currentLevel);
             }
@@ -451,8 +451,9 @@ namespace SmiInfo
                 // Explicit 32-bit view, so 64-bit and 32-bit processes read the same location;
                 // CreateSubKey opens or creates the key with write access, even though this helper
                 // only reads.
-                reg = RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
-                keyCreate = reg.CreateSubKey(subKey);
+                using (reg = RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32))
+                using (keyCreate = reg.CreateSubKey(subKey))
+                {
                 bool exist = false;
 
                 // The case-insensitive scan confirms the value exists before reading, so a missing
@@ -478,6 +479,7 @@ namespace SmiInfo
                 // The cast throws InvalidCastException if the value was stored with a non-string
                 // kind such as DWORD.
                 pValueText = (string)keyCreate.GetValue(valueName);
+                }
 
             }
             catch (System.Exception)
@@ -502,10 +504,11 @@ namespace SmiInfo
 
             try
             {
-                RegistryKey reg = RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
-                RegistryKey keyCreate = reg.CreateSubKey(subKey);
-
-                keyCreate.SetValue(keyName, valueText, RegistryValueKind.String);
+                using (RegistryKey reg = RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32))
+                using (RegistryKey keyCreate = reg.CreateSubKey(subKey))
+                {
+                    keyCreate.SetValue(keyName, valueText, RegistryValueKind.String);
+                }
             }
             catch (System.Exception)
             {
@@ -536,8 +539,9 @@ namespace SmiInfo
 
             try
             {
-                reg = RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
-                keyCreate = reg.CreateSubKey(subKey);
+                using (reg = RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32))
+                using (keyCreate = reg.CreateSubKey(subKey))
+                {
                 bool exist = false;
 
                 string[] valuenames = keyCreate.GetValueNames();
@@ -571,6 +575,7 @@ namespace SmiInfo
                 // Unboxing throws InvalidCastException if the value was stored as a string, a
                 // QWORD or any kind other than DWORD.
                 pDwordValue = (int)keyCreate.GetValue(valueName);
+                }
 
             }
             catch (System.Exception)
@@ -595,10 +600,11 @@ namespace SmiInfo
 
             try
             {
-                RegistryKey reg = RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
-                RegistryKey keyCreate = reg.CreateSubKey(subKey);
-
-                keyCreate.SetValue(keyName, dwordValue, RegistryValueKind.DWord);
+                using (RegistryKey reg = RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32))
+                using (RegistryKey keyCreate = reg.CreateSubKey(subKey))
+                {
+                    keyCreate.SetValue(keyName, dwordValue, RegistryValueKind.DWord);
+                }
             }
             catch (System.Exception)
             {
