@@ -37,6 +37,8 @@ namespace EasyTune
 		private List<TuningConfigData> m_phaseSrcOrg;
 		private ControlConfigDataCollection m_phaseSrc;
 
+		private bool m_applyFailed = false;
+
         public PowerControlWindowEx() : this(null)
         {
         }
@@ -68,6 +70,10 @@ namespace EasyTune
 				return;
 			}
 			btnApplyButton_Click(null, null);
+			if (m_applyFailed)
+			{
+				return;
+			}
             m_unsavedChangesRecorder.SetFlags(false, false);
 
 			if (SaveConfigurationCompleted == null)
@@ -230,6 +236,8 @@ namespace EasyTune
 			List<SaveTunningConfigData> phaseSave = new List<SaveTunningConfigData>();
 			List<SaveTunningConfigData> voltageSave = new List<SaveTunningConfigData>();
 
+			m_applyFailed = false;
+
 			try
 			{
 				foreach (ControlConfigData odata in m_frequencySrc)
@@ -274,7 +282,9 @@ namespace EasyTune
 			}
 			catch(Exception ex)
 			{
+				m_applyFailed = true;
 				Norrano.Diagnostics.DebugConsole.WriteLine(ex, EventLogEntryType.Warning);
+				Norrano.UserControls.CustomMessageBox.Show(STR_MESSAGEBOX_TITLE, ex.Message);
 			}
 
 

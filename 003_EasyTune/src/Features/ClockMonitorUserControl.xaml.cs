@@ -543,6 +543,9 @@ namespace EasyTune.Features
             bool bSuccess = false;
             try
             {
+                this.Dispatcher.ShutdownStarted -= new EventHandler(Dispatcher_ShutdownStarted);
+                this.Dispatcher.ShutdownStarted += new EventHandler(Dispatcher_ShutdownStarted);
+
                 if (this.HasLoaded == false)
                 {
                     this.HasLoaded = true;
@@ -556,9 +559,15 @@ namespace EasyTune.Features
                             {
                                 this.StartHardwareMonitorTimer();
                             }
+                            else
+                            {
+                                this.HasLoaded = false;
+                            }
                         }
-                        catch
+                        catch (Exception oInitEx)
                         {
+                            DebugConsole.WriteLine(oInitEx, System.Diagnostics.EventLogEntryType.Error);
+                            this.HasLoaded = false;
                             this.StopHardwareMonitorTimer();
                         }
                     }));
@@ -582,6 +591,7 @@ namespace EasyTune.Features
         {
             try
             {
+                this.Dispatcher.ShutdownStarted -= new EventHandler(Dispatcher_ShutdownStarted);
                 this.StopHardwareMonitorTimer();
             }
             catch (Exception ex)
