@@ -264,7 +264,7 @@ namespace Norrano.EnvironemntControl.Sensor
             int tempSel = 0;
 
             pTemperatureInputSelection = FanTemperatureInput.Unknown;
-            if (fanControlIndex >= this.ActualFanControlRegisterCount)
+            if (fanControlIndex >= this.m_fanTachometerReadingLsbRegisters.Count)
             {
                 return;
             }

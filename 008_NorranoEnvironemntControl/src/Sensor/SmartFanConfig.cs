@@ -54,12 +54,14 @@ namespace Norrano.EnvironemntControl.Sensor
             if (FilePath.Length == 0)
                 throw new System.IO.FileNotFoundException();
 
-            if (System.IO.File.Exists(FilePath))
-                System.IO.File.Delete(FilePath);
-
             try
             {
-                XmlGenerater.SerializeObjectToXML<SmartFanConfig>(pFanConfig, FilePath);
+                string tempPath = FilePath + ".tmp";
+                XmlGenerater.SerializeObjectToXML<SmartFanConfig>(pFanConfig, tempPath);
+                if (System.IO.File.Exists(FilePath))
+                    System.IO.File.Replace(tempPath, FilePath, null);
+                else
+                    System.IO.File.Move(tempPath, FilePath);
                 System.IO.FileAttributes attributes = System.IO.File.GetAttributes(FilePath);
                 if ((attributes & System.IO.FileAttributes.Hidden) != System.IO.FileAttributes.Hidden)
                     System.IO.File.SetAttributes(FilePath, System.IO.File.GetAttributes(FilePath) | System.IO.FileAttributes.Hidden);

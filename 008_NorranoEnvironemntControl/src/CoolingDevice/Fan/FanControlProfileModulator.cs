@@ -270,7 +270,7 @@ namespace Norrano.EnvironemntControl.CoolingDevice.Fan
 
             if (nConfigDataLocation == 0)
             {
-                nConfigDataLocation = (nCountOfData - 2);
+                nConfigDataLocation = Math.Max(0, (nCountOfData - 2));
             }
 
             nDutyPower = (int)fanSpeedDatas[nConfigDataLocation].PwmPercetage;

@@ -598,7 +598,10 @@ namespace Norrano.EnvironemntControl.CoolingDevice.Fan
                 m_iteMgr.Update();
                 m_iteMgr.GetTemperatureHardwareMonitorDatas(ref pTemperatureDatas);
             }
-            catch (System.Exception) { }
+            catch (System.Exception)
+            {
+                throw;
+            }
 
             try
             {
@@ -610,7 +613,10 @@ namespace Norrano.EnvironemntControl.CoolingDevice.Fan
                 m_iteMgr.Update();
                 m_iteMgr.GetFanHardwareMonitorDatas(ref pFanSpeedDatas);
             }
-            catch (System.Exception) { }
+            catch (System.Exception)
+            {
+                throw;
+            }
         }
 
         #endregion
