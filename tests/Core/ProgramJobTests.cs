@@ -46,6 +46,18 @@ namespace Tests.Core
             Assert.Equal("Enter file name for OC profile, please.\n\r", Run("etocprofile", " "));
             Assert.Equal("File not found.\n\r", Run("etocprofile", profile + ".missing"));
             Assert.EndsWith("Completed!\n\r", Run("etocprofile", profile));
+            File.WriteAllText(profile + ".bad", "not a profile");
+            Assert.EndsWith("Failed to load profile.\n\r", Run("etocprofile", profile + ".bad"));
+            string directory = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(Path.GetDirectoryName(state));
+            try
+            {
+                Assert.EndsWith("Completed!\n\r", Run("etocprofile", "profile.xml"));
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(directory);
+            }
 
             Assert.Equal(new[] { "45", "1300", "1066", "1" }, new uint[] { 2, 0x1100, 9, 0x40 }.Select(id => Value(id)));
             Assert.Equal("false", Value(0x1100, "Editable"));

@@ -26,6 +26,8 @@ namespace Tests.EnvironemntControl
                 EnvBoard.Board("0"),
                 EnvBoard.Board("0", cpu: EnvBoard.IntelCpu.Replace("0x306C3", "0x206A7")),
                 EnvBoard.Board("0", cpu: EnvBoard.AmdCpu, chipId: "87 28"),
+                EnvBoard.Board("0", "13=72 0C=00", cpu: EnvBoard.IntelCpu.Replace("0x306C3", "0x206A7")),
+                EnvBoard.Board("0xA001", "0C=30"),
             })
             {
                 TestMachine.Start(state);
@@ -40,6 +42,8 @@ namespace Tests.EnvironemntControl
                 "FanRegulatorEx True 4/5/3 255 0",
                 "FanRegulator True 4/5/3 255 0",
                 "FanRegulatorEx3 True 3/4/3 255 0",
+                "FanRegulator True 1/1/3 255 0",
+                "FanRegulatorEx2 True 4/4/3 255 A001",
             }, results);
         }
         [Fact]

@@ -64,5 +64,29 @@ namespace Tests.EnvironemntControl
                 "20-40 102 1.25 | 40-60 127 1.3 | 60-80 153 5.1",
             }, results);
         }
+
+        [Fact]
+        public void CurvesNeverPassFullSpeedAndOnePointIsEnough()
+        {
+            var modulator = new FanControlProfileModulator();
+            var modulatorEx = new FanControlProfileModulatorEx();
+            var fast = new FanSpeedDataCollection();
+            foreach (int percent in new[] { 70, 80, 90, 100, 100 })
+            {
+                fast.Add(new FanSpeedData { PwmPercetage = percent, RPM = 1000 + 10 * percent });
+            }
+            var single = new FanSpeedDataCollection { new FanSpeedData { PwmPercetage = 50, RPM = 900 } };
+            var s1 = new SmartGuardianFanConfig();
+            var s2 = new SmartGuardianFanConfig();
+            var silent = new SmartGuardianFanConfigCollection();
+            var curves = new SmartGuardianFanConfigCollection();
+
+            modulator.GetStandardModeProfile(ref fast, ref s1, ref s2);
+            modulatorEx.GetProfile(SmartFanLevels.Silent, ref fast, ref silent);
+            modulatorEx.GetProfile(SmartFanLevels.Performance, ref single, ref curves);
+            modulator.GetStandardModeProfile(ref single, ref s1, ref s1);
+
+            Assert.Equal(new[] { "255", "255 255 255", "3" }, new[] { s2.StartPWM.ToString(), string.Join(" ", silent.Select(c => c.StartPWM)), curves.Count.ToString() });
+        }
     }
 }

@@ -39,9 +39,13 @@ namespace Tests.EnvironemntControl
             var all = new HardwareMonitoredDataCollection();
             var voltages = new HardwareMonitoredDataCollection();
             var smiDatas = new HardwareMonitoredDataCollection();
+            var registerEnergy = new HardwareMonitoredDataCollection();
+            var smiEnergy = new HardwareMonitoredDataCollection();
 
             register.Initialize(HardwareMonitorSourceTypes.HwRegister, false);
             smi.Initialize(HardwareMonitorSourceTypes.SMI);
+            register.GetCurrentMonitoredData(ref registerEnergy, false);
+            smi.GetCurrentMonitoredData(ref smiEnergy, false);
             register.GetCurrentMonitoredData(ref all);
             XElement state = TestMachine.State;
             state.Element("Msr").Elements("Reg").Single(r => DeviceState.Number(r, "Index") == 0x611).SetAttributeValue("Value", "0x201000");
@@ -61,6 +65,7 @@ namespace Tests.EnvironemntControl
                 + "Temperature 0 SYSTEM=40 \u2103, Temperature 1 CPU=45 \u2103, Temperature 2 CPU=50 \u2103, " + VoltageSummary + ", "
                 + "Frequency 1001 CPU=4000 MHZ, Frequency 1002 BCLK=100 MHZ, Frequency 1003 Multipilier=40 , Frequency 1004 DDR=1600 MHZ", Summary(all));
             Assert.Equal(VoltageSummary, Summary(voltages));
+            Assert.Equal(new[] { "0 4", "0 4" }, new[] { registerEnergy, smiEnergy }.Select(d => d.Count(e => e.Type == SensorTypes.Frequency) + " " + d.Count(e => e.Type == SensorTypes.Power)));
             Assert.Equal("CPU Package 1005 W, CPU DRAM 1006 W, CPU Cores 1007 W, CPU Graphics 1008 W", string.Join(", ", energy.Select(d => d.Title + " " + d.DeviceUUID + " " + d.Unit)));
             Assert.InRange(energy[0].Value, 100f, 130f);
             Assert.Equal("Fan 1 CPU Fan=1500 RPM, Voltage 2 CPU Vcore=1.15 V, Temperature 3 System=40 \u2103, Frequency 1001 CPU=4000 MHZ, "

@@ -1,12 +1,15 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Threading;
+using System.Xml.Linq;
 using Xunit;
 
 using Microsoft.Win32;
 using Norrano.EnvironemntControl.Processor;
 using Norrano.EnvironemntControl.Processor.Amd;
 using Norrano.EnvironemntControl.Processor.Intel;
+using Norrano.NativeStructure;
 using Norrano.WinRegistry;
 
 namespace Tests.EnvironemntControl
@@ -40,6 +43,17 @@ namespace Tests.EnvironemntControl
             Assert.Equal(new[] { 65f, 65f, 65f, 65f, 70f }, cores.Concat(new[] { package }));
             Assert.Equal("CpuPackage CpuDRAM CpuCores CpuGraphics", string.Join(" ", energy.Select(e => e.Type)));
             Assert.Equal(1f / 16384, intel.EnergyUnitMultiplier);
+
+            TestMachine.Start(EnvBoard.IntelCpu + Thermal.Replace("Value='0x1000'", "Value='0xFFFFF000'"));
+            intel = new IntelCPU();
+            intel.GetEnergyConsumption(ref energy);
+            XElement state = TestMachine.State;
+            state.Element("Msr").Elements("Reg").Single(r => DeviceState.Number(r, "Index") == 0x611).SetAttributeValue("Value", "0x1000");
+            state.Save(DeviceState.FilePath);
+            Thread.Sleep(100);
+            intel.GetEnergyConsumption(ref energy);
+
+            Assert.InRange(energy.Single(e => e.Type == IntelEnergySensorTypes.CpuPackage).EnergyConsumed, 0f, 10f);
 
             TestMachine.Start(EnvBoard.AmdCpu);
             var amd = new AmdCPU();

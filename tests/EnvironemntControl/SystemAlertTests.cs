@@ -57,6 +57,11 @@ namespace Tests.EnvironemntControl
             var options = new ControlSystemAlertDataConfigCollection();
             var numbers = new ControlSystemAlertDataConfigCollectionEx();
             var fahrenheit = new ControlSystemAlertDataConfigCollectionEx();
+            var celsiusNumbers = new ControlSystemAlertDataConfigCollectionEx();
+            var volt = new SystemAlertDataConfig { Title = "Vcore", DeviceUUID = 5, Type = SensorTypes.Voltage, CurrentLimitValue = 850, Unit = "V" };
+            volt.LimitValueRange = new Norrano.EnvironemntControl.DataStructure.TuningValueRange { BaseValue = 0, MaximumValue = 1000, Increment = 10, Precision = 10 };
+            var voltages = new List<SystemAlertDataConfig> { volt };
+            var voltNumbers = new ControlSystemAlertDataConfigCollectionEx();
 
             converter.ToControlConfigData(ref stored, ref options);
             string optionText = string.Format("{0} {1} {2} {3}", options[0].Parameters.Count, options[0].CurrentIndex, options[0].Parameters[9], options[1].CurrentIndex);
@@ -66,16 +71,22 @@ namespace Tests.EnvironemntControl
             string numberText = string.Format("{0} {1} {2}", numbers[0].CurrentLimitValue, numbers[1].MaximumValue, numbers[1].IncrementValue);
             converter.ToControlConfigData(ref stored, ref fahrenheit, false);
             string fahrenheitText = string.Format("{0} {1}-{2} {3}", fahrenheit[1].CurrentLimitValue, fahrenheit[1].MinimumValue, fahrenheit[1].MaximumValue, fahrenheit[1].Unit);
+            converter.ToControlConfigData(ref stored, ref celsiusNumbers, true);
+            string celsiusText = string.Format("{0} {1}-{2} {3}", celsiusNumbers[1].CurrentLimitValue, celsiusNumbers[1].MinimumValue, celsiusNumbers[1].MaximumValue, celsiusNumbers[1].Unit);
             fahrenheit[1].CurrentLimitValue = 122;
             converter.ToSaveTunningConfigData4Temperature(ref fahrenheit, ref stored);
             float celsius = temperature.CurrentLimitValue;
             numbers[0].CurrentLimitValue = 2500;
             numbers[0].DisplayItem = false;
             converter.ToSaveTunningConfigData(ref numbers, ref stored);
+            converter.ToControlConfigData(ref voltages, ref voltNumbers);
+            converter.ToSaveTunningConfigData(ref voltNumbers, ref voltages);
 
             Assert.Equal("95 9 1500 RPM 40", optionText);
             Assert.Equal(new[] { 14, 14 }, new[] { options[0].ActiveIndex, options[0].CurrentIndex });
             Assert.Equal("104 32-212 \u2109", fahrenheitText);
+            Assert.Equal("40 0-100 \u2103", celsiusText);
+            Assert.Equal(850f, volt.CurrentLimitValue);
             Assert.Equal("2000 100 1", numberText);
             Assert.Equal(new object[] { 2500f, false, 50f }, new object[] { fan.CurrentLimitValue, fan.DisplayItem, celsius });
         }
