@@ -45,7 +45,7 @@ namespace EasyTune
 
             // For 64-bit process on 64-bit OS
             pWqlSyntax= string.Format(@"SELECT * FROM RegistryValueChangeEvent WHERE Hive='{0}' AND KeyPath='{1}' AND ValueName='{2}'",
-                    REG_WQL_HIV, REG_WQL_EASYTUNE_KEY, REG_CORE_SPEED_NAME);
+                    REG_WQL_HIV, REG_WQL_EASYTUNE_KEY_WOW64, REG_CORE_SPEED_NAME);
         }
 
         public bool IsRegisterKeyExist()

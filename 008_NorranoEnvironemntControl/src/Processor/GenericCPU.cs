@@ -287,10 +287,15 @@ namespace Norrano.EnvironemntControl.Processor
                 ManagementObjectCollection objectCollector = processorClass.GetInstances();
                 string processorIdString = null;
 
+                using (processorClass)
+                using (objectCollector)
                 foreach (ManagementObject processor in objectCollector)
                 {
-                    processorIdString = processor.Properties["ProcessorId"].Value.ToString();
-                    break;
+                    using (processor)
+                    {
+                        processorIdString = processor.Properties["ProcessorId"].Value.ToString();
+                        break;
+                    }
                 }
 
                 {
