@@ -145,7 +145,7 @@ namespace Norrano.EnvironemntControl.HwMonitor
         {
             try
             {
-                this.m_allDataCollection = null;
+                this.m_allDataCollection = new HardwareMonitoredDataCollection();
                 this.m_voltageDetector = null;
                 this.Supported = false;
                 this.FanCount = 0;

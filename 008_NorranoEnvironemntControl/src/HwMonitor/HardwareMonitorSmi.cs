@@ -289,7 +289,7 @@ namespace Norrano.EnvironemntControl.HwMonitor
             #endregion
 
             #region Frequency Datas
-            if (bFrequencyDatas == false)
+            if (bFrequencyDatas == false && bProcessorEnergyDatas == false)
             {
                 return;
             }
@@ -298,7 +298,10 @@ namespace Norrano.EnvironemntControl.HwMonitor
             {
                 HardwareMonitoredDataCollection tmpData = new HardwareMonitoredDataCollection();
 
-                this.RetrieveCurrentFrequency(ref tmpData);
+                if (bFrequencyDatas)
+                {
+                    this.RetrieveCurrentFrequency(ref tmpData);
+                }
 
                 foreach (HardwareMonitoredData data in tmpData)
                 {

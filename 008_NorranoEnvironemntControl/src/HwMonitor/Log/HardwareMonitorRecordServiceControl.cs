@@ -131,10 +131,13 @@ namespace Norrano.EnvironemntControl.HwMonitor.Log
                 return;
             }
             this.m_serviceMgr.Continue();
-            while (this.m_serviceMgr.Status == ServiceControllerStatus.Paused)
+            int waited = 0;
+            while (this.m_serviceMgr.Status == ServiceControllerStatus.Paused
+                   && waited < VAL_TIMEOUT_WAIT_FOR_STATUS)
             {
                 Thread.Sleep(1000);
                 this.m_serviceMgr.Refresh();
+                waited++;
             }
 
             Console.WriteLine("Status = {0}", this.m_serviceMgr.Status);

@@ -132,10 +132,13 @@ namespace Norrano.EnvironemntControl.HwMonitor.Log
                     return;
                 }
 
-                // The watcher is stopped before the delegate is removed, whichever delegate is
-                // passed in.
-                TerminateNotification();
+                // The watcher is stopped only when no handler remains, so a later add starts it
+                // again.
                 m_intervalChanged -= value;
+                if (m_intervalChanged == null)
+                {
+                    TerminateNotification();
+                }
             }
         }
 
