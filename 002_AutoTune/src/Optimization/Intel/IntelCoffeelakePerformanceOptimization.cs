@@ -34,11 +34,11 @@ namespace AutoTune.Optimization.Intel
             UInt32 tCoreCount = 0;
             UInt32 tThreadCount = 0;
 
-            ProcessorInterpretor.GetCoreThreadCount(out tThreadCount, out tCoreCount);
-            CoreCount = tThreadCount;
-            ThreadCount = tCoreCount;
+            ProcessorInterpretor.GetCoreThreadCount(out tCoreCount, out tThreadCount);
+            CoreCount = tCoreCount;
+            ThreadCount = tThreadCount;
 
-            if (tThreadCount >= 6)
+            if (tCoreCount >= 6)
             {
                 // Thermal 99~85℃
                 MaximumTemperature = 99;
@@ -81,9 +81,9 @@ namespace AutoTune.Optimization.Intel
         public override bool SetRatio(uint newRatio)
         {
             bool tSucceed = false;
-            bool tSucceedSaveData = false;
+            bool tNeedReboot = false;
             bool tSettingNotSupported = false;
-            double tAdjustRatioRatio = 0.0;
+            double tVoltageOffset = 0.0;
 
             int i = 0;
 
@@ -109,8 +109,8 @@ namespace AutoTune.Optimization.Intel
             tCoreDataCol = new List<TuningConfigData>();
             tSaveCoreDataCol = new List<SaveTunningConfigData>();
 
-            List<TuningConfigData> tRatioCustomizedCol = new List<TuningConfigData>();
-            List<SaveTunningConfigData> tRatioSaveCustomizedCol = new List<SaveTunningConfigData>();
+            List<TuningConfigData> tVoltageCol = new List<TuningConfigData>();
+            List<SaveTunningConfigData> tVoltageSaveCol = new List<SaveTunningConfigData>();
 
             List<TuningConfigData> tCoffeelaketCol = new List<TuningConfigData>();
             List<SaveTunningConfigData> tCoffeelakeSaveCol = new List<SaveTunningConfigData>();
@@ -165,14 +165,14 @@ namespace AutoTune.Optimization.Intel
                 //1.30V(45+5)+VID Ratio (all core); 31
                 if (newRatio > DefaultRatio + 2)
                 {
-                    tAdjustRatioRatio = (newRatio - DefaultRatio - 2) * 0.01;
+                    tVoltageOffset = (newRatio - DefaultRatio - 2) * 0.01;
                 }
 
-                m_overclockAdvancedMgr.GetData(OverClockControlTypes.AdvanceVoltage, ref tRatioCustomizedCol);
+                m_overclockAdvancedMgr.GetData(OverClockControlTypes.AdvanceVoltage, ref tVoltageCol);
                 if (m_bFirstInitial == false)
                 {
                     // 解除 CPU Native Mode Offset 數值 = 0。
-                    foreach(var iAODCol in tRatioCustomizedCol)
+                    foreach(var iAODCol in tVoltageCol)
                     {
                         if (iAODCol.ApplicationId != (uint)AdvanceControlIDs.CPUOverVcore &&
                             iAODCol.ApplicationId != (uint)AdvanceControlIDs.CPUOverVID)
@@ -187,15 +187,15 @@ namespace AutoTune.Optimization.Intel
                         iAODCol.CurrentValue = iAODCol.DefaultValue;
                     }
 
-                    tDataConverter.ToSaveTunningConfigData(ref tRatioCustomizedCol, ref tRatioSaveCustomizedCol);
-                    if (tRatioSaveCustomizedCol.Count != 0)
+                    tDataConverter.ToSaveTunningConfigData(ref tVoltageCol, ref tVoltageSaveCol);
+                    if (tVoltageSaveCol.Count != 0)
                     {
-                        m_overclockAdvancedMgr.SetData(OverClockControlTypes.AdvanceVoltage, ref tRatioSaveCustomizedCol, out tSucceedSaveData);
+                        m_overclockAdvancedMgr.SetData(OverClockControlTypes.AdvanceVoltage, ref tVoltageSaveCol, out tNeedReboot);
                     }
                     System.Threading.Thread.Sleep(200);
 
                     // 解除 Vring Offset 數值。
-                    foreach (var iAODCol in tRatioCustomizedCol)
+                    foreach (var iAODCol in tVoltageCol)
                     {
                         if (iAODCol.ApplicationId != (uint)AdvanceControlIDs.VRingOffset)
                         {
@@ -204,10 +204,10 @@ namespace AutoTune.Optimization.Intel
                         iAODCol.CurrentValue = iAODCol.DefaultValue;
                     }
 
-                    tDataConverter.ToSaveTunningConfigData(ref tRatioCustomizedCol, ref tRatioSaveCustomizedCol);
-                    if (tRatioSaveCustomizedCol.Count != 0)
+                    tDataConverter.ToSaveTunningConfigData(ref tVoltageCol, ref tVoltageSaveCol);
+                    if (tVoltageSaveCol.Count != 0)
                     {
-                        m_overclockAdvancedMgr.SetData(OverClockControlTypes.AdvanceVoltage, ref tRatioSaveCustomizedCol, out tSucceedSaveData);
+                        m_overclockAdvancedMgr.SetData(OverClockControlTypes.AdvanceVoltage, ref tVoltageSaveCol, out tNeedReboot);
                     }
                     System.Threading.Thread.Sleep(200);
 
@@ -215,10 +215,10 @@ namespace AutoTune.Optimization.Intel
                 }
 
                 // 因為847~991提升Turbo Boost頻率的原故,vcore的ic會出問題, 所以需要microcode內部off set來因應。
-                m_overclockAdvancedMgr.GetData(OverClockControlTypes.AdvanceVoltage, ref tRatioCustomizedCol);
+                m_overclockAdvancedMgr.GetData(OverClockControlTypes.AdvanceVoltage, ref tVoltageCol);
 
                 //1.25~1.29+VID Ratio(curve mode)
-                foreach(var iACCol in tRatioCustomizedCol)
+                foreach(var iACCol in tVoltageCol)
                 {
                     if (iACCol.ApplicationId == (uint)AdvanceControlIDs.VRingOffset)
                     {
@@ -245,7 +245,7 @@ namespace AutoTune.Optimization.Intel
                         }
                         else
                         {
-                            iACCol.CurrentValue = (uint)((1.30 + tAdjustRatioRatio) * iACCol.ValueRanges[0].Precision);
+                            iACCol.CurrentValue = (uint)((1.30 + tVoltageOffset) * iACCol.ValueRanges[0].Precision);
                         }
 
                         if (iACCol.CurrentValue > (uint)(1.35 * iACCol.ValueRanges[0].Precision))
@@ -258,10 +258,10 @@ namespace AutoTune.Optimization.Intel
                     }
                 }
 
-                tDataConverter.ToSaveTunningConfigData(ref tRatioCustomizedCol, ref tRatioSaveCustomizedCol);
-                if (tRatioSaveCustomizedCol.Count != 0 && CoreCount <= 6)
+                tDataConverter.ToSaveTunningConfigData(ref tVoltageCol, ref tVoltageSaveCol);
+                if (tVoltageSaveCol.Count != 0 && CoreCount <= 6)
                 {
-                    m_overclockAdvancedMgr.SetData(OverClockControlTypes.AdvanceVoltage, ref tRatioSaveCustomizedCol, out tSucceedSaveData);
+                    m_overclockAdvancedMgr.SetData(OverClockControlTypes.AdvanceVoltage, ref tVoltageSaveCol, out tNeedReboot);
                 }
                 System.Threading.Thread.Sleep(500);
 
@@ -294,7 +294,7 @@ namespace AutoTune.Optimization.Intel
                     return tSucceed;
                 }
 
-                m_overclockAdvancedMgr.SetData(OverClockControlTypes.AdvanceCore, ref tSaveCoreDataCol, out tSucceedSaveData);
+                m_overclockAdvancedMgr.SetData(OverClockControlTypes.AdvanceCore, ref tSaveCoreDataCol, out tNeedReboot);
                 tSucceed = true;
 
             }
