@@ -55,7 +55,7 @@ namespace EasyTune.Features.CustomUserControls
 
         public static readonly DependencyProperty IsSelectedProperty = DependencyProperty.Register("IsSelected", typeof(bool),
                                                                                               typeof(SmartBoostToggleButton),
-                                                             new UIPropertyMetadata((bool)false));
+                                                             new UIPropertyMetadata(false));
 
         public bool IsSelected
         {
@@ -423,21 +423,21 @@ namespace EasyTune.Features.CustomUserControls
         {
             #region *************** New + Default Frequency String ***************
 
-            string newGPUTitle = string.Empty;
+            string newGPUFrequency = string.Empty;
 
             if (!string.IsNullOrEmpty(newFrequency))
             {
-                newGPUTitle = newFrequency;
+                newGPUFrequency = newFrequency;
             }
             else
             {
-                newGPUTitle = STR_EMPTY_FREQUENCY;
+                newGPUFrequency = STR_EMPTY_FREQUENCY;
             }
 
             #endregion /// *************** New + Default Frequency String ***************
 
 
-            graphicsCardFrequencyTextBlock.Text = newGPUTitle;
+            graphicsCardFrequencyTextBlock.Text = newGPUFrequency;
 
             // Check GPU group
             ShowGraphicsCardStackPanel();
@@ -447,21 +447,21 @@ namespace EasyTune.Features.CustomUserControls
         {
             #region *************** New + Default Title String ***************
 
-            string newGPUFrequency = string.Empty;
+            string newGPUTitle = string.Empty;
 
             if (!string.IsNullOrEmpty(newGraphicsCardTitle))
             {
-                newGPUFrequency = newGraphicsCardTitle;
+                newGPUTitle = newGraphicsCardTitle;
             }
             else
             {
-                newGPUFrequency = STR_TITLE_GPU;
+                newGPUTitle = STR_TITLE_GPU;
             }
 
             #endregion /// *************** New + Default Title String ***************
 
 
-            graphicsCardTitleTextBlock.Text = newGPUFrequency;
+            graphicsCardTitleTextBlock.Text = newGPUTitle;
         }
 
         private void ChangeGraphicsCardMemoryFrequency4ControlObjects(string newFrequency)
