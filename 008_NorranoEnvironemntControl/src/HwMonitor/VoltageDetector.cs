@@ -367,9 +367,9 @@ namespace Norrano.EnvironemntControl.HwMonitor
         //==================================================================================================================
         private void AdjustVoltageHardwareMonitorDatas(ref List<Single> pVoltageDatas)
         {
-            Single value12Ratio = 1.649f;
-            Single value5Ratio = 6.0f;
-            Single value3Ratio = 2.5f;
+            Single value3Ratio = 1.649f;
+            Single value12Ratio = 6.0f;
+            Single value5Ratio = 2.5f;
             Single voltageResult = 0;
             Single rawVoltage = 0;
             Single rawVoltage4Ratio = 0;
@@ -393,15 +393,15 @@ namespace Norrano.EnvironemntControl.HwMonitor
                 switch (i)
                 {
                     case 1:
-                        rawVoltage4Ratio = rawVoltage * value12Ratio;
+                        rawVoltage4Ratio = rawVoltage * value3Ratio;
                         break;
 
                     case 2:
-                        rawVoltage4Ratio = rawVoltage * value5Ratio;
+                        rawVoltage4Ratio = rawVoltage * value12Ratio;
                         break;
 
                     case 3:
-                        rawVoltage4Ratio = rawVoltage * value3Ratio;
+                        rawVoltage4Ratio = rawVoltage * value5Ratio;
                         break;
 
                     default:
@@ -429,7 +429,7 @@ namespace Norrano.EnvironemntControl.HwMonitor
         //==================================================================================================================
         private void AdjustVoltageHardwareMonitorDatas4MHID_A003(ref List<Single> pVoltageDatas)
         {
-            Single currentVoltageRatio = 6.0f;
+            Single value12Ratio = 6.0f;
             Single value5Ratio = 2.5f;
             Single rawVoltage4Ratio = 0;
             Single currentResult = 0;
@@ -459,7 +459,7 @@ namespace Norrano.EnvironemntControl.HwMonitor
                         break;
 
                     case 2:
-                        rawVoltage4Ratio = currentVoltage * currentVoltageRatio;
+                        rawVoltage4Ratio = currentVoltage * value12Ratio;
                         break;
 
                     case 3:
