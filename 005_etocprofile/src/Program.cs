@@ -86,12 +86,12 @@ namespace etocprofile
 
             bTuning = false;
 
-            tuningDataConvert.ToSaveTunningConfigData(ref listAWP, ref saveHardwareMonitor);
-            tuningDataConvert.ToSaveTunningConfigData(ref listHardwareMonitor, ref saveCPUVolt);
-            tuningDataConvert.ToSaveTunningConfigData(ref listCPUVolt, ref saveMemVolt);
-            tuningDataConvert.ToSaveTunningConfigData(ref listMemVolt, ref saveAWP);
+            tuningDataConvert.ToSaveTunningConfigData(ref listAWP, ref saveAWP);
+            tuningDataConvert.ToSaveTunningConfigData(ref listHardwareMonitor, ref saveHardwareMonitor);
+            tuningDataConvert.ToSaveTunningConfigData(ref listCPUVolt, ref saveCPUVolt);
+            tuningDataConvert.ToSaveTunningConfigData(ref listMemVolt, ref saveMemVolt);
 
-            overclockAdvCtrl.SetData(ref saveHardwareMonitor, ref saveCPUVolt, ref saveMemVolt, ref saveAWP, ref bTuning);
+            overclockAdvCtrl.SetData(ref saveAWP, ref saveHardwareMonitor, ref saveCPUVolt, ref saveMemVolt, ref bTuning);
 
             Console.Write("Completed!\n\r");
         }
