@@ -128,8 +128,8 @@ namespace EasyTune.Features
                 this.InitExternalGpuObjects(out m_graphicsCardControlMgr, out m_nvidiaGeForceGraphicsMgr, out m_amdRadeonGraphicsMgr);
 
                 ProcessorVendors _processorVendor;
-                uint _procesorManufacture;
-                ProcessorInterpretor.GetManuature(out _processorVendor, out _procesorManufacture);
+                uint _processorSignature;
+                ProcessorInterpretor.GetManuature(out _processorVendor, out _processorSignature);
                 this.ProcessorVendor = _processorVendor;
 
             }

@@ -226,10 +226,10 @@ namespace EasyTune.Features.CustomUserControls
         /// from the old one, so it does not run for the default Clock.
         /// </summary>
         private static void OnCategoryChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args) {
-            HardwareComponentEmphasisSummaryUserControl dropDownMenu;
+            HardwareComponentEmphasisSummaryUserControl control;
 
-            dropDownMenu = obj as HardwareComponentEmphasisSummaryUserControl;
-            if (dropDownMenu == null) {
+            control = obj as HardwareComponentEmphasisSummaryUserControl;
+            if (control == null) {
                 return;
             }
 
@@ -240,7 +240,7 @@ namespace EasyTune.Features.CustomUserControls
                 // has already been stored by then, so the property keeps its new value even if the
                 // icon did not change.
                 newCategory = (HardwareComponentEmphasisCategories)args.NewValue;
-                dropDownMenu.ChangeCategory4ControlObjects(newCategory);
+                control.ChangeCategory4ControlObjects(newCategory);
             }
             catch {
             }

@@ -457,17 +457,17 @@ namespace EasyTune.Features.CustomUserControls
 
             try
             {
-                List<string> excelFileNames = new List<string>();
-                RetrieveFileNameTags(newFilePath, "*.xml", SearchOption.AllDirectories, ref excelFileNames);
+                List<string> fileNameTags = new List<string>();
+                RetrieveFileNameTags(newFilePath, "*.xml", SearchOption.AllDirectories, ref fileNameTags);
 
-                if (excelFileNames.Count == 0)
+                if (fileNameTags.Count == 0)
                 {
                     return;
                 }
 
-                foreach (string excelFileName in excelFileNames)
+                foreach (string fileNameTag in fileNameTags)
                 {
-                    exportFileComboBox.Items.Add(excelFileName);
+                    exportFileComboBox.Items.Add(fileNameTag);
                 }
 
                 // Enable control
