@@ -413,7 +413,7 @@ namespace Norrano.EnvironemntControl.HwMonitor
         protected void RetrieveCurrentEnergy4Intel(ref HardwareMonitoredDataCollection pHwMonitoredDatas)
         {
             string strTitle = string.Empty;
-            HardwareMonitorCustomDeviceUUID csstomDeviceUUID = HardwareMonitorCustomDeviceUUID.None;
+            HardwareMonitorCustomDeviceUUID customDeviceUUID = HardwareMonitorCustomDeviceUUID.None;
             if (null == pHwMonitoredDatas)
             {
                 return;
@@ -440,15 +440,15 @@ namespace Norrano.EnvironemntControl.HwMonitor
                     m_intelCpuInfo.GetTitle(item.Type, ref strTitle);
                     if (!string.IsNullOrEmpty(strTitle))
                     {
-                        RetrieveCustomDeviceUUID(item.Type, ref csstomDeviceUUID);
-                        if (csstomDeviceUUID == HardwareMonitorCustomDeviceUUID.None)
+                        RetrieveCustomDeviceUUID(item.Type, ref customDeviceUUID);
+                        if (customDeviceUUID == HardwareMonitorCustomDeviceUUID.None)
                         {
                             continue;
                         }
 
                         HardwareMonitoredData hwMonitoredData = new HardwareMonitoredData();
                         hwMonitoredData.Title = strTitle;
-                        hwMonitoredData.DeviceUUID = (ushort)csstomDeviceUUID;
+                        hwMonitoredData.DeviceUUID = (ushort)customDeviceUUID;
                         hwMonitoredData.DisplayItem = true;
                         hwMonitoredData.DetectionTime = item.DetectTime;
                         hwMonitoredData.Type = SensorTypes.Power;

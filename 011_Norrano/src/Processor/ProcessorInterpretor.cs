@@ -53,7 +53,6 @@ namespace Norrano.Processor
                 managementObjectCol = managementClass.GetInstances();
                 
                 string processorId = string.Empty;
-                string processuerSignature = string.Empty;
                 string strVendor = string.Empty;
                 string strNumberOfCores = string.Empty;
                 string strNumberOfLogicalProcessors = string.Empty;

@@ -98,21 +98,21 @@ namespace Norrano.EnvironemntControl.HwMonitor.Log
             // Today's key is built the same way as the keys above so the duplicate check can
             // match. It points at the name today's log would have, whether or not that file exists
             // yet.
-            string currenDateStringt = TranslateToDateString(DateTime.Now);
-            string currentRcordFileName = LogFile.RetrieveFileName(DateTime.Now);
+            string currentDateString = TranslateToDateString(DateTime.Now);
+            string currentRecordFileName = LogFile.RetrieveFileName(DateTime.Now);
 
-            if (currenDateStringt.Length == 0)
+            if (currentDateString.Length == 0)
             {
                 return;
             }
             
             string duplicate;
-            if (pNewFileArray.TryGetValue(currenDateStringt, out duplicate) == true)
+            if (pNewFileArray.TryGetValue(currentDateString, out duplicate) == true)
             {
                 return;
             }
 
-            pNewFileArray.Add(currenDateStringt, currentRcordFileName);
+            pNewFileArray.Add(currentDateString, currentRecordFileName);
         }
 
         /// <summary>

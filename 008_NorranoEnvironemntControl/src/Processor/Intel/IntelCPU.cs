@@ -72,7 +72,7 @@ namespace Norrano.EnvironemntControl.Processor.Intel
 
         public void GetCoreTemperature(ref List<float> pCoreTemperatures)
         {
-            ulong perfomanceControl = 0;
+            ulong thermStatus = 0;
             List<float> pTccActivationTemperatures;
             float pTccActivationTemperature = 0;
             float pTempValue = 0;
@@ -87,15 +87,15 @@ namespace Norrano.EnvironemntControl.Processor.Intel
             RetriveTccActivationTemperatureFromMSR(ref pTccActivationTemperatures);
             for (int iCount = 0; iCount < this.CoreCount; iCount++)
             {
-                MsrModule.ReadMSR(MSR_IA32_THERM_STATUS, out perfomanceControl, iCount);
-                if ((perfomanceControl & 0x80000000) == 0)
+                MsrModule.ReadMSR(MSR_IA32_THERM_STATUS, out thermStatus, iCount);
+                if ((thermStatus & 0x80000000) == 0)
                 {
                     pCoreTemperatures.Add(0);
                     continue;
                 }
 
                 pTccActivationTemperature = pTccActivationTemperatures[iCount];
-                pTempValue = (float)((perfomanceControl & 0x7F0000) >> 16);
+                pTempValue = (float)((thermStatus & 0x7F0000) >> 16);
 
                 pTempValue = (pTccActivationTemperature -pTempValue);
 
@@ -106,7 +106,7 @@ namespace Norrano.EnvironemntControl.Processor.Intel
 
         public void GetPackageTemperature(ref float pPackageTemperature)
         {
-            ulong perfomanceControl = 0;
+            ulong thermStatus = 0;
             float pTccActivationTemperature = 0;
             float pTempValue = 0;
 
@@ -114,13 +114,13 @@ namespace Norrano.EnvironemntControl.Processor.Intel
 
             RetriveTccActivationTemperatureFromMSR(ref pTccActivationTemperature);
 
-            MsrModule.ReadMSR(MSR_IA32_PACKAGE_THERM_STATUS, out perfomanceControl, 0);
-            if ((perfomanceControl & 0x80000000) == 0)
+            MsrModule.ReadMSR(MSR_IA32_PACKAGE_THERM_STATUS, out thermStatus, 0);
+            if ((thermStatus & 0x80000000) == 0)
             {
                 return;
             }
 
-            pTempValue = (float)((perfomanceControl & 0x7F0000) >> 16);
+            pTempValue = (float)((thermStatus & 0x7F0000) >> 16);
 
             pPackageTemperature = (pTccActivationTemperature - pTempValue);
         }
