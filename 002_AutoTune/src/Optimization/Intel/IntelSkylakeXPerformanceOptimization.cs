@@ -5,6 +5,7 @@ using Norrano.EasyTune.Common.Overclock;
 using Norrano.EasyTune.Common.Overclock.Voltage;
 using Norrano.Engine.EasyTune.Overclock;
 using Norrano.Engine.EasyTune.Misc;
+using Norrano.OverClock;
 
 
 namespace AutoTune.Optimization.Intel
@@ -176,9 +177,9 @@ namespace AutoTune.Optimization.Intel
 
                     foreach (var item in pCurrentVoltageDatas)
                     {
-                        // Id 4352 is set to 1.25 V plus the offset; the cast truncates. Only the
+                        // The VCore item is set to 1.25 V plus the offset; the cast truncates. Only the
                         // first match is changed.
-                        if (item.ApplicationId == 4352)
+                        if (item.ApplicationId == (uint)TuningAppId.App_Voltage_CPUVCoreVoltage)
                         {
                             if (item.ActiveValue > item.ValueRanges[0].MaximumValue)
                             {

@@ -410,7 +410,7 @@ namespace EasyTune.Features.CustomUserControls
                         SolidColorBrush(
                         GuiSkinInfoConverter.ToColor(
                             newGuiAccentColor,
-                            (byte)102));
+                            102));
                     break;
                 default:
                     this.mainMenuGridBorder.Background = new SolidColorBrush(Colors.Transparent);
@@ -472,7 +472,7 @@ namespace EasyTune.Features.CustomUserControls
                     borderBrush = new SolidColorBrush(
                         GuiSkinInfoConverter.ToMenuBorderColor(
                             newGuiAccentColor,
-                            (byte)255));
+                            255));
 
                     borderThickness = new Thickness(0.0d, 0.0d, 0.0d, 6.0d);
 
