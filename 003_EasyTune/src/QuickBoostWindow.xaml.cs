@@ -328,11 +328,11 @@ namespace EasyTune
                     List<SaveTunningConfigData> oPTFreqs = new List<SaveTunningConfigData>();
                     List<SaveTunningConfigData> oPTGraps = new List<SaveTunningConfigData>();
                     List<SaveTunningConfigData> oPTVolts = new List<SaveTunningConfigData>();
-                    TuningConfigDataConverter TuningConfigDataReader = new TuningConfigDataConverter();
-                    TuningConfigDataReader.ToSaveTunningConfigData(ref m_ptCores, ref oPTCores);
-                    TuningConfigDataReader.ToSaveTunningConfigData(ref m_ptFreqs, ref oPTFreqs);
-                    TuningConfigDataReader.ToSaveTunningConfigData(ref m_ptGraps, ref oPTGraps);
-                    TuningConfigDataReader.ToSaveTunningConfigData(ref m_ptVolts, ref oPTVolts);
+                    TuningConfigDataConverter converter = new TuningConfigDataConverter();
+                    converter.ToSaveTunningConfigData(ref m_ptCores, ref oPTCores);
+                    converter.ToSaveTunningConfigData(ref m_ptFreqs, ref oPTFreqs);
+                    converter.ToSaveTunningConfigData(ref m_ptGraps, ref oPTGraps);
+                    converter.ToSaveTunningConfigData(ref m_ptVolts, ref oPTVolts);
                     m_overclockMgr.WriteDataToProfile(m_profileIndex, ref oPTCores, ref oPTFreqs, ref oPTGraps, ref oPTVolts);
                 }
 
@@ -433,11 +433,11 @@ namespace EasyTune
                 List<SaveTunningConfigData> oPTFreqs = new List<SaveTunningConfigData>();
                 List<SaveTunningConfigData> oPTGraps = new List<SaveTunningConfigData>();
                 List<SaveTunningConfigData> oPTVolts = new List<SaveTunningConfigData>();
-                TuningConfigDataConverter TuningConfigDataReader = new TuningConfigDataConverter();
-                TuningConfigDataReader.ToSaveTunningConfigData(ref m_ptCores, ref oPTCores);
-                TuningConfigDataReader.ToSaveTunningConfigData(ref m_ptFreqs, ref oPTFreqs);
-                TuningConfigDataReader.ToSaveTunningConfigData(ref m_ptGraps, ref oPTGraps);
-                TuningConfigDataReader.ToSaveTunningConfigData(ref m_ptVolts, ref oPTVolts);
+                TuningConfigDataConverter converter = new TuningConfigDataConverter();
+                converter.ToSaveTunningConfigData(ref m_ptCores, ref oPTCores);
+                converter.ToSaveTunningConfigData(ref m_ptFreqs, ref oPTFreqs);
+                converter.ToSaveTunningConfigData(ref m_ptGraps, ref oPTGraps);
+                converter.ToSaveTunningConfigData(ref m_ptVolts, ref oPTVolts);
                 m_overclockMgr.SetSaving(EnergySavingMode, m_ptCores.Count);
                 m_overclockMgr.WriteDataToProfile(m_profileIndex, ref oPTCores, ref oPTFreqs, ref oPTGraps, ref oPTVolts);
                 oRegQuickBoost.SetCurrentLevel(QuickBoostLevels.BOOST_LEVEL_1);

@@ -100,11 +100,11 @@ namespace AutoTune.Features
             // tick; a fractional Duration would never hit zero.
             if (this.SecondsLeft == 0)
             {
-                DispatcherTimer m_dispatcherTimer = sender as DispatcherTimer;
+                DispatcherTimer timer = sender as DispatcherTimer;
 
-                if (m_dispatcherTimer != null)
+                if (timer != null)
                 {
-                    m_dispatcherTimer.Stop();
+                    timer.Stop();
                 }
 
                 // Queued rather than called directly so the handler runs after this tick returns,

@@ -255,28 +255,28 @@ namespace EasyTune.Features
 
         /// <summary>
         /// Returns true when every item in all three groups has CurrentIndex equal to DefaultIndex,
-        /// or when any collection is null. The local flag means "found a difference", so each
-        /// return negates it. Example: one voltage item at index 2 with default 1 sets the flag and
-        /// the method returns false without checking phase.
+        /// or when any collection is null; each return negates the changed flag. Example: one
+        /// voltage item at index 2 with default 1 sets the flag and the method returns false
+        /// without checking phase.
         /// </summary>
         private bool CheckDefaultConfiguration()
         {
-            bool isDefault = false;
+            bool isChanged = false;
 
             // A missing collection is reported as being at default.
             if (m_frequencySrc == null)
             {
-                return !isDefault;
+                return !isChanged;
             }
 
             if (m_voltageSrc == null)
             {
-                return !isDefault;
+                return !isChanged;
             }
 
             if (m_phaseSrc == null)
             {
-                return !isDefault;
+                return !isChanged;
             }
 
             //Frequency
@@ -284,14 +284,14 @@ namespace EasyTune.Features
             {
                 if (data.CurrentIndex != data.DefaultIndex)
                 {
-                    isDefault = true;
+                    isChanged = true;
                     break;
                 }
             }
 
-            if (isDefault)
+            if (isChanged)
             {
-                return !isDefault;
+                return !isChanged;
             }
 
             //Voltage
@@ -299,14 +299,14 @@ namespace EasyTune.Features
             {
                 if (data.CurrentIndex != data.DefaultIndex)
                 {
-                    isDefault = true;
+                    isChanged = true;
                     break;
                 }
             }
 
-            if (isDefault)
+            if (isChanged)
             {
-                return !isDefault;
+                return !isChanged;
             }
 
             //Phase
@@ -314,12 +314,12 @@ namespace EasyTune.Features
             {
                 if (data.CurrentIndex != data.DefaultIndex)
                 {
-                    isDefault = true;
+                    isChanged = true;
                     break;
                 }
             }
 
-            return !isDefault;
+            return !isChanged;
         }
 
 
