@@ -58,10 +58,10 @@ namespace EasyTune.Features.CustomUserControls
 
         private void OnItemsSourceChanged(IEnumerable oldValue, IEnumerable newValue)
         {
-            INotifyCollectionChanged notifySource = oldValue as INotifyCollectionChanged;
-            if (notifySource != null)
+            INotifyCollectionChanged notifyOldValue = oldValue as INotifyCollectionChanged;
+            if (notifyOldValue != null)
             {
-                notifySource.CollectionChanged -= newValueINotifyCollectionChanged_CollectionChanged;
+                notifyOldValue.CollectionChanged -= newValueINotifyCollectionChanged_CollectionChanged;
             }
 
             INotifyCollectionChanged notifyNewValue = newValue as INotifyCollectionChanged;
@@ -140,8 +140,8 @@ namespace EasyTune.Features.CustomUserControls
 
         private static void OnCategoryChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
-            HardwareComponentAllSummaryUserControl controlCategory = obj as HardwareComponentAllSummaryUserControl;
-            if (controlCategory == null)
+            HardwareComponentAllSummaryUserControl control = obj as HardwareComponentAllSummaryUserControl;
+            if (control == null)
             {
                 return;
             }
@@ -149,7 +149,7 @@ namespace EasyTune.Features.CustomUserControls
             {
                 HardwareComponentEmphasisCategories newCategory = HardwareComponentEmphasisCategories.Clock;
                 newCategory = (HardwareComponentEmphasisCategories)args.NewValue;
-                controlCategory.ChangeCategory4ControlObjects(newCategory);
+                control.ChangeCategory4ControlObjects(newCategory);
             }
             catch
             {
