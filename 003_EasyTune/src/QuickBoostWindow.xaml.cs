@@ -194,22 +194,6 @@ namespace EasyTune
             EnableQuickBoostHintControl(QuickBoostLevels.BOOST_LEVEL_ALL, bIsQuickBoostEnable);
             if (bIsQuickBoostEnable)
             {
-                try
-                {
-                    if (m_overclockMgr == null)
-                    {
-                        m_overclockMgr = new OverclockAdvancedControl();
-                    }
-
-                    if (m_quickBoostMgr == null)
-                    {
-                        m_quickBoostMgr = new QuickBoostControl(m_overclockMgr);
-                    }
-                }
-                catch (Exception ex)
-                {
-                    DebugConsole.WriteLine(ex, System.Diagnostics.EventLogEntryType.Warning);
-                }
                 oRegQuickBoost.GetFrequency(QuickBoostLevels.BOOST_LEVEL_ALL, out strQuickBoostFrequency);
                 UpdateQuickBoostHintControl(QuickBoostLevels.BOOST_LEVEL_ALL, strQuickBoostFrequency);
             }
