@@ -26,7 +26,7 @@ namespace Tests.EnvironemntControl
         [Fact]
         public void OCPanelAttributesRoundTripAndValuesCompare()
         {
-            uint attribute;
+            uint attribute, updated;
             bool readOnly, refresh30, refresh31;
             OCPanelControlType type;
             float value;
@@ -36,8 +36,10 @@ namespace Tests.EnvironemntControl
             OCPanelConvert.ToAttribute(true, OCPanelControlType.Voltage, false, true, out attribute);
             OCPanelConvert.ToType(attribute, out readOnly, out type, out refresh30, out refresh31);
             OCPanelConvert.ToCurrentValue(vcore, out value);
+            OCPanelConvert.ToAttribute(attribute, true, OCPanelControlType.Others, false, true, out updated);
 
             Assert.Equal(0x80000005u, attribute);
+            Assert.Equal(0x80000009u, updated);
             Assert.Equal("True Voltage False True", string.Join(" ", readOnly, type, refresh30, refresh31));
             Assert.Equal(1.25f, value);
             Assert.Equal(new[] { 1, -1, 1, 0 }, new[] { vcore.CompareTo(lower), lower.CompareTo(vcore), vcore.CompareToValueRange(vcore), lower.CompareToValueRange(vcore) });

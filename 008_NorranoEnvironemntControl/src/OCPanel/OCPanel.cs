@@ -248,7 +248,7 @@ namespace Norrano.EnvironemntControl.OCPanel
             typeValue++;
             bitMaskAttribute = source << typeValue;
             result = bitMaskAttribute;
-            result = sourceAttribute;
+            result = (sourceAttribute & ~(UInt32)0x0E) | bitMaskAttribute;
 
             if (bReadOnly)
                 result = Norrano.Utilities.BitWiseHelper.BitSet(result, 0);
