@@ -57,10 +57,10 @@ namespace Tests.EnvironemntControl
 
             TestMachine.Start(EnvBoard.AmdCpu);
             var amd = new AmdCPU();
-            string amdName;
-            new RegistryKeyHandle().ReadStringValue(RegistryHive.LocalMachine, @"SOFTWARE\Norrano\EasyTune", "CPU_NAME", out amdName);
+            string amdSocket;
+            new RegistryKeyHandle().ReadStringValue(RegistryHive.LocalMachine, @"SOFTWARE\Norrano\EasyTune", "CPU_SOCKET", out amdSocket);
 
-            Assert.Equal("AMD Zambezi AM3Plus AM3Plus", string.Join(" ", amd.Vendor, amd.DieCodeName, amd.SocketType, amdName));
+            Assert.Equal("AMD Zambezi AM3Plus AM3Plus", string.Join(" ", amd.Vendor, amd.DieCodeName, amd.SocketType, amdSocket));
         }
 
         [Fact]
@@ -74,6 +74,18 @@ namespace Tests.EnvironemntControl
 
             Assert.Equal(0x1F00ul, read);
             Assert.Throws<Win32Exception>(() => MsrModule.ReadMSR(0x199, out read, 4));
+
+            // The restored objects of the calls above are collected while another caller has the
+            // process pinned, and must leave its mask alone.
+            var pinned = new ProcessorAffinity();
+            uint mask, system;
+            pinned.SetProcessToOneOfProcessors(3);
+            System.GC.Collect();
+            System.GC.WaitForPendingFinalizers();
+            pinned.GetProcessAffinityMask(out mask, out system);
+            pinned.RestoreProcessAffinityMask();
+
+            Assert.Equal(8u, mask);
         }
     }
 }

@@ -16,6 +16,7 @@ namespace Norrano.EnvironemntControl.Processor
 
         protected const string REG_EASYTUNE_KEY = "SOFTWARE\\\\Norrano\\\\EasyTune";
         protected const string REG_CPU_NAME = "CPU_NAME";
+        protected const string REG_CPU_SOCKET = "CPU_SOCKET";
 
         protected const int VAL_MAX_BUFFER_SIZE = 256;
 

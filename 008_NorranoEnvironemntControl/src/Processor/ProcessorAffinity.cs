@@ -2,8 +2,9 @@
  * Pins the current process to chosen processors through the kernel32 affinity calls and can put
  * back the mask it found at construction. The constructor records the process and system masks.
  * SetProcessToOneOfProcessors and SetProcessAffinityMask apply new masks, and
- * RestoreProcessAffinityMask reapplies the recorded one, as the finalizer also does. Masks are
- * held as 32-bit values, so only processors 0 to 31 can be expressed.
+ * RestoreProcessAffinityMask reapplies the recorded one, as the finalizer does for an object
+ * that was never restored. Masks are held as 32-bit values, so only processors 0 to 31 can be
+ * expressed.
  */
 using System;
 using System.ComponentModel;
@@ -114,8 +115,10 @@ namespace Norrano.EnvironemntControl.Processor
         {
             try
             {
-                // Reapplies the mask recorded at construction; the finalizer calls this too.
+                // Reapplies the mask recorded at construction; once restored, the finalizer no
+                // longer runs, so it cannot reset a mask that a later caller has set.
                 UpdateProcessAffinityMask(this.OriginalProcessAffinityMask);
+                GC.SuppressFinalize(this);
             }
             catch (Exception)
             {

@@ -96,7 +96,7 @@ namespace Norrano.EnvironemntControl.Processor.Amd
         {
             RegistryKeyHandle regKey = new RegistryKeyHandle();
 
-            regKey.WriteStringValue(RegistryHive.LocalMachine, REG_EASYTUNE_KEY, REG_CPU_NAME,
+            regKey.WriteStringValue(RegistryHive.LocalMachine, REG_EASYTUNE_KEY, REG_CPU_SOCKET,
                                     socketType.ToString());
         }
     }
