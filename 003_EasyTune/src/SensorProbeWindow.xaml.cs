@@ -44,6 +44,7 @@ namespace EasyTune
         private List<bool> m_enableAudio4Temperature;
 
         private UnsavedChanges m_unsavedChangesRecorder;
+        private bool m_applyFailed = false;
         #endregion
 
         #region public event
@@ -98,6 +99,10 @@ namespace EasyTune
                 return;
             }
             btnApplyProfile_Click(this, null);
+            if (m_applyFailed)
+            {
+                return;
+            }
             m_unsavedChangesRecorder.SetFlags(false, false);
 
             if (m_saveConfigurationCompletedHandler == null)
@@ -149,22 +154,12 @@ namespace EasyTune
             ref ControlSystemAlertDataConfigCollection pFanDatas, 
             ref ControlSystemAlertDataConfigCollection pTemperatureDatas)
         {
-            if (pFanDatas.Count == 0)
-            {
-                return;
-            }
-
-            if (pTemperatureDatas.Count == 0)
-            {
-                return;
-            }
-
-            if (pFanDatas[0].Type != SensorTypes.Fan)
+            if (pFanDatas.Count > 0 && pFanDatas[0].Type != SensorTypes.Fan)
             {
                 throw (new ArgumentException());
             }
 
-            if (pTemperatureDatas[0].Type != SensorTypes.Temperature)
+            if (pTemperatureDatas.Count > 0 && pTemperatureDatas[0].Type != SensorTypes.Temperature)
             {
                 throw (new ArgumentException());
             }
@@ -203,22 +198,12 @@ namespace EasyTune
         {
             bool hasChanges = false;
 
-            if (m_enableAudio4Fan.Count == 0)
+            if (m_enableAudio4Fan.Count == 0 && m_enableAudio4Temperature.Count == 0)
             {
                 return (hasChanges);
             }
 
-            if (m_enableAudio4Temperature.Count == 0)
-            {
-                return (hasChanges);
-            }
-
-            if (m_fanAlertProbeConfigs.Count == 0)
-            {
-                return (hasChanges);
-            }
-
-            if (m_temperatureAlertProbeConfigs.Count == 0)
+            if (m_fanAlertProbeConfigs.Count == 0 && m_temperatureAlertProbeConfigs.Count == 0)
             {
                 return (hasChanges);
             }
@@ -332,6 +317,7 @@ namespace EasyTune
         {
             int cycleDetection = 0;
             SystemAlertDataConfigConverter converter = new SystemAlertDataConfigConverter();
+            m_applyFailed = false;
             try
             {
                 cycleDetection = (int)_sldCycleDetection.Value;
@@ -351,6 +337,7 @@ namespace EasyTune
             }
             catch (Exception ex)
             {
+                m_applyFailed = true;
                 CustomMessageBox.Show(SensorProbeWindow.STR_MESSAGEBOX_TITLE, ex.Message);
             }
         }
