@@ -58,6 +58,9 @@ namespace EasyTune
 			chkOverlockOption.IsChecked = bIsOverlock;
 			this.IsOverclockConfigEnabled = bIsOverlock;
 
+			bIsOverlock = oControl.IsFanConfigAlwaysRunAfterReboot();
+			this.IsFanConfigEnabled = bIsOverlock;
+
 			bIsOverlock = oControl.IsApplyButtonWithPreferences();
 			chkApplyOption.IsChecked = bIsOverlock;
 			this.IsApplyButtonDisabled = bIsOverlock;

@@ -52,6 +52,11 @@ namespace Norrano.EasyTune.Preferences
             Enable(REG_ENABLE_OVERCLOCK_CONFIG, bEnable);
         }
 
+        public bool IsFanConfigAlwaysRunAfterReboot()
+        {
+            return IsEnabled(REG_ENABLE_FAN_CONFIG);
+        }
+
         public void EnableFanConfigAlwaysRunAfterReboot(bool bEnable)
         {
             Enable(REG_ENABLE_FAN_CONFIG, bEnable);
