@@ -353,8 +353,9 @@ namespace AutoTune.Features
             uint defaultRatio = 0;
 
             // Loaded can fire again when the control is re-shown. The enabled timer means a pass
-            // is already running, so a second pass is not started.
-            if (!this.m_countdownDispatcherTimer.IsEnabled)
+            // is already running, and a busy tester means a cancelled pass is still finishing
+            // (its completion ends the session), so a second pass is not started.
+            if (!this.m_countdownDispatcherTimer.IsEnabled && !this.m_cpuStressTester.IsBusy)
             {
                 this.SecondsLeft = this.Duration.TotalSeconds;
                 defaultRatio = Convert.ToUInt32(this.Ratio);
